@@ -1,0 +1,6 @@
+namespace BugReportingUtilityModules.Model
+{
+    public abstract class BugzillaServerInterfaceRestAuthentication
+    {
+    }
+}

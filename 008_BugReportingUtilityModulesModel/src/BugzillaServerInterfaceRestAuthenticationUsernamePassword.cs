@@ -1,0 +1,12 @@
+namespace BugReportingUtilityModules.Model
+{
+    public class BugzillaServerInterfaceRestAuthenticationUsernamePassword : BugzillaServerInterfaceRestAuthentication
+    {
+        private const string userName = @"bugzilla.user@tracker.example";
+        private const string password = @"<BUGZILLA_PASSWORD>";
+        public override string ToString()
+        {
+            return $"login={userName}&password={password}";
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using PriraTor;
+
+namespace SvgParser
+{
+    /// <summary>
+    /// Closed polygon: consecutive points become vectors, and one more vector runs from the last
+    /// point back to the first.
+    /// </summary>
+    internal class Polygon : SvgShape
+    {
+        private XmlReader reader;
+
+        public Polygon(XmlReader reader, SvgNode node)
+        {
+            this.node = node;
+            this.reader = reader;
+            Vectors = new VectorList();
+            getAttributes();
+        }
+
+        public override void getAttributes()
+        {
+            try
+            {
+                if (reader.Name == "polygon")
+                {
+                    attributes = new Dictionary<string, string>();
+                    while (reader.MoveToNextAttribute())
+                        switch (reader.LocalName)
+                        {
+                            case "points":
+                            case "transform":
+                                attributes.Add(reader.LocalName, reader.Value);
+                                break;
+                            case "id":
+                                // Registers this node under its id so a use element can find it
+                                // later.
+                                PointerDict.add(reader.Value, node);
+                                attributes.Add(reader.LocalName, reader.Value);
+                                break;
+                        }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Polygon.getAttributes(): {0}", ex.Message));
+            }
+        }
+
+        public override void Parse()
+        {
+            try
+            {
+                Vectors = new VectorList();
+                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)");
+                List<float> l = new List<float>(4);
+                // l holds one pending segment as x1, y1, x2, y2 in SVG orientation. y is negated
+                // only when a Vector is built.
+                foreach (var v in chars)
+                {
+                    string stringValue = v.ToString();
+                    if (!string.IsNullOrEmpty(stringValue))
+                    {
+                        // Dividing by 3.7795 turns px into mm (96 px per 25.4 mm), so 37.795
+                        // becomes 10.
+                        float value = Convert.ToSingle(stringValue) / 3.7795F;
+                        if (l.Count < 4) l.Add(value);
+                        else
+                        {
+                            // A fifth value completes the segment. The next segment starts at this
+                            // one's end, and the new value becomes its x1.
+                            Vector vector = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                            Vectors.Append(vector);
+                            l = new List<float>(4);
+                            l.Add(vector.End.X);
+                            // End.Y is negated back because the Vector stores flipped y.
+                            l.Add(-vector.End.Y);
+                            l.Add(value);
+                        }
+                    }
+                }
+
+                // The last four values form the final edge. Fewer than two points, or an odd
+                // number of values, makes ElementAt throw, and the caller gets SvgException.
+                Vector e = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                // Closing edge. "0,0 37.795,0 37.795,37.795" gives (0,0)-(10,0), (10,0)-(10,-10),
+                // then (10,-10)-(0,0).
+                Vector s = new Vector(e.End, Vectors.Element(0).Start);
+                Vectors.Append(e);
+                Vectors.Append(s);
+
+                // The transform runs last, on millimetre coordinates.
+                if (attributes.ContainsKey("transform"))
+                    Vectors = Transform.ApplyTransforms(Vectors, attributes["transform"]);
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Polygon.Parse(): {0}", ex.Message));
+            }
+        }
+
+        public override SvgShape Copy()
+        {
+            try
+            {
+                // The constructor rereads the reader wherever it now stands. The initializer then
+                // gives the clone its own attribute dictionary.
+                return new Polygon(reader, node)
+                {
+                    Vectors = new VectorList(Vectors),
+                    attributes = new Dictionary<string, string>(attributes)
+                };
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Rect.Parse(): {0}", ex.Message));
+            }
+        }
+    }
+}

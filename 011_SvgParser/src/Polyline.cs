@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using PriraTor;
+
+namespace SvgParser
+{
+    /// <summary>
+    /// Open polyline: consecutive points become vectors. Unlike Polygon, no edge joins the last
+    /// point to the first.
+    /// </summary>
+    internal class Polyline : SvgShape
+    {
+        private XmlReader reader;
+
+        public Polyline(XmlReader reader, SvgNode node)
+        {
+            this.node = node;
+            this.reader = reader;
+            Vectors = new VectorList();
+            getAttributes();
+        }
+
+        public override void getAttributes()
+        {
+            try
+            {
+                if (reader.Name == "polyline")
+                {
+                    attributes = new Dictionary<string, string>();
+                    while (reader.MoveToNextAttribute())
+                        switch (reader.LocalName)
+                        {
+                            case "points":
+                            case "transform":
+                                attributes.Add(reader.LocalName, reader.Value);
+                                break;
+                            case "id":
+                                // Registers this node under its id for lookup by use elements.
+                                PointerDict.add(reader.Value, node);
+                                attributes.Add(reader.LocalName, reader.Value);
+                                break;
+                        }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Polyline.getAttributes(): {0}", ex.Message));
+            }
+        }
+
+        public override void Parse()
+        {
+            try
+            {
+                Vectors = new VectorList();
+                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)");
+                // Pending segment as x1, y1, x2, y2 in SVG orientation. y is negated when the
+                // Vector is made.
+                List<float> l = new List<float>(4);
+                foreach (var v in chars)
+                {
+                    string stringValue = v.ToString();
+                    if (!string.IsNullOrEmpty(stringValue))
+                    {
+                        // px to mm: 37.795 becomes 10.
+                        float value = Convert.ToSingle(stringValue) / 3.7795F;
+                        if (l.Count < 4) l.Add(value);
+                        else
+                        {
+                            // On the fifth value the segment is emitted, and the next one starts
+                            // from its end point.
+                            Vector vector = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                            Vectors.Append(vector);
+                            l = new List<float>(4);
+                            l.Add(vector.End.X);
+                            // Undo the Vector's y flip so l stays in SVG orientation.
+                            l.Add(-vector.End.Y);
+                            l.Add(value);
+                        }
+                    }
+                }
+
+                // The remaining four values form the last segment. A single point or an odd count
+                // of values makes ElementAt throw, which surfaces as SvgException.
+                Vector e = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                Vectors.Append(e);
+
+                // The transform applies after the mm conversion.
+                if (attributes.ContainsKey("transform"))
+                    Vectors = Transform.ApplyTransforms(Vectors, attributes["transform"]);
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Polyline.Parse(): {0}", ex.Message));
+            }
+        }
+
+        public override SvgShape Copy()
+        {
+            try
+            {
+                return new Polyline(reader, node)
+                {
+                    Vectors = new VectorList(Vectors),
+                    attributes = new Dictionary<string, string>(attributes)
+                };
+            }
+            catch (Exception ex)
+            {
+                throw new SvgException(string.Format("Rect.Parse(): {0}", ex.Message));
+            }
+        }
+    }
+}
