@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
+using FirmwareUpdateUtilities;
 
 namespace Utilities
 {

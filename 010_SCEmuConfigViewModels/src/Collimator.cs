@@ -1,7 +1,7 @@
 namespace SCEmuConfig.ViewModels
 {
     [System.Diagnostics.DebuggerDisplay("Id = {collimatorId}")]
-    public class Collimator : Utilities.ViewModelBaseControlBased
+    public class Collimator : Utilities.ViewModelBase
     {
         private int collimatorId;
 

@@ -9,7 +9,7 @@ using FirmwareUpdate.Properties;
 using FirmwareUpdate.Resources;
 using FirmwareUpdate.Views;
 using FirmwareUpdateUtilities;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 using Settings = FirmwareUpdate.Properties.Settings;
 using System.Timers;
 using FirmwareUpdateUtilities.Interfaces;

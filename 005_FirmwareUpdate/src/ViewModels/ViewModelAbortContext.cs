@@ -3,7 +3,7 @@ using System.Threading;
 using FirmwareUpdate.Exceptions;
 using FirmwareUpdate.Properties;
 using FirmwareUpdate.Resources;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 
 namespace FirmwareUpdate.ViewModels
 {

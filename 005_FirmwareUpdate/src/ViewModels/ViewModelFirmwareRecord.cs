@@ -7,7 +7,7 @@ using FirmwareUpdateUtilities.Exceptions;
 using FirmwareUpdateUtilities.Extensions;
 using FirmwareUpdateUtilities.Interfaces;
 using FirmwareUpdateUtilities.Utilities;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 using ScanPackHelper;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using FirmwareUpdate.Resources;
 using FirmwareUpdateUtilities;
 using FirmwareUpdateUtilities.Extensions;
 using FirmwareUpdateUtilities.Interfaces;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 using ScanPackHelper;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using FirmwareUpdateUtilities;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

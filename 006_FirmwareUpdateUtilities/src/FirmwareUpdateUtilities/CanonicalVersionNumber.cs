@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Text;
 using FirmwareUpdateUtilities.Exceptions;
 using FirmwareUpdateUtilities.Extensions;
-using FirmwareUpdateUtilities.ViewModels;
+using Utilities;
 
 namespace FirmwareUpdateUtilities
 {

@@ -7,8 +7,8 @@ namespace FirmwareUpdateUtilities
     using System.ComponentModel;
     using System.Diagnostics;
     using FirmwareUpdateUtilities.Interfaces;
-    using FirmwareUpdateUtilities.ViewModels;
-    using ScanPackHelper.ScanPackLib;
+    using Utilities;
+    using static ScanPackHelper.ScanPackLib;
 
     #endregion 
 
