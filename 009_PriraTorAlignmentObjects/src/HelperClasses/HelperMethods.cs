@@ -1,0 +1,69 @@
+using System;
+using PriraTor.AlignmentObjects.AlignmentComponentResults;
+using ScanPackHelper;
+
+namespace PriraTor.AlignmentObjects.HelperClasses
+{
+    /// <summary>
+    /// Transform and pose math. An Xform_3d_type maps (x, y, z) to
+    /// (Xx x + Yx y + Zx z + Dx, Xy x + Yy y + Zy z + Dy, Xz x + Yz y + Zz z + Dz).
+    /// </summary>
+    public static class HelperMethods
+    {
+        private const double DegreesPerRadian = 180.0 / Math.PI;
+
+        public static devDept.Geometry.Transformation Xform_3d_type_To_Transformation(Xform_3d_type x)
+        {
+            var t = new devDept.Geometry.Transformation();
+            double[,] rows =
+            {
+                { x.Xx, x.Yx, x.Zx, x.Dx },
+                { x.Xy, x.Yy, x.Zy, x.Dy },
+                { x.Xz, x.Yz, x.Zz, x.Dz },
+                { 0, 0, 0, 1 },
+            };
+            for (int r = 0; r < 4; r++)
+            {
+                for (int c = 0; c < 4; c++)
+                {
+                    t.Matrix[r, c] = rows[r, c];
+                }
+            }
+            return t;
+        }
+
+        /// <summary>
+        /// Converts a length in world units (mm) to pixels with the image's pixel-to-world scale.
+        /// </summary>
+        public static float WorldToPixANumber(BitmapInfo bitmapInfo, float worldValue)
+        {
+            var x = bitmapInfo.Transform;
+            var mmPerPixel = Math.Sqrt(x.Xx * x.Xx + x.Xy * x.Xy + x.Xz * x.Xz);
+            return (float)(worldValue / mmPerPixel);
+        }
+
+        public static Xform_3d_type CalculateTransform(Pose pose)
+        {
+            double a = pose.RX / DegreesPerRadian, b = pose.RY / DegreesPerRadian, c = pose.RZ / DegreesPerRadian;
+            double ca = Math.Cos(a), sa = Math.Sin(a), cb = Math.Cos(b), sb = Math.Sin(b), cc = Math.Cos(c), sc = Math.Sin(c);
+
+            // R = Rz(c) Ry(b) Rx(a)
+            return new Xform_3d_type
+            {
+                Xx = (float)(cc * cb), Yx = (float)(cc * sb * sa - sc * ca), Zx = (float)(cc * sb * ca + sc * sa), Dx = (float)pose.X,
+                Xy = (float)(sc * cb), Yy = (float)(sc * sb * sa + cc * ca), Zy = (float)(sc * sb * ca - cc * sa), Dy = (float)pose.Y,
+                Xz = (float)(-sb), Yz = (float)(cb * sa), Zz = (float)(cb * ca), Dz = (float)pose.Z,
+            };
+        }
+
+        public static Pose CalculatePose(Xform_3d_type x)
+        {
+            double ry = Math.Asin(Math.Max(-1.0, Math.Min(1.0, -x.Xz)));
+            double rx = Math.Atan2(x.Yz, x.Zz);
+            double rz = Math.Atan2(x.Xy, x.Xx);
+            return new Pose(x.Dx, x.Dy, x.Dz, rx * DegreesPerRadian, ry * DegreesPerRadian, rz * DegreesPerRadian);
+        }
+
+        public static string GetAccessibleFolder() => FirmwareUpdateUtilities.UtilityMethods.GetAccessibleFolder();
+    }
+}
