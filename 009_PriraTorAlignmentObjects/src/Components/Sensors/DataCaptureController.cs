@@ -1,10 +1,8 @@
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
-using PriraTor.AlignmentObjects.Components.CognexVPRO;
 using PriraTor.AlignmentObjects.Components.Sensors.CaptureTriggers;
 using PriraTor.AlignmentObjects.DataInterface;
 using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.HelperClasses.Point;
-using PriraTor.AlignmentObjects.ImageProcessing;
 using PriraTor.EVRARIACommon.Events;
 using PriraTor.EVRARIACommon.Helpers;
 using PriraTor.Properties;
@@ -15,8 +13,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using Timer = System.Threading.Timer;
-using static PriraTor.AlignmentObjects.Components.CognexVPRO.CognexVisionProConstants;
-using static PriraTor.EVRARIACommon.Events.LoggingEventHelper;
 
 namespace PriraTor.AlignmentObjects.Components.Sensors
 {
@@ -137,7 +133,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 // it is disposed.
                 Stop();
 
-                bool retVal = false;
+                bool retVal = true;
 
                 lock (cameraProcessLock)
                 {
@@ -478,7 +474,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 
                         if (Dryrun & isHardwareTriggered)
                         {
-                            ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle, executeStopAmbles: true);
+                            ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
                             // Iteration 1: enable-side dryrun cost is added after the
                             // WaitForFIFOToBeEmpty call.
                             newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
@@ -492,7 +488,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         {
                             // want to wait for image capture (when a software trigger call is used) so the trigger position returned from the ScanPack call is accurate
                             // this is particularly important when the host computer is under heavy processing load
-                            ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle, executeStopAmbles: true);
+                            ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
                             // Iteration 1: software-trigger path adds Dryrun cost after the wait.
                             if (Dryrun)
                             {
@@ -548,7 +544,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 {
                     // The scanner FIFO is drained before the queue is cleared, so no strobe for a
                     // cleared owner is still waiting to fire afterwards.
-                    ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle, executeStopAmbles: true);
+                    ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
 
                     lock (cameraProcessLock)
                     {

@@ -2,6 +2,7 @@ using ArenaNET;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.DataInterface;
 using PriraTor.AlignmentObjects.HelperClasses;
+using PriraTor.EVRARIACommon.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -296,6 +297,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 			bool success;
 			try
 			{
+				DataInterface.CameraProperties.CameraSystemObject ??= Arena.OpenSystem();
 				ISystem cameraSystem = DataInterface.CameraProperties.CameraSystemObject as ISystem;
 				cameraSystem.UpdateDevices(100);   // is there a non-blocking way to detect devices?
 				// The camera is matched by IP address, and only the first device with that address

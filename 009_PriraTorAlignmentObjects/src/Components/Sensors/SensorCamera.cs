@@ -14,11 +14,8 @@ using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.HelperClasses.CustomTypeConverter;
 using PriraTor.AlignmentObjects.HelperClasses.Location;
 using PriraTor.AlignmentObjects.HelperClasses.Point;
-using PriraTor.AlignmentObjects.HelperClasses.Template;
-using PriraTor.AlignmentObjects.VisionLibraries;
 using PriraTor.EVRARIACommon.Helpers;
 using PriraTor.Properties;
-using EVRARIAMarkingVisionResult;
 
 
 namespace PriraTor.AlignmentObjects.Components.Sensors;
@@ -146,7 +143,7 @@ public class SensorCamera : SensorComponent, System.Runtime.Serialization.IDeser
 	protected override void PreloadExecutionVarientSpecific(IReadOnlyList<AlignmentComponentResultsBase> inputResults, CancellationToken cancellationToken)
 	{
 		// Only run pre load execution if we are using the image tester to build systems and we actually need a camera to capture an image
-		if ((this.Parent?.ImageDatabaseConfig?.Source).GetValueOrDefault() != AcquisitionSource.Camera)
+		if ((this.Parent?.ImageDatabaseConfig?.Source).GetValueOrDefault() != AcquisitionSource.LiveCamera)
 		{
 			return;
 		}
@@ -248,7 +245,7 @@ public class SensorCamera : SensorComponent, System.Runtime.Serialization.IDeser
 		this.imageProcessing = false;
 	}
 
-	public new void OnDeserialization(object sender)
+	public override void OnDeserialization(object sender)
 	{
 		base.OnDeserialization(sender);
 		// The event is not serialized, so it must be recreated after deserialization. Without it,

@@ -76,9 +76,9 @@ public class SensorCircle : SensorComponent
 	/// <inheritdoc />
 	protected override void PreloadExecutionVarientSpecific(IReadOnlyList<AlignmentComponentResultsBase> inputResults, CancellationToken cancellationToken)
 	{
-		// The first input component must exist, or this throws; a missing or invalid input image
-		// leads to a null bitmap with an OK code.
-		var inputComponent = InputComponents[0].ComponentResults as ProcessingComponentResults2D;
+		// A generator usually has no input; a missing or invalid input image leads to a null bitmap
+		// with an OK code.
+		var inputComponent = InputComponents.FirstOrDefault()?.ComponentResults as ProcessingComponentResults2D;
 		var bitmapInfo = inputComponent?.BitmapInfo?.IsValid == true ? inputComponent?.BitmapInfo : null;
 		bitmapInfo?.SetCameraTransform(bitmapInfo.Width, bitmapInfo.Height, new HelperClasses.Point.Point3d(0, 0, 0));
 

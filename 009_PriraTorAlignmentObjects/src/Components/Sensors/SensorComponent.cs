@@ -259,7 +259,7 @@ public abstract class SensorComponent : AlignmentComponent, IInputEntity, System
 	}
 
 	/// <inheritdoc />
-	public void OnDeserialization(object sender)
+	public override void OnDeserialization(object sender)
 	{
 		base.OnDeserialization(sender);
 		// The queued flag is not serialized, so it is cleared here and a loaded sensor will queue
