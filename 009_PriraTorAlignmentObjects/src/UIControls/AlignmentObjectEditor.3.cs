@@ -1,18 +1,12 @@
 #nullable disable
-using DevDept.Eyeshot;
-using DevDept.Eyeshot.Entities;
-using DevDept.Eyeshot.Translators;
-using DevDept.Graphics;
 using PriraTor.AlignmentObjects.Components;
 using PriraTor.AlignmentObjects.Components.Detectors;
-using PriraTor.AlignmentObjects.Components.Generic;
 using PriraTor.AlignmentObjects.Components.Operators;
 using PriraTor.AlignmentObjects.Components.Sensors;
 using PriraTor.AlignmentObjects.DataInterface;
 using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.ImageDatabase;
 using PriraTor.EVRARIACommon.Events;
-using PriraTor.EVRARIACommon.Logger;
 using PriraTor.Properties;
 using System;
 using System.Collections.Generic;
@@ -24,7 +18,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Transform = DevDept.Eyeshot.Transform;
 
 namespace PriraTor.AlignmentObjects.UIControls
 {
@@ -99,7 +92,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         {
             // Only a live source with at least one camera sensor needs a connected camera. A live
             // job without camera sensors, or a database source, runs without this check.
-            if (alignmentObject.ImageDatabaseConfig.Source == AcquisitionSource.Live
+            if (alignmentObject.ImageDatabaseConfig.Source == AcquisitionSource.LiveCamera
                 && alignmentObject.HasAnySensorCamera()
                 && !Singleton<DataCaptureController>.Instance.IsCameraConnected())
             {
@@ -308,8 +301,8 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
         public void RecordNewRun()
         {
-            BindableTransform relativeToColor = Singleton<DataInterface.DataInterface>.Instance.Configuration.Transforms[this.AlignmentObject.DestinationTransform];
-            // No run is recorded when the destination transform entry is null.
+            BindableTransform relativeToColor = this.AlignmentObject.DestinationTransform < 0 ? null : Singleton<DataInterface.DataInterface>.Instance.Configuration.Transforms[this.AlignmentObject.DestinationTransform];
+            // No run is recorded without a destination transform.
             if (relativeToColor != null)
             {
                 Pose currentPose = HelperClasses.HelperMethods.CalculatePose(relativeToColor.Value);
@@ -357,9 +350,9 @@ namespace PriraTor.AlignmentObjects.UIControls
             }
             else if (e.Column == timeColumn1 || e.Column == timeColumn2 || e.Column == timeColumn3 || e.Column == metricColumn3)
             {
-                // set to double and compare afterwards
-                double val1 = double.Parse(e.CellValue1.ToString());
-                double val2 = double.Parse(e.CellValue2.ToString());
+                // set to double and compare afterwards; an empty cell sorts first
+                double val1 = e.CellValue1 == null ? double.MinValue : double.Parse(e.CellValue1.ToString());
+                double val2 = e.CellValue2 == null ? double.MinValue : double.Parse(e.CellValue2.ToString());
                 e.SortResult = val1.CompareTo(val2);
                 e.Handled = true;
             }
@@ -788,8 +781,8 @@ namespace PriraTor.AlignmentObjects.UIControls
                     var applyResult = cfg.ApplyAcquisitionSource(
                         AcquisitionSource.ImageDatabase,
                         alignmentObject.aODatabase,
-                        applyOverrideFunc: () => alignmentObject.SetSensorDBOverride(),
-                        clearAllSensorOverridesAction: alignmentObject.ClearAllDBOverrides);
+                        trySetSensorDbOverride: () => alignmentObject.SetSensorDBOverride(),
+                        ClearAllDBOverrides: alignmentObject.ClearAllDBOverrides);
 
                     if (!applyResult.Success)
                     {
@@ -830,7 +823,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         }
                         else
                         {
-                            RunForCurrentEntryAsync();   
+                            _ = RunForCurrentEntryAsync(CancellationToken.None);
                         }
                     }
                 }

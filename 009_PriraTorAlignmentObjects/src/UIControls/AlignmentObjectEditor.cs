@@ -1,12 +1,9 @@
-using devDept.Eyeshot.Entities;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.Components;
 using PriraTor.AlignmentObjects.Components.Detectors;
 using PriraTor.AlignmentObjects.Components.Operators;
 using PriraTor.AlignmentObjects.Components.Sensors;
-using PriraTor.AlignmentObjects.Forms;
 using PriraTor.AlignmentObjects.HelperClasses;
-using PriraTor.AlignmentObjects.SensorTools;
 using PriraTor.EVRARIACommon.Extensions;
 using PriraTor.EVRARIACommon.UIControls;
 using PriraTor.Properties;
@@ -383,7 +380,12 @@ namespace PriraTor.AlignmentObjects.UIControls
             }
 
             // The pose is computed from the destination transform's current value. The six
-            // components are shown with three decimals.
+            // components are shown with three decimals. Without a destination transform the grid
+            // keeps what it shows.
+            if (this.alignmentObject.DestinationTransform < 0)
+            {
+                return;
+            }
             HelperClasses.Pose TransformPose = HelperClasses.HelperMethods.CalculatePose(DataInterface.DataInterface.Instance.Configuration.Transforms[this.alignmentObject.DestinationTransform].Value);
             // Clearing first keeps the results grid at exactly one row.
             this.resultsGrid.Rows.Clear();

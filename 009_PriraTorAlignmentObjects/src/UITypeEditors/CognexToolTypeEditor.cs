@@ -232,8 +232,8 @@ namespace PriraTor.AlignmentObjects.UITypeEditors
         public static void RestoreFixture(object value)
         {
             // Restore the fixture if one was used to train the Cognex tool
-            CognexFixturedToolset cognexFixturedToolset = value as CognexFixturedToolset;
-            // Does nothing when value is not a CognexFixturedToolset.
+            CognexFixturedToolset cognexFixturedToolset = (value as CognexToolsetWrapper)?.CognexToolset;
+            // Does nothing when value is not a CognexToolsetWrapper holding a toolset.
             cognexFixturedToolset?.RestoreFixtureFromEditing();
         }
     }
