@@ -34,6 +34,12 @@ namespace PriraTor.AlignmentObjects
 
     public enum AlignmentComponentTypes { Sensor, Operator, Detector }
 
+    /// <summary>
+    /// Groups of similar operators: two images combined pixel by pixel, the image moved or cut,
+    /// its grey levels mapped, or filtered.
+    /// </summary>
+    public enum OperatorCategories { Arithmetic, Geometric, Intensity, Filter }
+
     public enum SensorCategories { None, Image, LDDHeight, ZSensor }
 
     public enum SensorColors { BlackOnWhiteBackground, WhiteOnBlackBackground }

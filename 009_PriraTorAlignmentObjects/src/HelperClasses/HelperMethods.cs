@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using ScanPackHelper;
 
@@ -65,5 +67,25 @@ namespace PriraTor.AlignmentObjects.HelperClasses
         }
 
         public static string GetAccessibleFolder() => FirmwareUpdateUtilities.UtilityMethods.GetAccessibleFolder();
+
+        private static readonly Dictionary<OperatorCategories, AlignmentComponentTools[]> operatorTools = new Dictionary<OperatorCategories, AlignmentComponentTools[]>
+        {
+            [OperatorCategories.Arithmetic] = new[] { AlignmentComponentTools.OperatorAdd, AlignmentComponentTools.OperatorSubtract },
+            [OperatorCategories.Geometric] = new[]
+            {
+                AlignmentComponentTools.OperatorShift, AlignmentComponentTools.OperatorScale, AlignmentComponentTools.OperatorCrop,
+                AlignmentComponentTools.OperatorRotate, AlignmentComponentTools.OperatorMirror,
+            },
+            [OperatorCategories.Intensity] = new[] { AlignmentComponentTools.OperatorMap },
+            [OperatorCategories.Filter] = new[] { AlignmentComponentTools.OperatorHighPass, AlignmentComponentTools.OperatorLowPass },
+        };
+
+        /// <summary>
+        /// The operator tools of the category; the first is the one the editor picks when the
+        /// category changes.
+        /// </summary>
+        public static AlignmentComponentTools[] GetSimilarComponentToolsForOperatorCategory(OperatorCategories category) => operatorTools[category];
+
+        public static OperatorCategories GetOperatorCategory(AlignmentComponentTools tool) => operatorTools.First(p => p.Value.Contains(tool)).Key;
     }
 }

@@ -58,6 +58,9 @@ namespace PriraTor.Properties
         internal static string SaveMasterImages => ResourceManager.GetString(nameof(SaveMasterImages), Culture);
         internal static string SelectAnImageFile => ResourceManager.GetString(nameof(SelectAnImageFile), Culture);
         internal static string TransformStateIsInvalid => ResourceManager.GetString(nameof(TransformStateIsInvalid), Culture);
+        internal static string CognexNotLicensed => ResourceManager.GetString(nameof(CognexNotLicensed), Culture);
+        internal static string DetectorCorrelationNoPattern => ResourceManager.GetString(nameof(DetectorCorrelationNoPattern), Culture);
+        internal static string OperatorImageSizesDiffer => ResourceManager.GetString(nameof(OperatorImageSizesDiffer), Culture);
 
         internal static Bitmap ZalmetoLogo => Placeholder(new Size(200, 60));
         internal static Bitmap arrow_left => Placeholder(new Size(16, 16));

@@ -15,7 +15,6 @@ using PriraTor.AlignmentObjects.DataConverters;
 using PriraTor.AlignmentObjects.DataInterface;
 using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.HelperClasses.CognexHelpers.Infrastructure;
-using PriraTor.AlignmentObjects.HelperClasses.CognexHelpers.Infrastructure.Abstract;
 using PriraTor.AlignmentObjects.HelperClasses.CognexHelpers.Math;
 using PriraTor.AlignmentObjects.HelperClasses.CognexHelpers.Wrappers;
 using PriraTor.AlignmentObjects.HelperClasses.Point;
@@ -384,10 +383,9 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 UpdateExpectedLocationSerialization();
                 return;
             }
-            // If InputComponents is null, the null-conditional makes Count compare as not equal to
-            // 0, so the pattern test runs and fails on a null list element access. Only an empty
-            // list takes the first branch cleanly.
-            if (InputComponents?.Count == 0 || !(InputComponents[0] is SensorComponent inputSensor))
+            // With no input list, or an empty one, the search region is used as with any input
+            // that is not a sensor.
+            if ((InputComponents?.Count ?? 0) == 0 || !(InputComponents[0] is SensorComponent inputSensor))
             {
                 _cogToolset.CogDriver.SetExpectedLocation(null, true);
                 UpdateExpectedLocationSerialization();
