@@ -6,7 +6,8 @@ namespace PriraTor.AlignmentObjects
 {
     /// <summary>
     /// Shows in a property grid only the properties of the wrapped object that carry
-    /// [VariantProperty].
+    /// [VariantProperty]. The grid sees the wrapper as their owner (a type editor finds the
+    /// wrapped object through it); reading and writing them reaches the wrapped object.
     /// </summary>
     public class VariantPropertiesWrapper : CustomTypeDescriptor
     {
@@ -22,8 +23,32 @@ namespace PriraTor.AlignmentObjects
 
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) =>
             new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>()
-                .Where(p => p.Attributes[typeof(VariantPropertyAttribute)] != null).ToArray());
+                .Where(p => p.Attributes.OfType<VariantPropertyAttribute>().Any())
+                .Select(p => (PropertyDescriptor)new WrappedProperty(p)).ToArray());
 
-        public override object GetPropertyOwner(PropertyDescriptor pd) => WrappedObject;
+        public override object GetPropertyOwner(PropertyDescriptor pd) => this;
+
+        private sealed class WrappedProperty : PropertyDescriptor
+        {
+            private readonly PropertyDescriptor inner;
+
+            public WrappedProperty(PropertyDescriptor inner)
+                : base(inner)
+            {
+                this.inner = inner;
+            }
+
+            public override Type ComponentType => typeof(VariantPropertiesWrapper);
+            public override bool IsReadOnly => inner.IsReadOnly;
+            public override Type PropertyType => inner.PropertyType;
+
+            public override bool CanResetValue(object component) => inner.CanResetValue(Owner(component));
+            public override object GetValue(object component) => inner.GetValue(Owner(component));
+            public override void ResetValue(object component) => inner.ResetValue(Owner(component));
+            public override void SetValue(object component, object value) => inner.SetValue(Owner(component), value);
+            public override bool ShouldSerializeValue(object component) => inner.ShouldSerializeValue(Owner(component));
+
+            private static object Owner(object component) => (component as VariantPropertiesWrapper)?.WrappedObject ?? component;
+        }
     }
 }
