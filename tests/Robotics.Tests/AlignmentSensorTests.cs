@@ -1,0 +1,135 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using PriraTor.AlignmentObjects;
+using PriraTor.AlignmentObjects.AlignmentComponentResults;
+using PriraTor.AlignmentObjects.Components;
+using PriraTor.AlignmentObjects.Components.Sensors;
+using PriraTor.AlignmentObjects.DataInterface;
+using PriraTor.AlignmentObjects.HelperClasses;
+using PriraTor.AlignmentObjects.HelperClasses.Dimensions;
+using ScanPackHelper;
+using Xunit;
+
+namespace Robotics.Tests
+{
+    // One class: the sensors share the configuration and the capture controller singletons.
+    public class AlignmentSensorTests
+    {
+        public AlignmentSensorTests()
+        {
+            DataInterface.Instance.Configuration = new AOConfiguration();
+            DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 8);
+        }
+
+        private static ProcessingComponentResults2D Run(AlignmentComponent component)
+        {
+            component.ResetComponentPrimaryExecution();
+            component.ComponentExecutePrimary().Wait();
+            return component.ComponentResults as ProcessingComponentResults2D;
+        }
+
+        [Fact]
+        public void BoxSensorGeneratesItsBoxInTheCameraImage()
+        {
+            var box = new SensorBox("box", Guid.NewGuid()) { Size = new Size2d(4, 2) };
+
+            var result = Run(box);
+
+            Assert.Equal(AlignmentComponentStatus.Pass, box.AlignmentComponentStatus);
+            Assert.Equal(16, result.BitmapInfo.Width);
+            Assert.Equal(8, result.BitmapInfo.Height);
+            var pixels = result.BitmapInfo.BitmapByteArray;
+            Assert.Equal(8, pixels.Count(p => p == 0));
+            Assert.Equal(0, pixels[4 * 16 + 8]);
+            Assert.Equal(255, pixels[0]);
+
+            box.Color = SensorColors.WhiteOnBlackBackground;
+            Assert.Equal(8, Run(box).BitmapInfo.BitmapByteArray.Count(p => p == 255));
+        }
+
+        [Fact]
+        public void CircleSensorGeneratesItsCircleWithoutAnInput()
+        {
+            DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 16);
+            var circle = new SensorCircle("circle", Guid.NewGuid()) { Radius = 3 };
+
+            var result = Run(circle);
+
+            Assert.Null(circle.CaughtException);
+            Assert.Equal(AlignmentComponentStatus.Pass, circle.AlignmentComponentStatus);
+            var pixels = result.BitmapInfo.BitmapByteArray;
+            Assert.Equal(0, pixels[8 * 16 + 8]);
+            Assert.Equal(255, pixels[0]);
+            Assert.InRange(pixels.Count(p => p == 0), 21, 37);
+        }
+
+        [Fact]
+        public void FileSensorReadsTheFileAsGreyAndRereadsItWhenItChanges()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            WriteGreyImage(path, 10);
+            var sensor = new SensorFile("file", Guid.NewGuid()) { FileName = path };
+
+            var first = Run(sensor).BitmapInfo;
+            Assert.Equal(AlignmentComponentStatus.Pass, sensor.AlignmentComponentStatus);
+            Assert.Equal(new byte[] { 10, 20, 30, 40, 50, 60 }, first.BitmapByteArray);
+            Assert.Same(first, Run(sensor).BitmapInfo);
+
+            WriteGreyImage(path, 100);
+            File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
+            Assert.Equal(100, Run(sensor).BitmapInfo.BitmapByteArray[0]);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void FileSensorFailsOnAMissingOrUnreadableFile()
+        {
+            var sensor = new SensorFile("file", Guid.NewGuid()) { FileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png") };
+            var missing = Run(sensor);
+            Assert.Equal(AlignmentComponentStatus.Fail, sensor.AlignmentComponentStatus);
+            Assert.Equal(VISION_ECR.VISION_ERROR_LOADING_IMAGE, missing.VisionEcr);
+            Assert.Equal(16 * 8, missing.BitmapInfo.BitmapByteArray.Length);
+
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            File.WriteAllText(path, "not an image");
+            sensor.FileName = path;
+            Run(sensor);
+            Assert.Equal(AlignmentComponentStatus.Fail, sensor.AlignmentComponentStatus);
+            Assert.NotNull(sensor.CaughtException);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void SensorReportsTheDatabaseImageInsteadOfItsOwn()
+        {
+            var box = new SensorBox("box", Guid.NewGuid()) { DatabaseOverrideEnabled = true };
+            var stored = new BitmapInfo(new byte[] { 1, 2, 3, 4 }, 2, 2, new Xform_3d_type { Xx = 1, Yy = 1, Zz = 1 });
+            box.SetNextBitmapInfoOverride(stored);
+
+            var result = Run(box);
+            Assert.Equal(AlignmentComponentStatus.Pass, box.AlignmentComponentStatus);
+            Assert.Equal(stored.BitmapByteArray, result.BitmapInfo.BitmapByteArray);
+            Assert.NotSame(stored, result.BitmapInfo);
+
+            box.SetNextBitmapInfoOverride(null);
+            var noMatch = Run(box);
+            Assert.Equal(AlignmentComponentStatus.Fail, box.AlignmentComponentStatus);
+            Assert.Equal(VISION_ECR.VISION_NO_DB_MATCH, noMatch.VisionEcr);
+            Assert.NotNull(noMatch.ErrorMessage);
+        }
+
+        private static void WriteGreyImage(string path, int first)
+        {
+            using var bitmap = new Bitmap(3, 2, PixelFormat.Format24bppRgb);
+            for (int i = 0; i < 6; i++)
+            {
+                var v = first * (i + 1) % 256;
+                bitmap.SetPixel(i % 3, i / 3, Color.FromArgb(v, v, v));
+            }
+            bitmap.Save(path, ImageFormat.Png);
+        }
+    }
+}
