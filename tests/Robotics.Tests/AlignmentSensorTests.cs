@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using PriraTor.AlignmentObjects;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.Components;
@@ -10,6 +12,7 @@ using PriraTor.AlignmentObjects.Components.Sensors;
 using PriraTor.AlignmentObjects.DataInterface;
 using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.HelperClasses.Dimensions;
+using PriraTor.EVRARIACommon.Events;
 using ScanPackHelper;
 using Xunit;
 
@@ -22,6 +25,10 @@ namespace Robotics.Tests
         {
             DataInterface.Instance.Configuration = new AOConfiguration();
             DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 8);
+            DataInterface.Instance.Configuration.CameraProperties.Binning = 4;
+            DataInterface.Instance.Configuration.CameraProperties.ExposureTime = 1000;
+            Environment.SetEnvironmentVariable("ARENA_SIM_CAMERAS", "TRX051S-M@127.0.0.1");
+            DataCaptureController.Instance.PrepareForScan();
         }
 
         private static ProcessingComponentResults2D Run(AlignmentComponent component)
@@ -53,7 +60,7 @@ namespace Robotics.Tests
         [Fact]
         public void CircleSensorGeneratesItsCircleWithoutAnInput()
         {
-            DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 16);
+            DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(64, 64); // binning 4: a 16 x 16 image
             var circle = new SensorCircle("circle", Guid.NewGuid()) { Radius = 3 };
 
             var result = Run(circle);
@@ -120,6 +127,83 @@ namespace Robotics.Tests
             Assert.Equal(VISION_ECR.VISION_NO_DB_MATCH, noMatch.VisionEcr);
             Assert.NotNull(noMatch.ErrorMessage);
         }
+
+        [Fact]
+        public void CameraSensorGetsItsOwnFrameFromTheConnectedCamera()
+        {
+            var controller = DataCaptureController.Instance;
+            Assert.True(controller.Initialize());
+            var settings = new ImageCaptureSettings { ExposureTime = 5, Gain = 50 };
+            Assert.True(controller.SetImageCaptureSettings(ref settings));
+            Assert.Equal(20, settings.ExposureTime);
+            Assert.Equal(30, settings.Gain);
+
+            var first = new SensorCamera("first", Guid.NewGuid());
+            var second = new SensorCamera("second", Guid.NewGuid());
+            Task.WhenAll(first.ComponentExecutePrimary(), second.ComponentExecutePrimary()).Wait();
+
+            Assert.Equal(AlignmentComponentStatus.Pass, first.AlignmentComponentStatus);
+            Assert.Equal(AlignmentComponentStatus.Pass, second.AlignmentComponentStatus);
+            var a = ((ProcessingComponentResults2D)first.ComponentResults).BitmapInfo;
+            var b = ((ProcessingComponentResults2D)second.ComponentResults).BitmapInfo;
+            Assert.Equal(new SizeF(448, 336), new SizeF(a.Width, a.Height));
+            // Each frame's pattern moves by 8 pixels: the two sensors got successive frames.
+            Assert.Equal(8, Math.Abs((sbyte)(a.BitmapByteArray[0] - b.BitmapByteArray[0])));
+        }
+
+        [Fact]
+        public void LiveViewDeliversFramesUntilStopped()
+        {
+            var controller = DataCaptureController.Instance;
+            Assert.True(controller.Initialize());
+            var frame = new ManualResetEventSlim();
+            GenericDelegate<BitmapInfo> handler = b => frame.Set();
+            controller.ImageCapturedEvent += handler;
+
+            Assert.True(controller.Start());
+            Assert.True(controller.IsLive);
+            Assert.True(frame.Wait(5000));
+            Assert.True(controller.Stop());
+            Assert.False(controller.IsLive);
+            controller.ImageCapturedEvent -= handler;
+        }
+
+        [Fact]
+        public void CameraSensorFailsWhenNoFrameComes()
+        {
+            Assert.True(DataCaptureController.Instance.Initialize());
+            var properties = DataInterface.Instance.Configuration.CameraProperties;
+            properties.HardwareTrigger = true;
+            properties.CameraCaptureTimeoutMs = 100;
+
+            var timedOut = new SensorCamera("timeout", Guid.NewGuid());
+            Run(timedOut);
+            Assert.Equal(AlignmentComponentStatus.Fail, timedOut.AlignmentComponentStatus);
+            Assert.Equal(PriraTorResources("CameraTimeout"), timedOut.ComponentResults.ErrorMessage);
+
+            var cancelled = new SensorCamera("cancelled", Guid.NewGuid());
+            var run = cancelled.ComponentExecutePrimary();
+            Thread.Sleep(200);
+            cancelled.CancelExecution();
+            run.Wait();
+            Assert.Equal(AlignmentComponentStatus.Fail, cancelled.AlignmentComponentStatus);
+            Assert.IsAssignableFrom<OperationCanceledException>(cancelled.CaughtException);
+        }
+
+        [Fact]
+        public void CameraSensorFailsWithoutACamera()
+        {
+            DataCaptureController.Instance.DestroyCamera();
+            var sensor = new SensorCamera("camera", Guid.NewGuid());
+
+            Run(sensor);
+
+            Assert.Equal(AlignmentComponentStatus.Fail, sensor.AlignmentComponentStatus);
+            Assert.Equal(PriraTorResources("CameraIsNotInitialized"), sensor.ComponentResults.ErrorMessage);
+        }
+
+        private static string PriraTorResources(string key) =>
+            new System.Resources.ResourceManager("PriraTor.Properties.Resources", typeof(AlignmentComponent).Assembly).GetString(key);
 
         private static void WriteGreyImage(string path, int first)
         {
