@@ -37,7 +37,11 @@ namespace ThreeDScanning
         Fatal = 3,
         JobExecution = 4,
         LaserStatus = 5,
-        AlarmManager = 6
+        AlarmManager = 6,
+        // Other spellings that callers use for the same two kinds.
+        Error = Fatal,
+        ERROR = Fatal,
+        WARNING = Warning
     }
 
     public delegate void LogEventHandler(object source, LogEventArgs e);

@@ -1,6 +1,6 @@
 using System;
 using ScanPackHelper;
-using ScanPackHelper.ScanPackLib;
+using static ScanPackHelper.ScanPackLib;
 
 namespace FirmwareUpdate.EventArguments
 {

@@ -1,5 +1,5 @@
 using System;
-using ScanPackHelper.ScanPackLib;
+using static ScanPackHelper.ScanPackLib;
 
 namespace FirmwareUpdate.EventArguments
 {

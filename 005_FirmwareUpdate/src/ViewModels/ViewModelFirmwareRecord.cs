@@ -6,7 +6,6 @@ using FirmwareUpdateUtilities;
 using FirmwareUpdateUtilities.Exceptions;
 using FirmwareUpdateUtilities.Extensions;
 using FirmwareUpdateUtilities.Interfaces;
-using FirmwareUpdateUtilities.Utilities;
 using Utilities;
 using ScanPackHelper;
 using System;
@@ -483,7 +482,7 @@ namespace FirmwareUpdate.ViewModels
                     if (!first) { sb.Append(", "); }
                     first = false;
                     kvp.Value.IsEngineeringSelected = isEngineeringSelected;
-                    sb.Append(string.Format(infoFmt, kvp.Key.VersionCanonical, kvp.Value));
+                    sb.Append(string.Format(infoFmt, kvp.Key.VersionCanonical, ViewModelFirmwareUpgrade.ControllerFamilyName, Name));
                     count++;
                 }
                 LogMsg(sb.ToString(), EventsMsgType.Info);
@@ -580,7 +579,7 @@ namespace FirmwareUpdate.ViewModels
                 }
                 else
                 {
-                    LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatBackupFinished));
+                    LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatBackupFinished, Name));
                 }
             }
             return exception;
@@ -823,7 +822,7 @@ namespace FirmwareUpdate.ViewModels
                 }
                 else
                 {
-                    LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatPerformingRPMUpgrade));
+                    LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatPerformingRPMUpgrade, kvpMap.Key.VersionCanonical));
                 }
                 LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.WaitingforInstall));
 
@@ -857,7 +856,7 @@ namespace FirmwareUpdate.ViewModels
                             string foundFileName = scannerFiles.scanner_file[i].name;
                             if (foundFileName.Contains("-failed"))
                             {
-                                abortContext.Abort(string.Format(ResourceSharedControls.FormatFileIngestedFailed, foundFileName));
+                                abortContext.Abort(string.Format(ResourceSharedControls.FormatFileIngestedFailed, OperationTypeDescription, foundFileName));
                                 break;
                             }
 
@@ -902,7 +901,7 @@ namespace FirmwareUpdate.ViewModels
 
                     Thread.Sleep(millisecondWaitTime);
                 }
-                LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatFileIngestionComplete));
+                LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatFileIngestionComplete, string.Join(", ", fileDescriptors.Select(x => x.FileName)), kvpMap.Key.VersionCanonical));
 
                 UnlockAndCloseSyncDomain();
 

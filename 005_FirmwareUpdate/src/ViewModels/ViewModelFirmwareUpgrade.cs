@@ -34,6 +34,11 @@ namespace FirmwareUpdate.ViewModels
         IDisposable
     {
         /// <summary>
+        /// The kind of controller that the texts name, as in "EVRARIA Controller {name}".
+        /// </summary>
+        public const string ControllerFamilyName = "EVRARIA";
+
+        /// <summary>
         /// Event for when another control has been upgraded
         /// so that whether or not any control has been upgraded
         /// is available.
@@ -203,8 +208,10 @@ namespace FirmwareUpdate.ViewModels
                 ResourceSharedControls.FormatGroupBoxStatusHeaderNamed :
                 ResourceSharedControls.FormatGroupBoxStatusHeaderNoneSelected;
 
-            // The none-selected format gets a null argument, which string.Format renders as empty.
-            GroupBoxStatusHeader = string.Format(value, selectedRecord?.Name);
+            // The named format shows the name, (address, path version), (current version) and
+            // (status); the none-selected format has no placeholder.
+            GroupBoxStatusHeader = string.Format(value, selectedRecord?.Name, selectedRecord?.ScannerInfo.m_LaserIpaddress,
+                selectedRecord?.ScannerInfo.m_LaserPathVersion, selectedRecord?.CurrentVersion, selectedRecord?.DecodedStatsScanner);
         }
 
         public virtual void LocalizeText()
@@ -285,7 +292,7 @@ namespace FirmwareUpdate.ViewModels
                 // The first backup that returns a non-null result stops all further backups.
                 lock (ScanPackLock)
                 {
-                    string result = firmwareRecord.Backup();
+                    Exception result = firmwareRecord.Backup();
 
                     if (result != null)
                     {
@@ -1149,6 +1156,11 @@ namespace FirmwareUpdate.ViewModels
         {
             return iScanControllers;
         }
+
+        /// <summary>
+        /// The host's logging window; null when the logging form is none.
+        /// </summary>
+        public ILoggingWindow LoggingWindow => parent?.LoggingForm as ILoggingWindow;
 
         ManualResetEvent eventExitPollingThread = new ManualResetEvent(false);
 

@@ -103,7 +103,7 @@ namespace FirmwareUpdate.ViewModels
             } else { // ScanPackMode
 
                 ViewModelFirmwareRecord dr =  this.InstantiateRecord(this, scannerName);
-                IList<ControllerVersionInfo> versions = parent.GetVersionInfo(dr, sdh, this.ScanPackLock, true);
+                List<ControllerVersionInfo> versions = parent.GetVersionInfo(dr, sdh, this.ScanPackLock, true);
                 this.SetVersionsAndAddToControllerCollection(dr, sdh, versions);
 
             }
@@ -214,11 +214,13 @@ namespace FirmwareUpdate.ViewModels
                 if (record?.IsDisabledByVersionTooLow == true)
                         Instructions = string.IsNullOrEmpty(record.Name) ?
                             string.Format(Resources.ResourceSharedControls.FormatInstructionsUpgradeFirmwareRecordDisabledByVersionTooLowNoControllerName,
+                                    record.SelectedVersion, ControllerFamilyName, ControllerFamilyName, record.CurrentVersion,
                                     ViewModelFirmwareRecord.MinimumUpgradableVersion.VersionCanonical) :
                                 string.Format(Resources.ResourceSharedControls.FormatInstructionsUpgradeFirmwareRecordDisabledByVersionTooLowWithControllerName,
-                                        ViewModelFirmwareRecord.MinimumUpgradableVersion.VersionCanonical, record.Name);
+                                        record.SelectedVersion, ControllerFamilyName, ControllerFamilyName, record.Name, record.CurrentVersion,
+                                        ViewModelFirmwareRecord.MinimumUpgradableVersion.VersionCanonical);
                     else
-                        Instructions = string.Format(Resources.ResourceSharedControls.FormatInstructionsInitialUpgradeFirmware, 20);
+                        Instructions = string.Format(Resources.ResourceSharedControls.FormatInstructionsInitialUpgradeFirmware, ControllerFamilyName, record?.Name);
         }
     }
 }
