@@ -9,6 +9,7 @@ namespace PriraTor.AlignmentObjects
     /// <summary>
     /// One row of run results; every field is a plain settable property with no validation.
     /// </summary>
+    [Serializable]
     public class RunData
     {
         public string ExecutionTime {  get; set; }

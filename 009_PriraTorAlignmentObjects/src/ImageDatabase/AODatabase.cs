@@ -1346,6 +1346,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                 // Compute next file: same directory; increment -NN... by default
                 var nextPath = GetNextDatabasePath(DbFilePath);
                 DbFilePath = nextPath;   // LiteDB opens or creates this file on first use
+                // The next Load() reads the new file, which may hold entries already.
+                _hasLoaded = false;
 
                 return true;
             }
