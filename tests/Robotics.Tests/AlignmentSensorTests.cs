@@ -19,6 +19,7 @@ using Xunit;
 namespace Robotics.Tests
 {
     // One class: the sensors share the configuration and the capture controller singletons.
+    [Collection("009 configuration")]
     public class AlignmentSensorTests
     {
         public AlignmentSensorTests()

@@ -1342,12 +1342,12 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                 // Reset in-memory state BEFORE switching
                 ImageGroupsByTime = new SortedDictionary<DateTime, List<SensorBitmapInfo>>();
                 this.currDateTime = default;
+                // The next Load() reads the new file, which may hold entries already.
+                _hasLoaded = false;
 
                 // Compute next file: same directory; increment -NN... by default
                 var nextPath = GetNextDatabasePath(DbFilePath);
                 DbFilePath = nextPath;   // LiteDB opens or creates this file on first use
-                // The next Load() reads the new file, which may hold entries already.
-                _hasLoaded = false;
 
                 return true;
             }
