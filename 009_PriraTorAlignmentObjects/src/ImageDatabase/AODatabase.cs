@@ -1342,6 +1342,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                 // Reset in-memory state BEFORE switching
                 ImageGroupsByTime = new SortedDictionary<DateTime, List<SensorBitmapInfo>>();
                 this.currDateTime = default;
+                // The next Load() reads the new file, which may hold entries already.
+                _hasLoaded = false;
 
                 // Compute next file: same directory; increment -NN... by default
                 var nextPath = GetNextDatabasePath(DbFilePath);
