@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
 using Cognex.VisionPro;
 using devDept.Geometry;
 using PriraTor.AlignmentObjects.AlignmentComponentResults.ResultsParameters;
@@ -34,7 +36,7 @@ namespace PriraTor.AlignmentObjects.AlignmentComponentResults
     /// A Cognex detector's result, with the tool's best result, the image it searched, the
     /// expected location's orientation and the pixel-to-world transform.
     /// </summary>
-    public class DetectorCognexComponentResults<TCogResult> : DetectorComponentResults
+    public class DetectorCognexComponentResults<TCogResult> : DetectorComponentResults, IDetectorCognexComponentResults
     {
         public DetectorCognexComponentResults(DetectorCognexComponentResultsParameters<TCogResult> parameters)
             : base(parameters)
@@ -56,6 +58,34 @@ namespace PriraTor.AlignmentObjects.AlignmentComponentResults
         public ICogImage InputImage { get; }
         [System.ComponentModel.Browsable(false)]
         public Xform_3d_type PxToMmXform { get; }
+
+        /// <summary>
+        /// The searched image as a grey bitmap (the stand-in tools draw no graphics of their own).
+        /// </summary>
+        public Bitmap GetResultsBitmap(Form owner)
+        {
+            if (!(InputImage is CogImage8Grey image)) return null;
+            var pixels = new byte[image.Width * image.Height];
+            for (int y = 0; y < image.Height; y++)
+            {
+                for (int x = 0; x < image.Width; x++)
+                {
+                    pixels[y * image.Width + x] = image.GetPixel(x, y);
+                }
+            }
+            return new BitmapInfo(pixels, image.Width, image.Height).GetGrayscaleBitmap();
+        }
+    }
+
+    /// <summary>
+    /// A Cognex detector's result as the component editor shows it, whatever the tool.
+    /// </summary>
+    public interface IDetectorCognexComponentResults
+    {
+        DetectorResultEnum DetectorResults { get; }
+        IReadOnlyList<AlignmentComponentResultsBase> ParentResults { get; }
+        Xform_3d_type PxToMmXform { get; }
+        Bitmap GetResultsBitmap(Form owner);
     }
 }
 

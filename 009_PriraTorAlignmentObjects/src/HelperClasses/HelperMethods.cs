@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
@@ -67,6 +68,19 @@ namespace PriraTor.AlignmentObjects.HelperClasses
         }
 
         public static string GetAccessibleFolder() => FirmwareUpdateUtilities.UtilityMethods.GetAccessibleFolder();
+
+        /// <summary>
+        /// Whether the file is a LiteDB database's log ("name-log.db"), not a database.
+        /// </summary>
+        public static bool IsLiteDbLogPath(string path) =>
+            Path.GetFileNameWithoutExtension(path ?? string.Empty).EndsWith("-log", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Whether both name the same file (full paths compared without case); false when either is empty.
+        /// </summary>
+        public static bool PathsEqual(string a, string b) =>
+            !string.IsNullOrWhiteSpace(a) && !string.IsNullOrWhiteSpace(b) &&
+            string.Equals(Path.GetFullPath(a), Path.GetFullPath(b), StringComparison.OrdinalIgnoreCase);
 
         private static readonly Dictionary<OperatorCategories, AlignmentComponentTools[]> operatorTools = new Dictionary<OperatorCategories, AlignmentComponentTools[]>
         {

@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Windows.Forms;
+using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.HelperClasses.Point;
 
 namespace PriraTor.AlignmentObjects.HelperClasses
@@ -21,6 +23,44 @@ namespace PriraTor.AlignmentObjects.HelperClasses
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
             bitmap.Save(path, ImageFormat.Png);
             return path;
+        }
+
+        /// <summary>
+        /// Makes bitmap a colour copy of the searched image with the detector's outline drawn on
+        /// it, green when it passed and red when not.
+        /// </summary>
+        public static void DrawDetectorResults(DetectorDrawingResults drawingResults, ref Bitmap bitmap)
+        {
+            var image = drawingResults.BitmapObject;
+            bitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format24bppRgb);
+            using (var grey = image.GetGrayscaleBitmap())
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                g.DrawImage(grey, 0, 0, image.Width, image.Height);
+                if (drawingResults.Outline != null)
+                {
+                    using (var pen = new Pen(drawingResults.Pass ? Color.Lime : Color.Red, 2))
+                        g.DrawPath(pen, drawingResults.Outline);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks where to save the image and writes it there, as its extension says.
+        /// </summary>
+        public static void SaveImage(Bitmap bitmap)
+        {
+            using (var dialog = new SaveFileDialog { Filter = "PNG|*.png|Bitmap|*.bmp|JPEG|*.jpg", DefaultExt = "png" })
+            {
+                if (dialog.ShowDialog() != DialogResult.OK) return;
+                var format = Path.GetExtension(dialog.FileName).ToLowerInvariant() switch
+                {
+                    ".bmp" => ImageFormat.Bmp,
+                    ".jpg" => ImageFormat.Jpeg,
+                    _ => ImageFormat.Png,
+                };
+                bitmap.Save(dialog.FileName, format);
+            }
         }
     }
 

@@ -440,7 +440,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.sensorsGrid.AllowDrop = true;
             this.sensorsGrid.DragDrop += new System.Windows.Forms.DragEventHandler(this.sensorsGrid_DragDrop);
             this.sensorsGrid.DragOver += new System.Windows.Forms.DragEventHandler(this.sensorsGrid_DragOver);
-            this.sensorsGrid.SelectionChanged += new System.Windows.Forms.EventHandler(this.SensorsGrid_SelectionChanged);
+            this.sensorsGrid.SelectionChanged += new System.EventHandler(this.SensorsGrid_SelectionChanged);
             this.sensorsGrid.SortCompare += new System.Windows.Forms.DataGridViewSortCompareEventHandler(this.SensorsGrid_SortCompare);
             this.sensorsGrid.MouseDown += new System.Windows.Forms.MouseEventHandler(this.sensorsGrid_MouseDown);
             this.sensorsGrid.MouseMove += new System.Windows.Forms.MouseEventHandler(this.sensorsGrid_MouseMove);
@@ -609,7 +609,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.operatorsGrid.AllowDrop = true;
             this.operatorsGrid.DragDrop += new System.Windows.Forms.DragEventHandler(this.operatorsGrid_DragDrop);
             this.operatorsGrid.DragOver += new System.Windows.Forms.DragEventHandler(this.operatorsGrid_DragOver);
-            this.operatorsGrid.SelectionChanged += new System.Windows.Forms.EventHandler(this.OperatorsGrid_SelectionChanged);
+            this.operatorsGrid.SelectionChanged += new System.EventHandler(this.OperatorsGrid_SelectionChanged);
             this.operatorsGrid.SortCompare += new System.Windows.Forms.DataGridViewSortCompareEventHandler(this.OperatorsGrid_SortCompare);
             this.operatorsGrid.MouseDown += new System.Windows.Forms.MouseEventHandler(this.operatorsGrid_MouseDown);
             this.operatorsGrid.MouseMove += new System.Windows.Forms.MouseEventHandler(this.operatorsGrid_MouseMove);
@@ -787,7 +787,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.detectorsGrid.AllowDrop = true;
             this.detectorsGrid.DragDrop += new System.Windows.Forms.DragEventHandler(this.detectorsGrid_DragDrop);
             this.detectorsGrid.DragOver += new System.Windows.Forms.DragEventHandler(this.detectorsGrid_DragOver);
-            this.detectorsGrid.SelectionChanged += new System.Windows.Forms.EventHandler(this.DetectorsGrid_SelectionChanged);
+            this.detectorsGrid.SelectionChanged += new System.EventHandler(this.DetectorsGrid_SelectionChanged);
             this.detectorsGrid.SortCompare += new System.Windows.Forms.DataGridViewSortCompareEventHandler(this.DetectorsGrid_SortCompare);
             this.detectorsGrid.MouseDown += new System.Windows.Forms.MouseEventHandler(this.detectorsGrid_MouseDown);
             this.detectorsGrid.MouseMove += new System.Windows.Forms.MouseEventHandler(this.detectorsGrid_MouseMove);

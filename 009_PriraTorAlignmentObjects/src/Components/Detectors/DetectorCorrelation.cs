@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
+using PriraTor.AlignmentObjects.Components.Interfaces;
 using PriraTor.Properties;
 
 namespace PriraTor.AlignmentObjects.Components.Detectors;
@@ -14,7 +15,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors;
 /// correlation (0 to 1), the place is the pattern's centre there.
 /// </summary>
 [Serializable]
-public class DetectorCorrelation : DetectorComponent2D
+public class DetectorCorrelation : DetectorComponent2D, IPatternMatcher
 {
 	/// <summary>
 	/// A pattern this many times the side of the search step is first looked for in images
@@ -29,6 +30,21 @@ public class DetectorCorrelation : DetectorComponent2D
 	public DetectorCorrelation(string name, Guid guid)
 		: base(name, guid)
 	{
+	}
+
+	/// <summary>
+	/// The pattern is the second input's image, which only a run changes.
+	/// </summary>
+	public event Action TrainingImageUpdated
+	{
+		add { }
+		remove { }
+	}
+
+	public TrainingImage GetTrainingImage()
+	{
+		var pattern = InputComponents.Count > 1 ? GetInputBitmapInfo(1) : null;
+		return pattern?.IsValid == true ? new TrainingImage(pattern.GetGrayscaleBitmap(), pattern.Transform) : null;
 	}
 
 	protected override Detection Detect(IReadOnlyList<BitmapInfo> images)
