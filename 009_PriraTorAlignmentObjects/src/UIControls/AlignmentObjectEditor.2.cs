@@ -48,7 +48,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                     {
                         grid.Rows.Insert(rowIndex, new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                             component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
-                            string.Join(",", component.InputComponents.Select(ip => ip.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
+                            string.Join(",", component.InputComponents.Select(ip => ip?.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
 
                         alignmentObject.InsertComponent(rowIndex, component as OperatorComponent);
                     }
@@ -60,7 +60,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         // 0.91234 shows as "0.912" and 2 as "2".
                         grid.Rows.Insert(rowIndex, new Bitmap(1, 1), GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
                             detectorComponent.Guid, DescriptionLocalizedML.GetLocalizedDescription(detectorComponent.Tool),
-                            string.Join(",", detectorComponent.InputComponents.Select(ip => ip.Name).ToList()),
+                            string.Join(",", detectorComponent.InputComponents.Select(ip => ip?.Name).ToList()),
                             "A",
                             (detectorComponent.ComponentResults as DetectorComponentResults)?.ResultPoseToString(),
                             detectorComponent.ComponentResults?.ComponentExecutionTimeMs,
@@ -127,7 +127,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             }
 
             row.Cells[operatorStatus].Value = GetComponentStatusIcon(op.AlignmentComponentStatus);
-            row.Cells[operatorInput].Value = string.Join(",", op.InputComponents.Select(ip => ip.Name).ToList());
+            row.Cells[operatorInput].Value = string.Join(",", op.InputComponents.Select(ip => ip?.Name).ToList());
             row.Cells[operatorTime].Value = op.ComponentResults?.ComponentExecutionTimeMs;
         }
 
@@ -136,7 +136,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             DataGridViewRow row = detectorsGrid.Rows[rowIndex];
             row.Cells[detectorStatus].Value = GetComponentStatusIcon(detector.AlignmentComponentStatus);
             row.Cells[detectorName].Value = detector.Name;
-            row.Cells[detectorInput].Value = string.Join(",", detector.InputComponents.Select(ip => ip.Name).ToList());
+            row.Cells[detectorInput].Value = string.Join(",", detector.InputComponents.Select(ip => ip?.Name).ToList());
             row.Cells[detectorMetric].Value = (detector.ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###");
             row.Cells[detectorResult].Value = (detector.ComponentResults as DetectorComponentResults)?.ResultPoseToString();
             row.Cells[detectorTime].Value = detector.ComponentResults?.ComponentExecutionTimeMs;
@@ -174,14 +174,14 @@ namespace PriraTor.AlignmentObjects.UIControls
                 {
                     operatorsGrid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
-                        string.Join(",", duplicate.InputComponents.Select(ip => ip.Name).ToList()), duplicate.ComponentResults?.ComponentExecutionTimeMs);
+                        string.Join(",", duplicate.InputComponents.Select(ip => ip?.Name).ToList()), duplicate.ComponentResults?.ComponentExecutionTimeMs);
                 }
                 else if (grid == detectorsGrid)
                 {
                     detectorsGrid.Rows.Add(new Bitmap(1, 1),
                         GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
-                        string.Join(",", duplicate.InputComponents.Select(ip => ip.Name).ToList()),
+                        string.Join(",", duplicate.InputComponents.Select(ip => ip?.Name).ToList()),
                         "A",
                         duplicate.AlignmentComponentStatus,
                         duplicate.ComponentResults?.ComponentExecutionTimeMs,
@@ -283,7 +283,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // stay highlighted across the grids.
                 ClearSelection();
                 grid.CurrentRow.DefaultCellStyle.SelectionBackColor = selectionColor;
-                AlignmentComponent selectedComponent = list.Where(s => (s != null) && (s.Guid == (Guid)grid.CurrentRow.Cells[columnIndex].Value)).FirstOrDefault();
+                AlignmentComponent selectedComponent = list.Where(s => (s != null) && (s.Guid == grid.CurrentRow.Cells[columnIndex].Value as Guid?)).FirstOrDefault();
                 if (selectedComponent != null)
                 {
                     HighlightDependentRows(selectedComponent);
@@ -463,7 +463,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 alignmentObject.AddComponent(component);
                 grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                         component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
-                        string.Join(",", component.InputComponents.Select(ip => ip.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
+                        string.Join(",", component.InputComponents.Select(ip => ip?.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
             }
             else if (grid == detectorsGrid)
             {
@@ -471,7 +471,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 alignmentObject.AddComponent(detectorComponent);
                 grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
                         detectorComponent.Guid, DescriptionLocalizedML.GetLocalizedDescription(detectorComponent.Tool),
-                        string.Join(",", detectorComponent.InputComponents.Select(ip => ip.Name).ToList()),
+                        string.Join(",", detectorComponent.InputComponents.Select(ip => ip?.Name).ToList()),
                         "A",
                         (detectorComponent.ComponentResults as DetectorComponentResults)?.ResultPoseToString(),
                         detectorComponent.ComponentResults?.ComponentExecutionTimeMs,

@@ -164,7 +164,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox1.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox1.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox1.Name = "evrariaGroupBox1";
-            this.evrariaGroupBox1.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox1.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox1.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox1.Size = new System.Drawing.Size(700, 100);
             this.evrariaGroupBox1.TabStop = false;
@@ -267,7 +267,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox2.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox2.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox2.Name = "evrariaGroupBox2";
-            this.evrariaGroupBox2.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox2.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox2.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox2.Size = new System.Drawing.Size(500, 100);
             this.evrariaGroupBox2.TabStop = false;
@@ -320,6 +320,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // detailsColumn
             // 
             this.detailsColumn.HeaderText = "Details";
+            this.detailsColumn.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.detailsColumn.Image = new System.Drawing.Bitmap(16, 16);
             this.detailsColumn.Name = "detailsColumn";
             this.detailsColumn.ReadOnly = true;
@@ -366,7 +367,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox3.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox3.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox3.Name = "evrariaGroupBox3";
-            this.evrariaGroupBox3.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox3.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox3.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox3.Size = new System.Drawing.Size(1200, 166);
             this.evrariaGroupBox3.TabStop = false;
@@ -391,13 +392,14 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.sensorPanel.Controls.Add(this.collapseSensorGridBtn);
             this.sensorPanel.Controls.Add(this.addSensorBtn);
             this.sensorPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.sensorPanel.Margin = new System.Windows.Forms.Padding(0);
             this.sensorPanel.Name = "sensorPanel";
-            this.sensorPanel.Size = new System.Drawing.Size(1184, 28);
+            this.sensorPanel.Size = new System.Drawing.Size(1190, 34);
             // 
             // addSensorBtn
             // 
             this.addSensorBtn.Dock = System.Windows.Forms.DockStyle.Left;
-            this.addSensorBtn.Size = new System.Drawing.Size(120, 28);
+            this.addSensorBtn.Size = new System.Drawing.Size(120, 34);
             this.addSensorBtn.Name = "addSensorBtn";
             this.addSensorBtn.Text = "Add Sensor";
             this.addSensorBtn.UseVisualStyleBackColor = true;
@@ -407,7 +409,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // 
             this.collapseSensorGridBtn.Dock = System.Windows.Forms.DockStyle.Right;
             this.collapseSensorGridBtn.Image = PriraTor.Properties.Resources.chevrons_up;
-            this.collapseSensorGridBtn.Size = new System.Drawing.Size(40, 28);
+            this.collapseSensorGridBtn.Size = new System.Drawing.Size(40, 34);
             this.collapseSensorGridBtn.Name = "collapseSensorGridBtn";
             this.collapseSensorGridBtn.Text = "\u21D5";
             this.collapseSensorGridBtn.UseVisualStyleBackColor = true;
@@ -448,6 +450,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // displayColumn1
             // 
             this.displayColumn1.HeaderText = "";
+            this.displayColumn1.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.displayColumn1.Image = new System.Drawing.Bitmap(16, 16);
             this.displayColumn1.Name = "displayColumn1";
             this.displayColumn1.ReadOnly = true;
@@ -458,6 +461,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // statusColumn1
             // 
             this.statusColumn1.HeaderText = "Status";
+            this.statusColumn1.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.statusColumn1.Image = new System.Drawing.Bitmap(16, 16);
             this.statusColumn1.Name = "statusColumn1";
             this.statusColumn1.ReadOnly = true;
@@ -493,6 +497,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // editColumn1
             // 
             this.editColumn1.HeaderText = "Edit";
+            this.editColumn1.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.editColumn1.Image = new System.Drawing.Bitmap(16, 16);
             this.editColumn1.Name = "editColumn1";
             this.editColumn1.ReadOnly = true;
@@ -503,6 +508,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // copyColumn1
             // 
             this.copyColumn1.HeaderText = "Copy";
+            this.copyColumn1.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.copyColumn1.Image = new System.Drawing.Bitmap(16, 16);
             this.copyColumn1.Name = "copyColumn1";
             this.copyColumn1.ReadOnly = true;
@@ -513,6 +519,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // deleteColumn1
             // 
             this.deleteColumn1.HeaderText = "Delete";
+            this.deleteColumn1.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.deleteColumn1.Image = new System.Drawing.Bitmap(16, 16);
             this.deleteColumn1.Name = "deleteColumn1";
             this.deleteColumn1.ReadOnly = true;
@@ -534,7 +541,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox4.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox4.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox4.Name = "evrariaGroupBox4";
-            this.evrariaGroupBox4.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox4.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox4.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox4.Size = new System.Drawing.Size(1200, 166);
             this.evrariaGroupBox4.TabStop = false;
@@ -559,13 +566,14 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.operatorPanel.Controls.Add(this.collapseOperatorGridBtn);
             this.operatorPanel.Controls.Add(this.addOperatorBtn);
             this.operatorPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.operatorPanel.Margin = new System.Windows.Forms.Padding(0);
             this.operatorPanel.Name = "operatorPanel";
-            this.operatorPanel.Size = new System.Drawing.Size(1184, 28);
+            this.operatorPanel.Size = new System.Drawing.Size(1190, 34);
             // 
             // addOperatorBtn
             // 
             this.addOperatorBtn.Dock = System.Windows.Forms.DockStyle.Left;
-            this.addOperatorBtn.Size = new System.Drawing.Size(120, 28);
+            this.addOperatorBtn.Size = new System.Drawing.Size(120, 34);
             this.addOperatorBtn.Name = "addOperatorBtn";
             this.addOperatorBtn.Text = "Add Operator";
             this.addOperatorBtn.UseVisualStyleBackColor = true;
@@ -575,7 +583,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // 
             this.collapseOperatorGridBtn.Dock = System.Windows.Forms.DockStyle.Right;
             this.collapseOperatorGridBtn.Image = PriraTor.Properties.Resources.chevrons_down;
-            this.collapseOperatorGridBtn.Size = new System.Drawing.Size(40, 28);
+            this.collapseOperatorGridBtn.Size = new System.Drawing.Size(40, 34);
             this.collapseOperatorGridBtn.Name = "collapseOperatorGridBtn";
             this.collapseOperatorGridBtn.Text = "\u21D5";
             this.collapseOperatorGridBtn.UseVisualStyleBackColor = true;
@@ -617,6 +625,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // displayColumn2
             // 
             this.displayColumn2.HeaderText = "";
+            this.displayColumn2.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.displayColumn2.Image = new System.Drawing.Bitmap(16, 16);
             this.displayColumn2.Name = "displayColumn2";
             this.displayColumn2.ReadOnly = true;
@@ -627,6 +636,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // statusColumn2
             // 
             this.statusColumn2.HeaderText = "Status";
+            this.statusColumn2.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.statusColumn2.Image = new System.Drawing.Bitmap(16, 16);
             this.statusColumn2.Name = "statusColumn2";
             this.statusColumn2.ReadOnly = true;
@@ -668,6 +678,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // editColumn2
             // 
             this.editColumn2.HeaderText = "Edit";
+            this.editColumn2.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.editColumn2.Image = new System.Drawing.Bitmap(16, 16);
             this.editColumn2.Name = "editColumn2";
             this.editColumn2.ReadOnly = true;
@@ -678,6 +689,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // copyColumn2
             // 
             this.copyColumn2.HeaderText = "Copy";
+            this.copyColumn2.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.copyColumn2.Image = new System.Drawing.Bitmap(16, 16);
             this.copyColumn2.Name = "copyColumn2";
             this.copyColumn2.ReadOnly = true;
@@ -688,6 +700,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // deleteColumn2
             // 
             this.deleteColumn2.HeaderText = "Delete";
+            this.deleteColumn2.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.deleteColumn2.Image = new System.Drawing.Bitmap(16, 16);
             this.deleteColumn2.Name = "deleteColumn2";
             this.deleteColumn2.ReadOnly = true;
@@ -709,7 +722,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox5.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox5.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox5.Name = "evrariaGroupBox5";
-            this.evrariaGroupBox5.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox5.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox5.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox5.Size = new System.Drawing.Size(1200, 166);
             this.evrariaGroupBox5.TabStop = false;
@@ -734,13 +747,14 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.detectorPanel.Controls.Add(this.collapseDetectorGridBtn);
             this.detectorPanel.Controls.Add(this.addDetectorBtn);
             this.detectorPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.detectorPanel.Margin = new System.Windows.Forms.Padding(0);
             this.detectorPanel.Name = "detectorPanel";
-            this.detectorPanel.Size = new System.Drawing.Size(1184, 28);
+            this.detectorPanel.Size = new System.Drawing.Size(1190, 34);
             // 
             // addDetectorBtn
             // 
             this.addDetectorBtn.Dock = System.Windows.Forms.DockStyle.Left;
-            this.addDetectorBtn.Size = new System.Drawing.Size(120, 28);
+            this.addDetectorBtn.Size = new System.Drawing.Size(120, 34);
             this.addDetectorBtn.Name = "addDetectorBtn";
             this.addDetectorBtn.Text = "Add Detector";
             this.addDetectorBtn.UseVisualStyleBackColor = true;
@@ -750,7 +764,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // 
             this.collapseDetectorGridBtn.Dock = System.Windows.Forms.DockStyle.Right;
             this.collapseDetectorGridBtn.Image = PriraTor.Properties.Resources.chevrons_up;
-            this.collapseDetectorGridBtn.Size = new System.Drawing.Size(40, 28);
+            this.collapseDetectorGridBtn.Size = new System.Drawing.Size(40, 34);
             this.collapseDetectorGridBtn.Name = "collapseDetectorGridBtn";
             this.collapseDetectorGridBtn.Text = "\u21D5";
             this.collapseDetectorGridBtn.UseVisualStyleBackColor = true;
@@ -795,6 +809,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // displayColumn3
             // 
             this.displayColumn3.HeaderText = "";
+            this.displayColumn3.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.displayColumn3.Image = new System.Drawing.Bitmap(16, 16);
             this.displayColumn3.Name = "displayColumn3";
             this.displayColumn3.ReadOnly = true;
@@ -805,6 +820,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // statusColumn3
             // 
             this.statusColumn3.HeaderText = "Status";
+            this.statusColumn3.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.statusColumn3.Image = new System.Drawing.Bitmap(16, 16);
             this.statusColumn3.Name = "statusColumn3";
             this.statusColumn3.ReadOnly = true;
@@ -864,6 +880,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // editColumn3
             // 
             this.editColumn3.HeaderText = "Edit";
+            this.editColumn3.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.editColumn3.Image = new System.Drawing.Bitmap(16, 16);
             this.editColumn3.Name = "editColumn3";
             this.editColumn3.ReadOnly = true;
@@ -874,6 +891,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // copyColumn3
             // 
             this.copyColumn3.HeaderText = "Copy";
+            this.copyColumn3.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.copyColumn3.Image = new System.Drawing.Bitmap(16, 16);
             this.copyColumn3.Name = "copyColumn3";
             this.copyColumn3.ReadOnly = true;
@@ -884,6 +902,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // deleteColumn3
             // 
             this.deleteColumn3.HeaderText = "Delete";
+            this.deleteColumn3.CellTemplate = new System.Windows.Forms.DataGridViewImageCell { Value = new System.Drawing.Bitmap(16, 16) };
             this.deleteColumn3.Image = new System.Drawing.Bitmap(16, 16);
             this.deleteColumn3.Name = "deleteColumn3";
             this.deleteColumn3.ReadOnly = true;
@@ -905,7 +924,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.evrariaGroupBox8.InteriorBottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(220)))), ((int)(((byte)(220)))), ((int)(((byte)(220)))));
             this.evrariaGroupBox8.InteriorTopColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.evrariaGroupBox8.Name = "evrariaGroupBox8";
-            this.evrariaGroupBox8.Padding = new System.Windows.Forms.Padding(5);
+            this.evrariaGroupBox8.Padding = new System.Windows.Forms.Padding(2);
             this.evrariaGroupBox8.ShadowColor = System.Drawing.Color.FromArgb(((int)(((byte)(142)))), ((int)(((byte)(143)))), ((int)(((byte)(116)))));
             this.evrariaGroupBox8.Size = new System.Drawing.Size(1200, 210);
             this.evrariaGroupBox8.TabStop = false;

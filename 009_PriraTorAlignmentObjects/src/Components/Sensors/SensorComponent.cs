@@ -216,7 +216,8 @@ public abstract class SensorComponent : AlignmentComponent, IInputEntity, System
 	internal static void BuildInvalidBitmapInfo()
 	{
 		var size = Singleton<DataCaptureController>.Instance.CameraFOVSize;
-		if (!size.HasValue)
+		// A camera that was made but could not connect has no size yet either.
+		if (!size.HasValue || size.Value.Width <= 0 || size.Value.Height <= 0)
 		{
 			size = new(InvalidBitmapInfoWidthDefault, InvalidBitmapInfoHeightDefault);
 		}
