@@ -45,8 +45,10 @@ namespace FirmwareUpdateUtilities
             string productName = Application.ProductName;
             string companyName = Application.CompanyName;
 
-            // Build a log file path in public folders
-            string logFilePath = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System)), companyName, productName);
+            // Build a log file path in public folders. Mono on Linux names no system folder: the
+            // root of the temp folder's drive stands for the system drive there.
+            string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            string logFilePath = Path.Combine(Path.GetPathRoot(systemFolder.Length > 0 ? systemFolder : Path.GetTempPath()), companyName, productName);
 
             return logFilePath;
         }
