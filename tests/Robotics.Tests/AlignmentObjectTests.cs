@@ -20,16 +20,15 @@ namespace Robotics.Tests
 {
     // A box sensor (16 x 8 pixels, 1 mm a pixel, centred on 0) shifted by an operator, and an edge
     // detector that finds the box's left side: the pose's X is the side's place in mm.
-    [Collection("009 configuration")]
-    public class AlignmentObjectTests : IDisposable
+    public abstract class AlignmentChain : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        private readonly AlignmentObject ao = new AlignmentObject("ao") { DestinationTransform = 0 };
-        private readonly SensorBox box;
-        private readonly OperatorShift shift;
-        private readonly DetectorEdge edge;
+        protected readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        protected readonly AlignmentObject ao = new AlignmentObject("ao") { DestinationTransform = 0 };
+        protected readonly SensorBox box;
+        protected readonly OperatorShift shift;
+        protected readonly DetectorEdge edge;
 
-        public AlignmentObjectTests()
+        protected AlignmentChain()
         {
             DataInterface.Instance.Configuration = new AOConfiguration();
             DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 8);
@@ -41,16 +40,14 @@ namespace Robotics.Tests
             edge = Add<DetectorEdge>(AlignmentComponentTools.DetectorEdge, shift);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             ao.aODatabase?.Dispose();
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
 
-        private BindableTransform Destination => DataInterface.Instance.Configuration.Transforms[0];
-
         // As the editor adds a component: built by the factory, named by the alignment object.
-        private T Add<T>(AlignmentComponentTools tool, params AlignmentComponent[] inputs) where T : AlignmentComponent
+        protected T Add<T>(AlignmentComponentTools tool, params AlignmentComponent[] inputs) where T : AlignmentComponent
         {
             var component = (T)Factory.Construct(tool, tool.ToString());
             component.Name = ao.GetNameForComponent(component);
@@ -58,6 +55,12 @@ namespace Robotics.Tests
             ao.AddComponent(component);
             return component;
         }
+    }
+
+    [Collection("009 configuration")]
+    public class AlignmentObjectTests : AlignmentChain
+    {
+        private BindableTransform Destination => DataInterface.Instance.Configuration.Transforms[0];
 
         // As the editor's Run button does.
         private Pose Run()

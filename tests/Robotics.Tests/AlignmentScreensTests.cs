@@ -23,46 +23,23 @@ namespace Robotics.Tests
     // The alignment-object editor on a box sensor, a shift operator and an edge detector, shown
     // under Xvfb and driven through its own handlers; its dialogs are answered as they open.
     [Collection("009 configuration")]
-    public class AlignmentScreensTests : IDisposable
+    public class AlignmentScreensTests : AlignmentChain
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        private readonly AlignmentObject ao = new AlignmentObject("ao") { DestinationTransform = 0 };
-        private readonly SensorBox box;
-        private readonly OperatorShift shift;
-        private readonly DetectorEdge edge;
         private AlignmentObjectEditor editor;
         private readonly System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
 
         public AlignmentScreensTests()
         {
-            DataInterface.Instance.Configuration = new AOConfiguration();
-            DataInterface.Instance.Configuration.CameraProperties.Pixels = new SizeF(16, 8);
             Directory.CreateDirectory(folder);
             ao.ImageDatabasePath = Path.Combine(folder, "ao.db");
-            box = Add<SensorBox>(AlignmentComponentTools.SensorBox);
-            box.Size = new Size2d(4, 8);
-            box.Color = SensorColors.WhiteOnBlackBackground;
-            shift = Add<OperatorShift>(AlignmentComponentTools.OperatorShift, box);
-            shift.Offset = new Point(3, 0);
-            edge = Add<DetectorEdge>(AlignmentComponentTools.DetectorEdge, shift);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             editor?.Close();
             editor?.Dispose();
-            ao.aODatabase?.Dispose();
-            Directory.Delete(folder, true);
-        }
-
-        private T Add<T>(AlignmentComponentTools tool, params AlignmentComponent[] inputs) where T : AlignmentComponent
-        {
-            var component = (T)Factory.Construct(tool, tool.ToString());
-            component.Name = ao.GetNameForComponent(component);
-            component.InputComponents.AddRange(inputs);
-            ao.AddComponent(component);
-            return component;
+            base.Dispose();
         }
 
         private void Open()
