@@ -21,8 +21,6 @@ namespace Cognex.VisionPro
 
     public interface ICogImage
     {
-        int Width { get; }
-        int Height { get; }
     }
 
     /// <summary>An 8-bit grey image, stored row after row.</summary>
@@ -98,11 +96,10 @@ namespace Cognex.VisionPro.Exceptions
 
 namespace Cognex.VisionPro.Implementation
 {
-    /// <summary>An error inside the library, such as bad serialized tool data; the cause is the inner exception.</summary>
+    /// <summary>An error inside the library, such as bad serialized tool data.</summary>
     [Serializable]
     public class LibraryException : Exception
     {
-        public LibraryException(string message, Exception innerException) : base(message, innerException) { }
     }
 }
 

@@ -78,10 +78,6 @@ namespace PriraTor.AlignmentObjects.HelperClasses.Point
         public double X { get; set; }
         public double Y { get; set; }
 
-        public Point2d()
-        {
-        }
-
         public Point2d(double x, double y)
         {
             X = x;
@@ -102,10 +98,6 @@ namespace PriraTor.AlignmentObjects.HelperClasses.Location
         public bool RelativeToTransform { get; set; }
         public int TransformIndex { get; set; }
         public Point3d Point { get; set; }
-
-        public Location3d()
-        {
-        }
 
         public Location3d(bool relativeToTransform, int transformIndex, Point3d point)
         {
@@ -152,10 +144,6 @@ namespace PriraTor.AlignmentObjects.HelperClasses.Dimensions
     {
         public double Width { get; set; }
         public double Height { get; set; }
-
-        public Size2d()
-        {
-        }
 
         public Size2d(double width, double height)
         {

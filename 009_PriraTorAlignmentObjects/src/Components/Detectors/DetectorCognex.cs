@@ -383,9 +383,10 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 UpdateExpectedLocationSerialization();
                 return;
             }
-            // With no input list, or an empty one, the search region is used as with any input
-            // that is not a sensor.
-            if ((InputComponents?.Count ?? 0) == 0 || !(InputComponents[0] is SensorComponent inputSensor))
+            // If InputComponents is null, the null-conditional makes Count compare as not equal to
+            // 0, so the pattern test runs and fails on a null list element access. Only an empty
+            // list takes the first branch cleanly.
+            if (InputComponents?.Count == 0 || !(InputComponents[0] is SensorComponent inputSensor))
             {
                 _cogToolset.CogDriver.SetExpectedLocation(null, true);
                 UpdateExpectedLocationSerialization();

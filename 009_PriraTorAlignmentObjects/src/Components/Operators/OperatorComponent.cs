@@ -21,12 +21,6 @@ public abstract class OperatorComponent : AlignmentComponent
 		Initialize();
 	}
 
-	public OperatorComponent(string name)
-		: base(name)
-	{
-		Initialize();
-	}
-
 	public OperatorComponent(string name, Guid guid)
 		: base(name, guid)
 	{

@@ -133,7 +133,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 // it is disposed.
                 Stop();
 
-                bool retVal = true;
+                bool retVal = false;
 
                 lock (cameraProcessLock)
                 {
