@@ -14,13 +14,15 @@
 //   failing      "yes": upgrade files are left as <file>-failed instead of being taken in
 // An upgrade file (*.EVRARIA, *.RPM) copied to a controller is taken in: it is removed, and an
 // EVRARIA file's version becomes the system infrastructure version, while an RPM file is recorded
-// as installed under var/lib/rpm on the controller's disk.
+// as installed under var/lib/rpm on the controller's disk. Each controller's web page
+// http://<address>/cgi-bin/rpm.sh (port 80) lists the RPMs installed there, one a line.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 
@@ -107,6 +109,7 @@ namespace ScanPackHelper
         static readonly object sync = new object();
         static string loadedPath;
         static List<SimulatedController> controllers = new List<SimulatedController>();
+        static List<HttpListener> pages = new List<HttpListener>();
 
         /// <summary>The controllers of the settings file that the environment names; read again when the name changes.</summary>
         static List<SimulatedController> Controllers
@@ -120,6 +123,7 @@ namespace ScanPackHelper
                     {
                         controllers = path != null && File.Exists(path) ? Load(path) : new List<SimulatedController>();
                         loadedPath = path;
+                        ServePages();
                     }
                     return controllers;
                 }
@@ -161,6 +165,58 @@ namespace ScanPackHelper
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Serves the controllers' rpm.sh pages in place of the last settings' pages; an address whose
+        /// port 80 is taken gets none.
+        /// </summary>
+        static void ServePages()
+        {
+            pages.ForEach(x => x.Close());
+            pages.Clear();
+            foreach (SimulatedController c in controllers.Where(x => x.Address != null))
+            {
+                var page = new HttpListener();
+                page.Prefixes.Add("http://" + c.Address + ":80/cgi-bin/");
+                try
+                {
+                    page.Start();
+                }
+                catch (SocketException)
+                {
+                    continue;
+                }
+                pages.Add(page);
+                new Thread(() => Answer(page, c)) { IsBackground = true }.Start();
+            }
+        }
+
+        static void Answer(HttpListener page, SimulatedController c)
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = page.GetContext();
+                    string database = Path.Combine(c.Disk, RpmDatabase);
+                    if (context.Request.Url.AbsolutePath == "/cgi-bin/rpm.sh")
+                    {
+                        string[] rpms = Directory.Exists(database) ? Directory.GetFiles(database).Select(Path.GetFileName).ToArray() : new string[0];
+                        byte[] body = Encoding.ASCII.GetBytes(string.Concat(rpms.Select(x => x + "\n")));
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
+                }
+            }
+            catch (HttpListenerException)
+            {
+                // The page was closed.
+            }
         }
 
         static SimulatedController ByHandle(uint sdh)

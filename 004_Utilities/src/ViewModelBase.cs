@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 using FirmwareUpdateUtilities;
@@ -44,7 +45,7 @@ namespace Utilities
         /// </summary>
         public void BeginInvoke(Action action, DispatcherPriority dispPrio = DispatcherPriority.Normal)
         {
-            dispatcher.BeginInvoke(action, dispPrio);
+            dispatcher.BeginInvoke(dispPrio, action);
         }
         public void Invoke(Action action, DispatcherPriority dispPrio = DispatcherPriority.Normal)
         {
@@ -56,7 +57,23 @@ namespace Utilities
             }
             else
             {
-                dispatcher.Invoke(action, dispPrio);
+                // Queued and waited for, as Mono's Dispatcher.Invoke never returns to another
+                // thread; an exception of the action is thrown here, as Invoke does.
+                Exception exception = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    dispatcher.BeginInvoke(dispPrio, new Action(() =>
+                    {
+                        try { action(); }
+                        catch (Exception ex) { exception = ex; }
+                        finally { done.Set(); }
+                    }));
+                    done.Wait();
+                }
+                if (exception != null)
+                {
+                    throw exception;
+                }
             }
         }
         #endregion

@@ -23,6 +23,7 @@ namespace Robotics.Tests
     /// stand-in's simulated controllers (SPK_SIMULATOR_SETTINGS). Polling runs, but records are made
     /// by hand, as the polling thread's hand-over to the UI thread is the start's part.
     /// </summary>
+    [Collection(SpkEnvironment.Name)]
     public class FirmwareUpdateModelTests : IDisposable
     {
         class Host : Form, ILoggingWindow

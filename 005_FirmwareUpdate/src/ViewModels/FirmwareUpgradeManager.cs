@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 using System.Windows.Forms;
 using FirmwareUpdate.EventArguments;
 using FirmwareUpdate.Exceptions;
@@ -181,8 +182,21 @@ namespace FirmwareUpdate.ViewModels
             timerUpgradeCheck.Start();
         }
 
+        /// <summary>
+        /// Reads the controller's versions in scan-pack mode (one record, no polling) and has its
+        /// record tell the host the newest version on disk, unless the host chose to ignore it.
+        /// </summary>
         private void PerformCheckForUpgrade()
         {
+            using (var upgrade = new ViewModelFirmwareUpgradeUpgrade(this, false, scannerNameCheckForUpgrade, sdhCheckForUpgrade))
+            {
+                ViewModelFirmwareRecord record = upgrade.ControllersAll.FirstOrDefault();
+                if (record != null && upgrade.MaximumUpgradableVersionNumberCanonical != null &&
+                    upgrade.MaximumUpgradableVersion != ignoreControllerUpgradeRequestsVersionNumber)
+                {
+                    record.IsUpgradable(upgrade.MaximumUpgradableVersionNumberCanonical);
+                }
+            }
         }
 
         public DialogResult ShowDialogUpgradeScannerFirmware(Form invokingForm)
@@ -193,7 +207,8 @@ namespace FirmwareUpdate.ViewModels
             {
                 using (new DisposeActionCaller(() => 
                 {
-                    upgradeScannerFirmwareDialog.Close();                    
+                    upgradeScannerFirmwareDialog.Close();
+                    upgradeScannerFirmwareDialog.Dispose();
                 }))
                 {
                     dialogResult = upgradeScannerFirmwareDialog.ShowDialog();

@@ -1577,6 +1577,7 @@ namespace FirmwareUpdate.ViewModels
                 if (controllerVersionInfo != value)
                 {
                     controllerVersionInfo = value;
+                    OnPropertyChanged(ControllerVersionInfoFieldName);
                     // If any version entry marks an emulator, the whole record is treated as an
                     // emulator and hidden from the grid.
                     ControllerVersionInfo controllerVersionInfoCast = controllerVersionInfo?.Where(x => x.IsScannerEmulator == true).FirstOrDefault();
@@ -2074,7 +2075,7 @@ namespace FirmwareUpdate.ViewModels
                     {
                         FetchInstalledRPMs();
                     }
-                    OnPropertyChanged("ScannerInfo");
+                    OnPropertyChanged(ScannerInfoFieldName);
                 }
             }
         }
@@ -2343,11 +2344,11 @@ namespace FirmwareUpdate.ViewModels
             {
                 if (CurrentVersionNumberCanonical == null)
                 {
-                    LogMsg(new ViewModelLogEntryWarning(this, ResourceSharedControls.FormatCouldntCheckUpgradabilityDueToCurrentVersionNotBeingSet));
+                    LogMsg(new ViewModelLogEntryWarning(this, ResourceSharedControls.FormatCouldntCheckUpgradabilityDueToCurrentVersionNotBeingSet, Name, ResourceSharedControls.FirmwareUpgradeColumnHeaderCurrentVersion));
                 }
                 else
                 {
-                    LogMsg(new ViewModelLogEntryWarning(this, ResourceSharedControls.FormatCouldntCheckUpgradabilityDueToRPMFetchProblemTimeout));
+                    LogMsg(new ViewModelLogEntryWarning(this, ResourceSharedControls.FormatCouldntCheckUpgradabilityDueToRPMFetchProblemTimeout, ViewModelFirmwareUpgrade.ControllerFamilyName, Name, ScannerInfo.m_LaserIpaddress));
                 }
             }
             else
@@ -2427,6 +2428,6 @@ namespace FirmwareUpdate.ViewModels
         public const string IsVersionSelectionComboBoxEnabledFieldName = "IsVersionSelectionComboBoxEnabled";
         public const string ProgressInformationIsInProgressIsInProgressFieldName = "ProgressInformationIsInProgress";
         public const string ControllerVersionInfoFieldName = "ControllerVersionInfo";
-        public const string ScannerInfoFieldName = "ScannerInfoFieldName";
+        public const string ScannerInfoFieldName = "ScannerInfo";
     }
 }

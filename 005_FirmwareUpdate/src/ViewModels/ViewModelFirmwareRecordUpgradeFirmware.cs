@@ -55,8 +55,7 @@ namespace FirmwareUpdate.ViewModels
                         if (SelectedMapRecord.Key > hingeVersion)
                         {
                             // When the hinge version has no files, the upgrade is not attempted at
-                            // all. The exception goes to the catch below, and the method returns
-                            // an empty map.
+                            // all: the exception passes the catch below to the job, which fails.
                             if (!MapVersionsFiles.TryGetValue(hingeVersion, out vm_ftp_hinge))
                             {
                                 throw new Exceptions.ExceptionHingeVersionNotPresent();
@@ -72,7 +71,12 @@ namespace FirmwareUpdate.ViewModels
                     // present.
                     mapVersionsFiles.Add(SelectedMapRecord.Key, SelectedMapRecord.Value.Clone());
 
-                } catch (Exception ex)
+                }
+                catch (Exceptions.ExceptionHingeVersionNotPresent)
+                {
+                    throw;
+                }
+                catch (Exception ex)
                 {
                     System.Diagnostics.Trace.WriteLine($"Exception caught: {ex.Message}");
                 }

@@ -1457,7 +1457,7 @@ namespace FirmwareUpdate.ViewModels
                 "SyncDomainNotFound".Equals(e.PropertyName) ||
                 "SyncDomainFoundButVersionInfoNotFound".Equals(e.PropertyName) ||
                 "ControllerVersionInfo".Equals(e.PropertyName) ||
-                "ScannerInfoFieldName".Equals(e.PropertyName) ||
+                ViewModelFirmwareRecord.ScannerInfoFieldName.Equals(e.PropertyName) ||
                 "ProgressInformationIsInProgress".Equals(e.PropertyName))
             {
                 if (isDisabledByVersionTooLowFieldName)
@@ -1627,9 +1627,13 @@ namespace FirmwareUpdate.ViewModels
         {
             // Replaces the handler's private "_startRequest" delegate with a wrapper that sets the
             // request's ServicePoint bind callback before the stored action runs. This depends on
-            // private field names of the .NET Framework HttpClientHandler; if "_startRequest" or
-            // "webRequest" is absent, GetField returns null and the next line throws.
+            // private field names of the .NET Framework HttpClientHandler; where "_startRequest" is
+            // absent (Mono), the handler is left as it is and requests leave by the default interface.
             FieldInfo fieldinfo = handler.GetType().GetField("_startRequest", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (fieldinfo == null)
+            {
+                return handler;
+            }
             Action<object> startRequest = (Action<object>)fieldinfo.GetValue(handler);
 
             Action<object> bindingAction = new Action<object>((obj) =>
@@ -1737,6 +1741,7 @@ namespace FirmwareUpdate.ViewModels
                 () =>
                 {
                     StopPollingThread();
+                    timer.Dispose();
 
                     parent?.GetIScanController()?.StartStopEvrariaLaserDiscoveryMonitor(true);
 

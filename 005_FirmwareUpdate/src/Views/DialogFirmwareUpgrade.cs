@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using FirmwareUpdate.EventArguments;
 using FirmwareUpdate.ViewModels;
 using FirmwareUpdateUtilities.Extensions;
 
@@ -91,6 +92,7 @@ namespace FirmwareUpdate.Views
             panelProgress.Paint += PanelProgress_Paint;
 
             DataContext.PropertyChanged += DataContext_PropertyChanged;
+            DataContext.ControllerRecordAdded += DataContext_ControllerRecordAdded;
             DataContext.ViewModelProgressBar.PropertyChanged += ProgressBar_PropertyChanged;
             DataContext_PropertyChanged(null, null);
         }
@@ -128,6 +130,19 @@ namespace FirmwareUpdate.Views
             });
         }
 
+        /// <summary>
+        /// Mono's grid looks its columns' properties up among those of the first record's type, which
+        /// an empty list does not have: it binds again once a record is there.
+        /// </summary>
+        private void DataContext_ControllerRecordAdded(object sender, EventArgsControllerRecordAdded e)
+        {
+            this.InvokeAction(() =>
+            {
+                grid.DataSource = null;
+                grid.DataSource = DataContext.Controllers;
+            });
+        }
+
         private void ProgressBar_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             this.InvokeAction(() => panelProgress.Invalidate());
@@ -161,6 +176,8 @@ namespace FirmwareUpdate.Views
 
         private void Grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono's check boxes report no dirty state, so their click is committed here.
+            grid.EndEdit();
             ViewModelFirmwareRecord record = RecordAt(e.RowIndex);
             if (e.ColumnIndex == columnButton.Index && record != null && record.ButtonStateInformation.IsEnabled)
             {
@@ -187,6 +204,7 @@ namespace FirmwareUpdate.Views
         protected override void NonDesignerDispose(bool disposing)
         {
             DataContext.PropertyChanged -= DataContext_PropertyChanged;
+            DataContext.ControllerRecordAdded -= DataContext_ControllerRecordAdded;
             DataContext.ViewModelProgressBar.PropertyChanged -= ProgressBar_PropertyChanged;
             logControl.SetDataContext(null);
             fontProgress.Dispose();

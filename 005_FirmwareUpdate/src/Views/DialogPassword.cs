@@ -48,9 +48,9 @@ namespace FirmwareUpdate.Views
 
         private void DataContext_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only a change named "DialogText" (any case) refreshes the caption; other property
-            // names are ignored.
-            if (e == null || string.Compare(e.PropertyName, "DialogText", StringComparison.OrdinalIgnoreCase) == 0)
+            // Only a change of DialogTitle (any case) refreshes the caption; other property names
+            // are ignored.
+            if (e == null || string.Compare(e.PropertyName, nameof(DataContext.DialogTitle), StringComparison.OrdinalIgnoreCase) == 0)
             {
                 Text = DataContext.DialogTitle;
             }
