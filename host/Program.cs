@@ -11,9 +11,6 @@ namespace Host
         [STAThread]
         public static void Main(string[] args)
         {
-            // An exception of a screen's handler leaves its ShowDialog, where the firmware manager
-            // reports it (the Apply RPM screen's validation failure is one).
-            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
             Application.Run(new MainForm(args));
         }
     }

@@ -63,7 +63,6 @@ namespace Robotics.Tests
             var created = new ManualResetEventSlim();
             ui = new Thread(() =>
             {
-                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
                 host = create();
                 created.Set();
                 Application.Run(host);
@@ -89,7 +88,7 @@ namespace Robotics.Tests
         T Open<T>() where T : Form
         {
             T form = null;
-            Until(() => (form = OnUi(() => Application.OpenForms.OfType<T>().FirstOrDefault())) != null, 20);
+            Until(() => (form = OnUi(() => Application.OpenForms.OfType<T>().FirstOrDefault(x => x != host))) != null, 20);
             return form;
         }
 
@@ -140,6 +139,100 @@ namespace Robotics.Tests
             Assert.Contains("Backed up the files of ctrl-a", HostLog);
             Assert.Contains("Restored the files of ctrl-a", HostLog);
             Assert.DoesNotContain("Restored the files of ctrl-b", HostLog);
+        }
+
+        [Fact]
+        public void AFailedBackupStartsNoUpgrade()
+        {
+            Start(() => new HostWithFailingBackup(new[] { "upgrade" }));
+            var screen = Open<DialogFirmwareUpgrade>();
+            ViewModelFirmwareUpgrade model = Controllers(screen);
+            ViewModelFirmwareRecord a = model.Controllers.Single(x => x.Name == "ctrl-a");
+            OnUi(() => a.IsControllerSelectedForUpgrade = true);
+            Button upgradeAll = ButtonOf(screen, model.ButtonUpgradeAllText);
+            Until(() => OnUi(() => upgradeAll.Enabled), 10);
+            OnUi(() => { upgradeAll.PerformClick(); return 0; });
+
+            Assert.Contains("backup disk full", Log(a));
+            Assert.False(a.ProgressInformation.IsInProgress);
+            Thread.Sleep(2000);
+            Assert.False(Directory.Exists(Path.Combine(root, "disks", "ctrl-a", "home")));
+            Assert.DoesNotContain("Enqueued job", Log(a));
+        }
+
+        [Fact]
+        public void AWebPageThatDoesNotAnswerIsLoggedAndTheReportedVersionShown()
+        {
+            // ctrl-b's page is a listener that takes requests and never answers.
+            string settings = Path.Combine(root, "controllers.ini");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("127.0.0.3", "127.0.0.4"));
+            var silent = new TcpListener(IPAddress.Parse("127.0.0.4"), 80);
+            silent.Start();
+            try
+            {
+                Start(() => new MainForm(new[] { "upgrade" }));
+                ViewModelFirmwareUpgrade model = Controllers(Open<DialogFirmwareUpgrade>());
+                ViewModelFirmwareRecord b = model.Controllers.Single(x => x.Name == "ctrl-b");
+                Until(() => Log(b).Contains("Firmware Web Request To 127.0.0.4 Timed Out."), 20);
+                Assert.Equal("4.1.0.0", b.CurrentVersion);
+                Assert.DoesNotContain("Timed Out", Log(model.Controllers.Single(x => x.Name == "ctrl-a")));
+            }
+            finally
+            {
+                silent.Stop();
+            }
+        }
+
+        [Fact]
+        public void ApplyRpmAfterTheHotkeyRefusesMoreThanOneController()
+        {
+            Start(() => new MainForm(new[] { "applyrpm" }));
+            // The RPM files are picked first (in Mono's file dialog).
+            Form picker = Open<Form>();
+            OnUi(() =>
+            {
+                All(picker).OfType<ComboBox>().First(x => x.Text == string.Empty).Text = Path.Combine(root, "ControllerUpgrades", "4.1.2", "marking-app-4.1.2-r3.armv7.RPM");
+                ButtonOf(picker, "Open").PerformClick();
+                return 0;
+            });
+            var screen = Open<DialogFirmwareUpgrade>();
+            ViewModelFirmwareUpgrade model = Controllers(screen);
+            Assert.Equal("Apply RPM", screen.Text);
+            OnUi(() => model.Controllers.All(x => x.IsControllerSelectedForUpgrade = true));
+            Button applyAll = ButtonOf(screen, model.ButtonUpgradeAllText);
+            Until(() => OnUi(() => applyAll.Enabled), 10);
+            // Clicked as a user does, from the screen's message loop.
+            host.BeginInvoke(new Action(() => applyAll.PerformClick()));
+
+            Form message = null;
+            Until(() => (message = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Text == "Validation Failed"))) != null, 20);
+            OnUi(() => { message.Close(); return 0; });
+            Assert.Contains("Upgrade Will Be Performed For Only the Selected Row's EVRARIA.", HostLog);
+            Until(() => OnUi(() => !Application.OpenForms.OfType<DialogFirmwareUpgrade>().Any()), 10);
+            Assert.False(Directory.Exists(Path.Combine(root, "disks", "ctrl-a", "home")));
+        }
+
+        [Fact]
+        public void CheckForUpgradeTellsTheHostTheNewestVersionOnDisk()
+        {
+            Start(() => new MainForm(new[] { "check", "ctrl-a" }));
+            Until(() => HostLog.Contains("ctrl-a runs 3.8.0.0; the newest version on disk is 4.1.2.0"), 30);
+        }
+
+        [Fact]
+        public void ThePasswordDialogsTitleFollowsItsViewModel()
+        {
+            Start(() => new MainForm(new[] { "password" }));
+            var dialog = Open<DialogPassword>();
+            Assert.Equal("Enter Engineering Password", OnUi(() => dialog.Text));
+            Assert.Equal("stale", OnUi(() => { dialog.DataContext.DialogTitle = "stale"; return dialog.Text; }));
+            Assert.Equal("Enter Engineering Password", OnUi(() =>
+            {
+                FirmwareUpgradeManager.Instance.LocalizeText(CultureInfo.InvariantCulture);
+                return dialog.Text;
+            }));
+            OnUi(() => { ButtonOf(dialog, "Cancel").PerformClick(); return 0; });
+            Until(() => HostLog.Contains("Password dialog: Cancel"), 10);
         }
     }
 

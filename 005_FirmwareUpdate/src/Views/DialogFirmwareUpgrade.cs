@@ -50,6 +50,7 @@ namespace FirmwareUpdate.Views
         private EVRARIAScanButton buttonExit = new EVRARIAScanButton();
         private EVRARIAScanButton buttonUpgradeAll = new EVRARIAScanButton();
         private Font fontProgress;
+        private Exception jobFailure;
 
         public DialogFirmwareUpgrade(Form owner, ViewModelFirmwareUpgrade viewModel)
             : base(owner, viewModel)
@@ -74,7 +75,7 @@ namespace FirmwareUpdate.Views
 
             textBoxFilterByName.TextChanged += (s, e) => DataContext.FilterByNameText = textBoxFilterByName.Text;
             checkBoxAllowDowngrading.CheckedChanged += (s, e) => DataContext.AllowDowngrading = checkBoxAllowDowngrading.Checked;
-            buttonUpgradeAll.Click += (s, e) => DataContext.UpgradeAll();
+            buttonUpgradeAll.Click += (s, e) => RunJob(DataContext.UpgradeAll);
             buttonExit.Click += (s, e) => DialogResult = DialogResult.OK;
             grid.SelectionChanged += Grid_SelectionChanged;
             grid.CellContentClick += Grid_CellContentClick;
@@ -95,6 +96,33 @@ namespace FirmwareUpdate.Views
             DataContext.ControllerRecordAdded += DataContext_ControllerRecordAdded;
             DataContext.ViewModelProgressBar.PropertyChanged += ProgressBar_PropertyChanged;
             DataContext_PropertyChanged(null, null);
+        }
+
+        /// <summary>
+        /// Shows the screen. A job that fails to start (as when Apply RPM refuses more than one
+        /// controller) closes it, and its exception is thrown here to the manager, which reports it.
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            DialogResult result = base.ShowDialog();
+            if (jobFailure != null)
+            {
+                throw jobFailure;
+            }
+            return result;
+        }
+
+        private void RunJob(Action job)
+        {
+            try
+            {
+                job();
+            }
+            catch (Exception ex)
+            {
+                jobFailure = ex;
+                Close();
+            }
         }
 
         private void DataContext_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -181,7 +209,7 @@ namespace FirmwareUpdate.Views
             ViewModelFirmwareRecord record = RecordAt(e.RowIndex);
             if (e.ColumnIndex == columnButton.Index && record != null && record.ButtonStateInformation.IsEnabled)
             {
-                record.ButtonClicked();
+                RunJob(record.ButtonClicked);
             }
         }
 
