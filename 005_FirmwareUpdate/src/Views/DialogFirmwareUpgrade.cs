@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using FirmwareUpdate.EventArguments;
 using FirmwareUpdate.ViewModels;
 using FirmwareUpdateUtilities.Extensions;
 
@@ -49,6 +50,7 @@ namespace FirmwareUpdate.Views
         private EVRARIAScanButton buttonExit = new EVRARIAScanButton();
         private EVRARIAScanButton buttonUpgradeAll = new EVRARIAScanButton();
         private Font fontProgress;
+        private Exception jobFailure;
 
         public DialogFirmwareUpgrade(Form owner, ViewModelFirmwareUpgrade viewModel)
             : base(owner, viewModel)
@@ -73,7 +75,7 @@ namespace FirmwareUpdate.Views
 
             textBoxFilterByName.TextChanged += (s, e) => DataContext.FilterByNameText = textBoxFilterByName.Text;
             checkBoxAllowDowngrading.CheckedChanged += (s, e) => DataContext.AllowDowngrading = checkBoxAllowDowngrading.Checked;
-            buttonUpgradeAll.Click += (s, e) => DataContext.UpgradeAll();
+            buttonUpgradeAll.Click += (s, e) => RunJob(DataContext.UpgradeAll);
             buttonExit.Click += (s, e) => DialogResult = DialogResult.OK;
             grid.SelectionChanged += Grid_SelectionChanged;
             grid.CellContentClick += Grid_CellContentClick;
@@ -91,8 +93,36 @@ namespace FirmwareUpdate.Views
             panelProgress.Paint += PanelProgress_Paint;
 
             DataContext.PropertyChanged += DataContext_PropertyChanged;
+            DataContext.ControllerRecordAdded += DataContext_ControllerRecordAdded;
             DataContext.ViewModelProgressBar.PropertyChanged += ProgressBar_PropertyChanged;
             DataContext_PropertyChanged(null, null);
+        }
+
+        /// <summary>
+        /// Shows the screen. A job that fails to start (as when Apply RPM refuses more than one
+        /// controller) closes it, and its exception is thrown here to the manager, which reports it.
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            DialogResult result = base.ShowDialog();
+            if (jobFailure != null)
+            {
+                throw jobFailure;
+            }
+            return result;
+        }
+
+        private void RunJob(Action job)
+        {
+            try
+            {
+                job();
+            }
+            catch (Exception ex)
+            {
+                jobFailure = ex;
+                Close();
+            }
         }
 
         private void DataContext_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -125,6 +155,19 @@ namespace FirmwareUpdate.Views
                 buttonUpgradeAll.Text = vm.ButtonUpgradeAllText;
                 buttonUpgradeAll.Enabled = vm.IsButtonUpgradeAllEnabled;
                 grid.Invalidate();
+            });
+        }
+
+        /// <summary>
+        /// Mono's grid looks its columns' properties up among those of the first record's type, which
+        /// an empty list does not have: it binds again once a record is there.
+        /// </summary>
+        private void DataContext_ControllerRecordAdded(object sender, EventArgsControllerRecordAdded e)
+        {
+            this.InvokeAction(() =>
+            {
+                grid.DataSource = null;
+                grid.DataSource = DataContext.Controllers;
             });
         }
 
@@ -161,10 +204,12 @@ namespace FirmwareUpdate.Views
 
         private void Grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono's check boxes report no dirty state, so their click is committed here.
+            grid.EndEdit();
             ViewModelFirmwareRecord record = RecordAt(e.RowIndex);
             if (e.ColumnIndex == columnButton.Index && record != null && record.ButtonStateInformation.IsEnabled)
             {
-                record.ButtonClicked();
+                RunJob(record.ButtonClicked);
             }
         }
 
@@ -187,6 +232,7 @@ namespace FirmwareUpdate.Views
         protected override void NonDesignerDispose(bool disposing)
         {
             DataContext.PropertyChanged -= DataContext_PropertyChanged;
+            DataContext.ControllerRecordAdded -= DataContext_ControllerRecordAdded;
             DataContext.ViewModelProgressBar.PropertyChanged -= ProgressBar_PropertyChanged;
             logControl.SetDataContext(null);
             fontProgress.Dispose();
