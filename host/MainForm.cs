@@ -69,8 +69,11 @@ namespace Host
                     LogMsg("Checking " + scannerName + " for an upgrade", EventsMsgType.Info);
                     manager.CheckForUpgrade(this, scannerName, sdh);
                     break;
+                case "alignment":
+                    AlignmentStart.OpenEditor(this);
+                    break;
                 default:
-                    LogMsg("Usage: Host.exe upgrade | applyrpm | password | check <controller>", EventsMsgType.Warning);
+                    LogMsg("Usage: Host.exe upgrade | applyrpm | password | check <controller> | alignment", EventsMsgType.Warning);
                     break;
             }
         }

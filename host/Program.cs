@@ -6,7 +6,7 @@ namespace Host
     public static class Program
     {
         /// <summary>
-        /// Host.exe upgrade | applyrpm | password | check &lt;controller&gt;
+        /// Host.exe upgrade | applyrpm | password | check &lt;controller&gt; | alignment
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
