@@ -127,7 +127,13 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
         private void AlignmentComponent_ComponentCompleted(AlignmentComponent t)
         {
-            OnComponentCompleted();
+            // Completion comes on the component's worker thread; the views are made on the UI
+            // thread, as for ComponentStarted.
+            if (InvokeRequired) {
+                BeginInvoke((MethodInvoker)OnComponentCompleted);
+            } else {
+                OnComponentCompleted();
+            }
         }
 
         /// <summary>
