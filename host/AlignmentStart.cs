@@ -55,6 +55,9 @@ namespace Host
         {
             var component = (AlignmentComponent)Factory.Construct(tool, tool.ToString());
             component.Name = ao.GetNameForComponent(component);
+            // The same Guid at every start, as a saved alignment object's components keep theirs:
+            // the image database's entries of an earlier start still belong to the sensors.
+            component.Guid = new Guid(ao.aOSensors.Count + ao.aOOperators.Count + ao.Detectors.Count + 1, 0, 0, new byte[8]);
             component.InputComponents.AddRange(inputs);
             ao.AddComponent(component);
             return component;

@@ -154,7 +154,8 @@ namespace Robotics.Tests
             Assert.Equal(2, sensors.Rows.Count);
             Assert.Equal("Sensor2", sensors.Rows[1].Cells["nameColumn1"].Value);
 
-            // Edit: choosing another tool in the setup grid replaces the box, in its place.
+            // Edit: choosing another tool in the setup grid replaces the box, in its place (Mono's
+            // grid reports the new tool as the old value too).
             Answering(d =>
             {
                 var setup = Get<PropertyGrid>(d, "propertyGridSetup");
@@ -162,7 +163,7 @@ namespace Robotics.Tests
                 while (root.Parent != null) root = root.Parent;
                 var tool = Flatten(root).First(i => i.Label == PriraTorResources("ComponentToolDisplayName"));
                 ((AlignmentComponent)((BasePropertiesWrapper)setup.SelectedObject).WrappedObject).Tool = AlignmentComponentTools.SensorCircle;
-                Call(d, "propertyGridSetup_PropertyValueChanged", setup, new PropertyValueChangedEventArgs(tool, AlignmentComponentTools.SensorBox));
+                Call(d, "propertyGridSetup_PropertyValueChanged", setup, new PropertyValueChangedEventArgs(tool, AlignmentComponentTools.SensorCircle));
                 d.Close();
             }, () => ClickCell("sensorsGrid", 0, "editColumn1"));
             var circle = Assert.IsType<SensorCircle>(ao.aOSensors[0]);

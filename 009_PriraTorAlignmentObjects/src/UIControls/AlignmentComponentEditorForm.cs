@@ -60,6 +60,8 @@ namespace PriraTor.AlignmentObjects.UIControls
         private ImageVisualizationsControl trainingImageVisualizationControl;
         private bool executing;
         private bool inputChanged;
+        private AlignmentComponentTools shownTool;
+        private OperatorCategories shownOperatorCategory;
         #endregion
         /// <summary>
         /// The tabs must exist before any image is loaded, so InitializeVisualization runs first.
@@ -170,6 +172,10 @@ namespace PriraTor.AlignmentObjects.UIControls
             propertyGridSetup.ExpandAllGridItems();
             propertyGridSecondary.ExpandAllGridItems();
             propertyGridResults.ExpandAllGridItems();
+            // Mono's grid reports a changed value as its old value too; the setup handler compares
+            // with the values shown since the grid was bound.
+            shownTool = alignmentComponent.Tool;
+            shownOperatorCategory = (alignmentComponent as OperatorComponent)?.OperatorCategory ?? default;
             Text = alignmentComponent.Name;
             alignmentComponent.ComponentCompleted +=
                 AlignmentComponent_ComponentCompleted;
@@ -785,7 +791,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             if (e.ChangedItem.Label ==
                 Resources.ComponentToolDisplayName) {
                 var newToolType = (AlignmentComponentTools)e.ChangedItem.Value;
-                var oldToolType = (AlignmentComponentTools)(e.OldValue);
+                var oldToolType = shownTool;
                 if (newToolType != oldToolType) {
                     // If a Cognex tool is chosen without a license, the wrapped component's tool
                     // is set back to the old value and no replacement happens.
@@ -806,8 +812,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 var newOperatorCategory =
                     (OperatorCategories)e.ChangedItem.Value;
 
-                var oldOperatorCategory =
-                    (OperatorCategories)(e.OldValue);
+                var oldOperatorCategory = shownOperatorCategory;
 
                 if (newOperatorCategory != oldOperatorCategory) {
                     //Basic choice for those properties with multiple tool options.
