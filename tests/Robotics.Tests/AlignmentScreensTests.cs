@@ -159,9 +159,7 @@ namespace Robotics.Tests
             Answering(d =>
             {
                 var setup = Get<PropertyGrid>(d, "propertyGridSetup");
-                var root = setup.SelectedGridItem;
-                while (root.Parent != null) root = root.Parent;
-                var tool = Flatten(root).First(i => i.Label == PriraTorResources("ComponentToolDisplayName"));
+                var tool = ToolItem(setup);
                 ((AlignmentComponent)((BasePropertiesWrapper)setup.SelectedObject).WrappedObject).Tool = AlignmentComponentTools.SensorCircle;
                 Call(d, "propertyGridSetup_PropertyValueChanged", setup, new PropertyValueChangedEventArgs(tool, AlignmentComponentTools.SensorCircle));
                 d.Close();
@@ -171,6 +169,17 @@ namespace Robotics.Tests
             Assert.Same(circle, shift.InputComponents.Single());
             Assert.Equal(circle.Guid, sensors.Rows[0].Cells["guidColumn1"].Value);
 
+            // A detector's tool list offers the detectors only.
+            var offered = new List<object>();
+            Answering(d =>
+            {
+                var tool = ToolItem(Get<PropertyGrid>(d, "propertyGridSetup"));
+                offered.AddRange(tool.PropertyDescriptor.Converter.GetStandardValues((System.ComponentModel.ITypeDescriptorContext)tool).Cast<object>());
+                d.Close();
+            }, () => ClickCell("detectorsGrid", 0, "editColumn3"));
+            Assert.Contains(AlignmentComponentTools.DetectorSeam, offered);
+            Assert.All(offered, t => Assert.StartsWith("Detector", t.ToString()));
+
             // Copy, then delete the copy after its question.
             ClickCell("sensorsGrid", 1, "copyColumn1");
             Assert.Equal(3, sensors.Rows.Count);
@@ -179,6 +188,13 @@ namespace Robotics.Tests
             Assert.Contains(string.Format(PriraTorResources("DeleteComponentMessage"), copy.Name), Texts(asked.Single()));
             Assert.DoesNotContain(copy, ao.aOSensors);
             Assert.Equal(2, sensors.Rows.Count);
+        }
+
+        private static GridItem ToolItem(PropertyGrid setup)
+        {
+            var root = setup.SelectedGridItem;
+            while (root.Parent != null) root = root.Parent;
+            return Flatten(root).First(i => i.Label == PriraTorResources("ComponentToolDisplayName"));
         }
 
         private static IEnumerable<GridItem> Flatten(GridItem item) =>

@@ -59,6 +59,7 @@ public abstract class AlignmentComponent : DisposeBase, System.Runtime.Serializa
 	public Guid Guid { get; set; }
 
 	[DisplayNameLocalizedML(typeof(Resources), "ComponentToolDisplayName")]
+	[TypeConverter(typeof(DataConverters.ToolDataConverter))]
 	public AlignmentComponentTools Tool { get; set; }
 
 	[Browsable(false)]
