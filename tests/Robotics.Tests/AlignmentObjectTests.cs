@@ -93,6 +93,18 @@ namespace Robotics.Tests
         }
 
         [Fact]
+        public void DetectorLooksOnlyInsideItsAreaOfInterest()
+        {
+            // The shifted box's two edges lie at X 0.5 and 4.5; a region around each finds that one.
+            edge.Aoi.Size.Width = 4;
+            edge.Aoi.Size.Height = 8;
+            edge.Aoi.CenterLocation.Point.X = 4.5;
+            Assert.Equal(4.5, Run().X, 3);
+            edge.Aoi.CenterLocation.Point.X = 0.5;
+            Assert.Equal(0.5, Run().X, 3);
+        }
+
+        [Fact]
         public void EditsItsComponentsAsTheEditorDoes()
         {
             var copy = ao.DuplicateComponent(shift);

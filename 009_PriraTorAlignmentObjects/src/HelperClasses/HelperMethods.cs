@@ -45,6 +45,19 @@ namespace PriraTor.AlignmentObjects.HelperClasses
             return (float)(worldValue / mmPerPixel);
         }
 
+        /// <summary>
+        /// The inverse of an image's pixel-to-world transform in the plane: world to pixels.
+        /// </summary>
+        public static Xform_3d_type WorldToPixXform(Xform_3d_type t)
+        {
+            float det = t.Xx * t.Yy - t.Yx * t.Xy;
+            if (det == 0) return new Xform_3d_type { Xx = 1, Yy = 1, Zz = 1 };
+            var inverse = new Xform_3d_type { Xx = t.Yy / det, Yx = -t.Yx / det, Xy = -t.Xy / det, Yy = t.Xx / det, Zz = 1 };
+            inverse.Dx = -(inverse.Xx * t.Dx + inverse.Yx * t.Dy);
+            inverse.Dy = -(inverse.Xy * t.Dx + inverse.Yy * t.Dy);
+            return inverse;
+        }
+
         public static Xform_3d_type CalculateTransform(Pose pose)
         {
             double a = pose.RX / DegreesPerRadian, b = pose.RY / DegreesPerRadian, c = pose.RZ / DegreesPerRadian;

@@ -85,8 +85,8 @@ namespace PriraTor.AlignmentObjects.HelperClasses.SpatialRegion
     [TypeConverter(typeof(ExpandableObjectConverter))]
     public class RegionSize
     {
-        private double width = 10;
-        private double height = 10;
+        private double width;
+        private double height;
 
         public double Width
         {

@@ -383,8 +383,8 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
             }
 
-            // The region of interest is bound only through the control on tab 0, even when more
-            // inputs exist.
+            // The region of interest is bound only through the control on the region's tab (tab 0,
+            // a detector's Result tab), even when more inputs exist.
             if (AlignmentComponent is IAoiComponent iaoiComponent) {
                 BindToAoiComponent(iaoiComponent);
             }
@@ -392,7 +392,7 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         /// <summary>
         /// Any image control can raise this handler. The run is triggered only in execute-only
-        /// mode, or when the control on tab 0 reports a region-of-interest update. The executing
+        /// mode, or when the control on the region's tab reports a region-of-interest update. The executing
         /// flag stops property changes made during a run from starting a second, overlapping run.
         /// </summary>
         private void ImageVisualizationsControl_PropertyChanged(
@@ -402,7 +402,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             propertyGridSecondary.Refresh();
 
             var visualControl =
-                tabControlVisualization.TabPages[0].Controls
+                AoiTabPage().Controls
                     .OfType<ImageVisualizationsControl>()
                     .FirstOrDefault();
 
@@ -416,7 +416,13 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
 
         /// <summary>
-        /// Two-way binding between the control on tab 0 and the component's region. Dragging in the
+        /// The tab whose image carries the region: a detector's Result tab, else tab 0.
+        /// </summary>
+        private TabPage AoiTabPage() =>
+            AlignmentComponent is DetectorComponent ? resultsTabPage : tabControlVisualization.TabPages[0];
+
+        /// <summary>
+        /// Two-way binding between the control on the region's tab and the component's region. Dragging in the
         /// view writes pixel values back through the control's transforms. Changing the region from
         /// the grid moves and resizes the view. The two false arguments to SetAOICenter are passed
         /// so the view does not echo the change back.
@@ -424,7 +430,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         private void BindToAoiComponent(IAoiComponent aoiComponent)
         {
             if (AlignmentComponent.InputComponents.Count > 0) {
-                var tabPage = tabControlVisualization.TabPages[0];
+                var tabPage = AoiTabPage();
                 var visualControl = tabPage.Controls
                     .OfType<ImageVisualizationsControl>().FirstOrDefault();
                 if (visualControl != null) {

@@ -7,8 +7,10 @@ using System.Linq;
 using System.Threading;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.AlignmentComponentResults.ResultsParameters;
+using PriraTor.AlignmentObjects.Components.Interfaces;
 using PriraTor.AlignmentObjects.DataConverters;
 using PriraTor.AlignmentObjects.HelperClasses;
+using PriraTor.AlignmentObjects.HelperClasses.SpatialRegion;
 using PriraTor.Properties;
 
 namespace PriraTor.AlignmentObjects.Components.Detectors;
@@ -22,10 +24,11 @@ public enum SearchDirection { Horizontal, Vertical }
 /// <summary>
 /// A detector that finds a feature in the 2D image of its input. The result's pose is where the
 /// feature lies in the world (the image's transform applied to its pixel position); it passes when
-/// the metric reaches MetricPassThreshold. The outline of the feature is drawn on the image.
+/// the metric reaches MetricPassThreshold. The outline of the feature is drawn on the image. It
+/// looks only inside its area of interest of the first image.
 /// </summary>
 [Serializable]
-public abstract class DetectorComponent2D : DetectorComponent
+public abstract class DetectorComponent2D : DetectorComponent, IAoiComponent
 {
 	public DetectorComponent2D()
 	{
@@ -51,6 +54,16 @@ public abstract class DetectorComponent2D : DetectorComponent
 	}
 
 	/// <summary>
+	/// Where the detector looks in its first image, in world units like the pose. A region with no
+	/// size, as a new detector's, is fitted to the whole image at the next run. None of the searches
+	/// turns, so rotation is not allowed.
+	/// </summary>
+	[VariantProperty]
+	[DisplayNameLocalizedML(typeof(Resources), "DetectorAoi")]
+	[DescriptionLocalizedML(typeof(Resources), "DetectorAoiDescription")]
+	public SpatialRegion2d Aoi { get; set; } = new SpatialRegion2d();
+
+	/// <summary>
 	/// How many input images must be there; a detector may use more when they are given.
 	/// </summary>
 	protected virtual int InputCount => 1;
@@ -66,7 +79,7 @@ public abstract class DetectorComponent2D : DetectorComponent
 		var images = inputResults.Select(r => (r as ProcessingComponentResults2D)?.BitmapInfo).ToList();
 		var found = images.Count < InputCount || images.Take(InputCount).Any(b => b == null || !b.IsValid)
 			? new Detection { Error = Resources.InputIsNull }
-			: Detect(images);
+			: DetectInAoi(images);
 
 		var pose = new Pose();
 		if (found.Error == null)
@@ -91,6 +104,44 @@ public abstract class DetectorComponent2D : DetectorComponent
 			pass ? DetectorResultEnum.Pass : DetectorResultEnum.Fail,
 			found.Error,
 			new DetectorDrawingResults(images.FirstOrDefault(), found.Outline, pass)));
+	}
+
+	/// <summary>
+	/// Detect on the part of the first image inside the area of interest; the place and outline
+	/// come back in the whole image's pixels.
+	/// </summary>
+	private Detection DetectInAoi(IReadOnlyList<BitmapInfo> images)
+	{
+		var image = images[0];
+		var toPixels = HelperMethods.WorldToPixXform(image.Transform);
+		if (Aoi.Size.Width <= 0 || Aoi.Size.Height <= 0)
+		{
+			Aoi.CenterLocation.Point.SetXY(image.Width / 2.0, image.Height / 2.0, 0, 0, image.Transform);
+			Aoi.Size.SetSize(image.Width, image.Height, toPixels);
+		}
+		var centre = Aoi.CenterLocation.Point;
+		double x = toPixels.Xx * centre.X + toPixels.Yx * centre.Y + toPixels.Dx;
+		double y = toPixels.Xy * centre.X + toPixels.Yy * centre.Y + toPixels.Dy;
+		double halfPixelsPerUnit = Math.Sqrt(toPixels.Xx * toPixels.Xx + toPixels.Xy * toPixels.Xy) / 2;
+		int left = (int)Math.Max(0, Math.Min(image.Width - 1, Math.Round(x - Aoi.Size.Width * halfPixelsPerUnit)));
+		int top = (int)Math.Max(0, Math.Min(image.Height - 1, Math.Round(y - Aoi.Size.Height * halfPixelsPerUnit)));
+		int width = (int)Math.Max(1, Math.Min(image.Width, Math.Round(x + Aoi.Size.Width * halfPixelsPerUnit)) - left);
+		int height = (int)Math.Max(1, Math.Min(image.Height, Math.Round(y + Aoi.Size.Height * halfPixelsPerUnit)) - top);
+
+		var pixels = new byte[width * height];
+		for (int row = 0; row < height; row++)
+		{
+			Array.Copy(image.BitmapByteArray, (top + row) * image.Width + left, pixels, row * width, width);
+		}
+		var t = image.Transform;
+		t.Dx += t.Xx * left + t.Yx * top;
+		t.Dy += t.Xy * left + t.Yy * top;
+		t.Dz += t.Xz * left + t.Yz * top;
+		var found = Detect(new[] { new BitmapInfo(pixels, width, height, t) }.Concat(images.Skip(1)).ToList());
+		found.X += left;
+		found.Y += top;
+		found.Outline?.Transform(new Matrix(1, 0, 0, 1, left, top));
+		return found;
 	}
 }
 

@@ -84,19 +84,7 @@ namespace PriraTor.AlignmentObjects.UIControls.Visualizations
 
         public Xform_3d_type Pix2WorkXform => Transform;
 
-        public Xform_3d_type Work2PixXform
-        {
-            get
-            {
-                var t = Transform;
-                float det = t.Xx * t.Yy - t.Yx * t.Xy;
-                if (det == 0) return new Xform_3d_type { Xx = 1, Yy = 1, Zz = 1 };
-                var inverse = new Xform_3d_type { Xx = t.Yy / det, Yx = -t.Yx / det, Xy = -t.Xy / det, Yy = t.Xx / det, Zz = 1 };
-                inverse.Dx = -(inverse.Xx * t.Dx + inverse.Yx * t.Dy);
-                inverse.Dy = -(inverse.Xy * t.Dx + inverse.Yy * t.Dy);
-                return inverse;
-            }
-        }
+        public Xform_3d_type Work2PixXform => HelperMethods.WorldToPixXform(Transform);
 
         public void LoadImage(Bitmap bitmap, Xform_3d_type transform) =>
             LoadImage(bitmap, transform, false, false, false, null);
