@@ -424,20 +424,22 @@ namespace ArenaNET
             }
         }
 
-        /// <summary>Diagonal stripes that move by 8 pixels with each frame.</summary>
+        /// <summary>
+        /// Upright stripes, each a ramp from black to white with a sharp edge where it falls back
+        /// to black, that move by 8 pixels with each frame.
+        /// </summary>
         private byte[] Render()
         {
             int width = (int)Int("Width");
             int height = (int)Int("Height");
             int offsetX = (int)Int("OffsetX");
-            int offsetY = (int)Int("OffsetY");
             int bytesPerPixel = Entry("PixelFormat") == "Mono16" ? 2 : 1;
             var data = new byte[width * height * bytesPerPixel];
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
-                    byte value = (byte)(x + offsetX + y + offsetY + 8 * frameNumber);
+                    byte value = (byte)(x + offsetX + 8 * frameNumber);
                     // Mono16 is little-endian, with the pattern in the high byte.
                     data[(y * width + x) * bytesPerPixel + bytesPerPixel - 1] = value;
                 }
