@@ -139,6 +139,15 @@ namespace Robotics.Tests
             Assert.Contains("Backed up the files of ctrl-a", HostLog);
             Assert.Contains("Restored the files of ctrl-a", HostLog);
             Assert.DoesNotContain("Restored the files of ctrl-b", HostLog);
+
+            // Filtered to one controller, its row is the selected record and its log is shown.
+            LogControl log = OnUi(() =>
+            {
+                All(screen).OfType<TextBox>().Single().Text = "ctrl-b";
+                return All(screen).OfType<LogControl>().Single();
+            });
+            Assert.Same(b, model.SelectedRecord);
+            Assert.Same(b.ViewModelLogControl, log.DataContext);
         }
 
         [Fact]

@@ -74,6 +74,7 @@ namespace FirmwareUpdate.Views
             columnStatus.DefaultCellStyle.NullValue = null;
 
             textBoxFilterByName.TextChanged += (s, e) => DataContext.FilterByNameText = textBoxFilterByName.Text;
+            textBoxFilterByName.TextChanged += Grid_SelectionChanged;
             checkBoxAllowDowngrading.CheckedChanged += (s, e) => DataContext.AllowDowngrading = checkBoxAllowDowngrading.Checked;
             buttonUpgradeAll.Click += (s, e) => RunJob(DataContext.UpgradeAll);
             buttonExit.Click += (s, e) => DialogResult = DialogResult.OK;
