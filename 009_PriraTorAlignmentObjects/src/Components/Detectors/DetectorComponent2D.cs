@@ -8,6 +8,7 @@ using System.Threading;
 using PriraTor.AlignmentObjects.AlignmentComponentResults;
 using PriraTor.AlignmentObjects.AlignmentComponentResults.ResultsParameters;
 using PriraTor.AlignmentObjects.Components.Interfaces;
+using PriraTor.AlignmentObjects.Components.Operators;
 using PriraTor.AlignmentObjects.DataConverters;
 using PriraTor.AlignmentObjects.HelperClasses;
 using PriraTor.AlignmentObjects.HelperClasses.SpatialRegion;
@@ -127,17 +128,8 @@ public abstract class DetectorComponent2D : DetectorComponent, IAoiComponent
 		int top = (int)Math.Max(0, Math.Min(image.Height - 1, Math.Round(y - Aoi.Size.Height * halfPixelsPerUnit)));
 		int width = (int)Math.Max(1, Math.Min(image.Width, Math.Round(x + Aoi.Size.Width * halfPixelsPerUnit)) - left);
 		int height = (int)Math.Max(1, Math.Min(image.Height, Math.Round(y + Aoi.Size.Height * halfPixelsPerUnit)) - top);
-
-		var pixels = new byte[width * height];
-		for (int row = 0; row < height; row++)
-		{
-			Array.Copy(image.BitmapByteArray, (top + row) * image.Width + left, pixels, row * width, width);
-		}
-		var t = image.Transform;
-		t.Dx += t.Xx * left + t.Yx * top;
-		t.Dy += t.Xy * left + t.Yy * top;
-		t.Dz += t.Xz * left + t.Yz * top;
-		var found = Detect(new[] { new BitmapInfo(pixels, width, height, t) }.Concat(images.Skip(1)).ToList());
+		var area = OperatorCrop.Crop(image, new Rectangle(left, top, width, height));
+		var found = Detect(new[] { area }.Concat(images.Skip(1)).ToList());
 		found.X += left;
 		found.Y += top;
 		found.Outline?.Transform(new Matrix(1, 0, 0, 1, left, top));

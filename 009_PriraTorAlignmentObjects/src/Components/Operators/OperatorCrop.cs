@@ -27,14 +27,25 @@ public class OperatorCrop : OperatorComponent
 	[DescriptionLocalizedML(typeof(Resources), "OperatorCropRegionDescription")]
 	public Rectangle Region { get; set; } = new Rectangle(0, 0, 100, 100);
 
-	protected override BitmapInfo Process(IReadOnlyList<BitmapInfo> images)
+	protected override BitmapInfo Process(IReadOnlyList<BitmapInfo> images) => Crop(images[0], Region);
+
+	/// <summary>
+	/// The region (pixels) of the image, with the transform following it; parts outside the image
+	/// are black. The 2D detectors cut their area of interest with it too.
+	/// </summary>
+	public static BitmapInfo Crop(BitmapInfo image, Rectangle region)
 	{
-		var image = images[0];
 		var t = image.Transform;
-		t.Dx += t.Xx * Region.X + t.Yx * Region.Y;
-		t.Dy += t.Xy * Region.X + t.Yy * Region.Y;
-		t.Dz += t.Xz * Region.X + t.Yz * Region.Y;
-		return Remap(image, Region.Width, Region.Height, t, (x, y) => (x + Region.X, y + Region.Y));
+		t.Dx += t.Xx * region.X + t.Yx * region.Y;
+		t.Dy += t.Xy * region.X + t.Yy * region.Y;
+		t.Dz += t.Xz * region.X + t.Yz * region.Y;
+		var pixels = new byte[region.Width * region.Height];
+		int left = Math.Max(0, region.X), right = Math.Min(image.Width, region.Right);
+		for (int y = Math.Max(0, region.Y); y < Math.Min(image.Height, region.Bottom) && left < right; y++)
+		{
+			Array.Copy(image.BitmapByteArray, y * image.Width + left, pixels, (y - region.Y) * region.Width + left - region.X, right - left);
+		}
+		return new BitmapInfo(pixels, region.Width, region.Height, t);
 	}
 
 	protected override void SetToolEnum() => Tool = AlignmentComponentTools.OperatorCrop;
