@@ -3,6 +3,7 @@ using Renci.SshNet;
 using Renci.SshNet.Common;
 using ScanPackHelper;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -23,6 +24,8 @@ namespace ZenroFen.Model
         private const string ProbeDefFolderOnInterfaceBox = "/home/laser/";
 
         private static Logger logger = LogManager.GetCurrentClassLogger();
+        // The host key each device presented first, by device Id; a later different key is refused.
+        private static readonly ConcurrentDictionary<string, string> knownHostKeys = new ConcurrentDictionary<string, string>();
         private SftpClient sftpc;
         private RSAKeyInUse rsaKeyInUse;
         private DateTime sftpOpenDateTime;
@@ -96,6 +99,7 @@ namespace ZenroFen.Model
                                                 new PrivateKeyAuthenticationMethod(LaserInfo.UserName, new PrivateKeyFile[] { privateKeyFile }));
                 connectionInfo.Timeout = new TimeSpan(0, 0, 1);
 
+                sftpc?.Dispose();
                 sftpc = new SftpClient(connectionInfo);
                 sftpc.HostKeyReceived += LocalHostKeyReceived;
                 sftpc.OperationTimeout = new TimeSpan(0, 0, 2);
@@ -121,9 +125,16 @@ namespace ZenroFen.Model
                 var host3 = e.HostKeyName;
                 var host4 = e.KeyLength;
                 var host5 = e.CanTrust;
+                string hostKey = Convert.ToBase64String(e.HostKey);
+                e.CanTrust = knownHostKeys.GetOrAdd(LaserInfo.Id, hostKey) == hostKey;
+                if (!e.CanTrust)
+                {
+                    logger.Error(PrependHostInfo($"SftpTransfer host key {host3} differs from the one this device presented before; connection refused."));
+                }
             }
             catch (System.Exception ex1)
             {
+                e.CanTrust = false;
                 logger.Error(PrependHostInfo(ex1));
             }
         }
@@ -149,6 +160,7 @@ namespace ZenroFen.Model
                 {
                     sftpc.ConnectionInfo.Timeout = new TimeSpan(0);
                     sftpc.Disconnect();
+                    sftpc.Dispose();
                 }
             }
             catch (System.Exception ex1)
