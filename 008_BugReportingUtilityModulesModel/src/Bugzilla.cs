@@ -162,23 +162,30 @@ namespace BugReportingUtilityModules.Model
     
             logger.Info($"Creating Bug Report: "+createRequest.summary);
 
-            int id = UtilityMethods.Retry(() =>
+            int id, getId;
+            try
             {
-                return bugzillaServerInterface.Create(createRequest);
-            }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Create (IsBugzillaServerAvailable)");
+                id = UtilityMethods.Retry(() =>
+                {
+                    return bugzillaServerInterface.Create(createRequest);
+                }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Create (IsBugzillaServerAvailable)");
 
-            logger.Info($"Bug Report Created: {createRequest.summary}: Bug: {id}");
-            JSONDataContracts.Requests.GetRequest getRequest = new JSONDataContracts.Requests.GetRequest();
-            getRequest.ids = new int[] { id };
-            getRequest.permissive = 0;
-            int getId = UtilityMethods.Retry(() =>
+                logger.Info($"Bug Report Created: {createRequest.summary}: Bug: {id}");
+                JSONDataContracts.Requests.GetRequest getRequest = new JSONDataContracts.Requests.GetRequest();
+                getRequest.ids = new int[] { id };
+                getRequest.permissive = 0;
+                getId = UtilityMethods.Retry(() =>
+                {
+                    return bugzillaServerInterface.Get(getRequest);
+                }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Get (IsBugzillaServerAvailable)");
+            }
+            finally
             {
-                return bugzillaServerInterface.Get(getRequest);
-            }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Get (IsBugzillaServerAvailable)");
-            UtilityMethods.RetryVoid(() =>
-            {
-                bugzillaServerInterface.Logout();
-            }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Logout (Create Entry)");
+                UtilityMethods.RetryVoid(() =>
+                {
+                    bugzillaServerInterface.Logout();
+                }, RETRY_ATTEMPTS, RETRY_DELAY_MS, "Bugzilla Logout (Create Entry)");
+            }
             if (id != getId)
             {
                 throw new Exception("ID from Create not found");
@@ -273,7 +280,7 @@ namespace BugReportingUtilityModules.Model
         private byte[] GetFileBytes(string fileName)
         {
             byte[] array;
-            using (FileStream inStream = new FileStream(fileName, FileMode.Open))
+            using (FileStream inStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (BinaryReader binReader = new BinaryReader(inStream))
                 {

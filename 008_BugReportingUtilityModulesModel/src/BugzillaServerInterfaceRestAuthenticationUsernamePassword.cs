@@ -3,7 +3,7 @@ namespace BugReportingUtilityModules.Model
     public class BugzillaServerInterfaceRestAuthenticationUsernamePassword : BugzillaServerInterfaceRestAuthentication
     {
         private const string userName = @"bugzilla.user@tracker.example";
-        private const string password = @"<BUGZILLA_PASSWORD>";
+        private static readonly string password = System.Environment.GetEnvironmentVariable("BUGZILLA_PASSWORD");
         public override string ToString()
         {
             return $"login={userName}&password={password}";

@@ -56,8 +56,8 @@ namespace BugReportingUtilityModules.Model
 
                 LoginRequest loginRequest = new LoginRequest();
 
-                proxy = XmlRpcProxyGen.Create<BugzillaRPC>(); loginRequest.login = @"BugReporter@veldalio.example";
-                loginRequest.password = @"<BUGZILLA_XMLRPC_PASSWORD>";
+                proxy = XmlRpcProxyGen.Create<BugzillaRPC>(); loginRequest.login = Environment.GetEnvironmentVariable("BUGZILLA_XMLRPC_LOGIN");
+                loginRequest.password = Environment.GetEnvironmentVariable("BUGZILLA_XMLRPC_PASSWORD");
                 savedTimeOut = proxy.Timeout;
                 proxy.Timeout = 5000;
 
@@ -170,7 +170,7 @@ namespace BugReportingUtilityModules.Model
 
                 getResponse = proxy.BugGet(getRequest);
                 LogDuration(logMessage, started);
-                return getResponse.bugs[0].id;
+                return getResponse?.bugs?.Length > 0 ? getResponse.bugs[0].id : -1;
             }
             catch (Exception ex)
             {
