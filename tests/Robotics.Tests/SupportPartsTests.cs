@@ -102,8 +102,11 @@ namespace Robotics.Tests
             {
                 new Row { Name = "b", Rank = 1 }, new Row { Name = "c", Rank = 3 }, new Row { Name = "a", Rank = 2 }
             };
+            var resets = 0;
+            list.ListChanged += (s, e) => resets += e.ListChangedType == ListChangedType.Reset ? 1 : 0;
             list.Sort("Name", ListSortDirection.Ascending);
             Assert.Equal("abc", list[0].Name + list[1].Name + list[2].Name);
+            Assert.Equal(1, resets);
 
             list.AddTranslatableEntry("Column", TypeDescriptor.GetProperties(typeof(Row)).Find("Rank", false));
             ((IBindingList)list).ApplySort(TypeDescriptor.CreateProperty(typeof(Row), "Name", typeof(string)), ListSortDirection.Descending);

@@ -104,7 +104,7 @@ namespace FirmwareUpdateUtilities
             sortDirection = direction;
            
             // The cast holds because the parameterless BindingList constructor keeps items in a
-            // List<T>. Sorting it directly raises no ListChanged notification from this method.
+            // List<T>. Sorting it directly raises no ListChanged notification, so a Reset follows.
             List<T> items = (List<T>)Items;
 
             items.Sort((lhs, rhs) =>
@@ -140,6 +140,8 @@ namespace FirmwareUpdateUtilities
                     return 0;
                 }
             });
+
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
 
         #endregion
