@@ -44,6 +44,10 @@ namespace Robotics.Tests
             Assert.True(new CanonicalVersionNumber(false, "1.2") < new CanonicalVersionNumber(false, "1.2.0.3"));
             Assert.True(new CanonicalVersionNumber(false, "3.10") > new CanonicalVersionNumber(false, "3.9"));
             Assert.Equal(new List<int> { 1, 2, 0, 0 }, revision.Truncated.VersionNumbers);
+
+            // Equal versions hash alike, trailing zeros or not.
+            Assert.Equal(new CanonicalVersionNumber(false, "1.2").GetHashCode(), new CanonicalVersionNumber(false, "1.2").GetHashCode());
+            Assert.Equal(new CanonicalVersionNumber(false, "1.2").GetHashCode(), new CanonicalVersionNumber(false, "1.2.0.0.0").GetHashCode());
         }
 
         [Fact]
@@ -72,6 +76,7 @@ namespace Robotics.Tests
             Assert.True(older < customer);
             Assert.False(kernel == infrastructure);
             Assert.Equal(customer, new ControllerVersionInfo("control and respond", "other part", "4.1.0", false));
+            Assert.Equal(customer.GetHashCode(), new ControllerVersionInfo("control and respond", "other part", "4.1.0.0.0", false).GetHashCode());
             Assert.True(new ControllerVersionInfo().DefaultConstructed);
 
             var sorted = new List<ControllerVersionInfo> { older, customer, engineering };

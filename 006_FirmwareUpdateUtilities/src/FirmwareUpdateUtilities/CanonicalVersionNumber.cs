@@ -27,7 +27,7 @@ namespace FirmwareUpdateUtilities
 
         /// <summary>
         /// Per-slot moduli for GenerateHash; each reduced slot is then scaled by 2,500,000, 25,000,
-        /// 250 and 1.
+        /// 250 and 1, so a window of zeros hashes to 0.
         /// </summary>
         const int MajorModulo = 100;
         const int MinorModulo = 100;
@@ -674,8 +674,8 @@ namespace FirmwareUpdateUtilities
             // Window 0 holds the first three version numbers plus dashNumber in its last slot.
             // Window k holds indices 4k-1 to 4k+2, so windows never overlap. finished turns true
             // at the first index past the list, and unfilled slots stay zero. Example: [1,2,3]
-            // with dashNumber 4 gives 2,500,000*2 + 25,000*3 + 250*4 + 5 = 5,076,005. With
-            // non-negative entries a window never exceeds 252,525,250.
+            // with dashNumber 4 gives 2,500,000*1 + 25,000*2 + 250*3 + 4 = 2,550,754. With
+            // non-negative entries a window never exceeds 249,999,999.
             finished = false;
 
             int hash;
@@ -706,10 +706,10 @@ namespace FirmwareUpdateUtilities
                 entries[HashWindowSize - 1] = dashNumber;
             }
 
-            int a = 2500000 * (1 + entries[0] % MajorModulo);
-            int b = 25000 * (1 + entries[1] % MinorModulo);
-            int c = 250 * (1 + entries[2] % RevisionModulo);
-            int d = 1 + entries[3] % BuildModulo;
+            int a = 2500000 * (entries[0] % MajorModulo);
+            int b = 25000 * (entries[1] % MinorModulo);
+            int c = 250 * (entries[2] % RevisionModulo);
+            int d = entries[3] % BuildModulo;
 
             hash = a + b + c + d;
 
@@ -717,8 +717,7 @@ namespace FirmwareUpdateUtilities
         }
  
         /// <summary>
-        /// XORs windows until one runs past the list. Only the first revision number takes part,
-        /// and the result is also XORed with the base class hash.
+        /// XORs windows until one runs past the list. Only the first revision number takes part.
         /// </summary>
         public override int GetHashCode()
         {
@@ -732,7 +731,7 @@ namespace FirmwareUpdateUtilities
                 hash ^= GenerateHash(versionNumbers, revisionNumber, iteration++, out finished);
             }
 
-            return base.GetHashCode() ^ hash;
+            return hash;
         }
         #endregion
 

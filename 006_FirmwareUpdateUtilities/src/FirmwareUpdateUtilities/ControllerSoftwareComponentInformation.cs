@@ -54,7 +54,7 @@ namespace FirmwareUpdateUtilities
 
         public override int GetHashCode()
         {
-            return ((int)ComponentType << 24) ^ (VersionNumberCanonical == null ? 0 : VersionNumberCanonical.ToString().GetHashCode());
+            return ((int)ComponentType << 24) ^ (VersionNumberCanonical == null ? 0 : VersionNumberCanonical.GetHashCode());
         }
     }
 }
