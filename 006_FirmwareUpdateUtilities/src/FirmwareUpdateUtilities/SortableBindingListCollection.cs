@@ -149,10 +149,11 @@ namespace FirmwareUpdateUtilities
         #region RemoveSortCore
 
         /// <summary>
-        /// Clears only the sort property and direction; the current item order stays.
+        /// Clears the sorted flag, the sort property and direction; the current item order stays.
         /// </summary>
         protected override void RemoveSortCore()
         {
+            this.isSorted = false;
             this.sortDirection = ListSortDirection.Ascending;
             this.sortProperty = null;
         }
