@@ -312,16 +312,16 @@ namespace FirmwareUpdateUtilities
     #region public class ControllerVersionInfoComparer : Comparer<ControllerVersionInfo>
 
     /// <summary>
-    /// Ascending comparer based on ControllerVersionInfo.CompareTo; a null entry compares as greater.
+    /// Ascending comparer based on ControllerVersionInfo.CompareTo; a null entry compares as less.
     /// </summary>
     public class ControllerVersionInfoComparer : Comparer<ControllerVersionInfo>
     { 
         /// <summary>
-        /// Returns 1 whenever either argument is null, including when both are.
+        /// A null entry comes first; two nulls compare as equal.
         /// </summary>
         public override int Compare(ControllerVersionInfo x, ControllerVersionInfo y)
         {
-            int compare = 1;
+            int compare = x == null ? (y == null ? 0 : -1) : 1;
 
             if (x != null && y != null)
             {
@@ -340,11 +340,11 @@ namespace FirmwareUpdateUtilities
     public class ControllerVersionInfoComparerDescending : Comparer<ControllerVersionInfo>
     { 
         /// <summary>
-        /// Returns -1 whenever either argument is null, including when both are.
+        /// A null entry comes last; two nulls compare as equal.
         /// </summary>
         public override int Compare(ControllerVersionInfo x, ControllerVersionInfo y)
         {
-            int compare = -1;
+            int compare = y == null ? (x == null ? 0 : -1) : 1;
 
             if(x != null && y != null)
             {
