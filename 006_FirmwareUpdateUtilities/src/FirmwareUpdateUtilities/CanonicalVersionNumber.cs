@@ -737,8 +737,8 @@ namespace FirmwareUpdateUtilities
 
         #region null equals(false) check
         /// <summary>
-        /// Two nulls count as equal and a single null as unequal. Because &gt; and &lt; negate
-        /// &lt;= and &gt;=, both &gt; and &lt; return true when exactly one operand is null.
+        /// Two nulls count as equal and a single null as unequal. &gt; and &lt; negate &lt;= and
+        /// &gt;=, and with exactly one null operand they put the null below the other version.
         /// </summary>
         static private bool NullEqualsCheck(
             CanonicalVersionNumber  oper1, 
@@ -784,12 +784,12 @@ namespace FirmwareUpdateUtilities
 
         public static bool operator >(CanonicalVersionNumber oper1, CanonicalVersionNumber oper2)
         {
-            return !(oper1 <= oper2);
+            return !(oper1 <= oper2) && (object)oper1 != null;
         }
 
         public static bool operator <(CanonicalVersionNumber oper1, CanonicalVersionNumber oper2)
         {
-            return !(oper1 >= oper2);
+            return !(oper1 >= oper2) && (object)oper2 != null;
         }
 
         /// <summary>

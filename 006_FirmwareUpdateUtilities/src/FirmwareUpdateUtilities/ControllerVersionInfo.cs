@@ -250,8 +250,8 @@ namespace FirmwareUpdateUtilities
         #region static bool NullEqualsCheck(ControllerVersionInfo oper1, ControllerVersionInfo oper2, Func<ControllerVersionInfo,  ControllerVersionInfo, bool> funct)
 
         /// <summary>
-        /// Same null rule as in CanonicalVersionNumber: with exactly one null operand, both &gt;
-        /// and &lt; return true.
+        /// Same null rule as in CanonicalVersionNumber: with exactly one null operand, &gt; and
+        /// &lt; put the null below the other.
         /// </summary>
         static private bool NullEqualsCheck(
             ControllerVersionInfo  oper1,
@@ -296,12 +296,12 @@ namespace FirmwareUpdateUtilities
 
         public static bool operator >(ControllerVersionInfo oper1, ControllerVersionInfo oper2)
         {
-            return !(oper1 <= oper2);
+            return !(oper1 <= oper2) && (object)oper1 != null;
         }
 
         public static bool operator <(ControllerVersionInfo oper1, ControllerVersionInfo oper2)
         {
-            return !(oper1 >= oper2);
+            return !(oper1 >= oper2) && (object)oper2 != null;
         }
 
         #endregion
