@@ -363,7 +363,10 @@ namespace FirmwareUpdateUtilities
                         sb.Append('.').Append(evrariaSpecialField);
                     }
 
-                    sb.Append('.').Append(architecture);
+                    if (architecture != null)
+                    {
+                        sb.Append('.').Append(architecture);
+                    }
                     constructedOriginal = sb.ToString();
                 }
 
@@ -375,11 +378,12 @@ namespace FirmwareUpdateUtilities
         #region private bool TestEquality
 
         /// <summary>
-        /// Culture-sensitive comparison of the rebuilt name with the input.
+        /// Culture-sensitive comparison of the rebuilt name with the input, whose ".rpm" extension
+        /// the rebuilt name lacks.
         /// </summary>
         private bool TestEquality
         {
-            get { return string.Compare(ConstructedOriginal, versionOriginal) == 0; }
+            get { return string.Compare(ConstructedOriginal, versionOriginal) == 0 || string.Compare(ConstructedOriginal + ".rpm", versionOriginal, StringComparison.InvariantCultureIgnoreCase) == 0; }
         }
         #endregion
 
