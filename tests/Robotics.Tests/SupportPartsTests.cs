@@ -44,6 +44,10 @@ namespace Robotics.Tests
             Assert.True(new CanonicalVersionNumber(false, "1.2") < new CanonicalVersionNumber(false, "1.2.0.3"));
             Assert.True(new CanonicalVersionNumber(false, "3.10") > new CanonicalVersionNumber(false, "3.9"));
             Assert.Equal(new List<int> { 1, 2, 0, 0 }, revision.Truncated.VersionNumbers);
+
+            // Equal versions hash alike, trailing zeros or not.
+            Assert.Equal(new CanonicalVersionNumber(false, "1.2").GetHashCode(), new CanonicalVersionNumber(false, "1.2").GetHashCode());
+            Assert.Equal(new CanonicalVersionNumber(false, "1.2").GetHashCode(), new CanonicalVersionNumber(false, "1.2.0.0.0").GetHashCode());
         }
 
         [Fact]
@@ -72,6 +76,7 @@ namespace Robotics.Tests
             Assert.True(older < customer);
             Assert.False(kernel == infrastructure);
             Assert.Equal(customer, new ControllerVersionInfo("control and respond", "other part", "4.1.0", false));
+            Assert.Equal(customer.GetHashCode(), new ControllerVersionInfo("control and respond", "other part", "4.1.0.0.0", false).GetHashCode());
             Assert.True(new ControllerVersionInfo().DefaultConstructed);
 
             var sorted = new List<ControllerVersionInfo> { older, customer, engineering };
@@ -102,8 +107,11 @@ namespace Robotics.Tests
             {
                 new Row { Name = "b", Rank = 1 }, new Row { Name = "c", Rank = 3 }, new Row { Name = "a", Rank = 2 }
             };
+            var resets = 0;
+            list.ListChanged += (s, e) => resets += e.ListChangedType == ListChangedType.Reset ? 1 : 0;
             list.Sort("Name", ListSortDirection.Ascending);
             Assert.Equal("abc", list[0].Name + list[1].Name + list[2].Name);
+            Assert.Equal(1, resets);
 
             list.AddTranslatableEntry("Column", TypeDescriptor.GetProperties(typeof(Row)).Find("Rank", false));
             ((IBindingList)list).ApplySort(TypeDescriptor.CreateProperty(typeof(Row), "Name", typeof(string)), ListSortDirection.Descending);
