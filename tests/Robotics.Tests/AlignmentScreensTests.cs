@@ -214,6 +214,12 @@ namespace Robotics.Tests
             Assert.Equal(((DetectorComponentResults)edge.ComponentResults).CalculatedMetric.ToString("0.###"), detectors.Rows[0].Cells["metricColumn3"].Value);
             Assert.Equal(edge.ComponentResults.ComponentExecutionTimeMs, detectors.Rows[0].Cells["timeColumn3"].Value);
             Assert.Equal(1, Get<DataGridView>(editor, "metricsGrid").Rows[0].Cells[0].Value);
+
+            // Without a destination transform the editor still opens, titled by the object's name.
+            editor.Close();
+            ao.DestinationTransform = -1;
+            Open();
+            Assert.Equal("ao_Transform Results", Get<GroupBox>(editor, "evrariaGroupBox1").Text);
         }
 
         [Fact]
