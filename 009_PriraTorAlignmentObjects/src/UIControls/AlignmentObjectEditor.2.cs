@@ -183,7 +183,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
                         string.Join(",", duplicate.InputComponents.Select(ip => ip?.Name).ToList()),
                         "A",
-                        duplicate.AlignmentComponentStatus,
+                        (duplicate.ComponentResults as DetectorComponentResults)?.ResultPoseToString(),
                         duplicate.ComponentResults?.ComponentExecutionTimeMs,
                         (((DetectorComponent)duplicate).ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###"));
                 }
