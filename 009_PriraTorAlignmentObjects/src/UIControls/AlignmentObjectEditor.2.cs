@@ -90,6 +90,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         UpdateDetector(component as DetectorComponent, rowIndex);
                     }
                 }
+                acEditor.Dispose();
 
                 // Other grids show this component's name as an input, so every grid is rebuilt
                 // after any edit.
@@ -247,6 +248,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // closed.
                 detailsWindow.FormClosed += MetricWindow_FormClosed;
                 detailsWindow.ShowDialog(this);
+                detailsWindow.Dispose();
             }
         }
 
@@ -451,6 +453,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // The editor may return a different instance, so the grid row and the model use its
             // result.
             component = acEditor.AlignmentComponent;
+            acEditor.Dispose();
             if (grid == sensorsGrid)
             {
                 alignmentObject.AddComponent(component as SensorComponent);
