@@ -36,7 +36,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         // name, Guid, tool, time. The 1x1 bitmap fills the marker column that
                         // HighlightRows later sets to an arrow. The time stays empty while
                         // ComponentResults is null.
-                        grid.Rows.Insert(rowIndex, new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
+                        grid.Rows.Insert(rowIndex, blankMarker, GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                             component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
                             component.ComponentResults?.ComponentExecutionTimeMs);
 
@@ -46,7 +46,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                     }
                     else if (grid == operatorsGrid)
                     {
-                        grid.Rows.Insert(rowIndex, new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
+                        grid.Rows.Insert(rowIndex, blankMarker, GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                             component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
                             string.Join(",", component.InputComponents.Select(ip => ip?.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
 
@@ -58,7 +58,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         // Detector columns run: marker, status, name, Guid, tool, inputs, "A",
                         // result pose, time, metric. "0.###" keeps at most three decimals, e.g.
                         // 0.91234 shows as "0.912" and 2 as "2".
-                        grid.Rows.Insert(rowIndex, new Bitmap(1, 1), GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
+                        grid.Rows.Insert(rowIndex, blankMarker, GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
                             detectorComponent.Guid, DescriptionLocalizedML.GetLocalizedDescription(detectorComponent.Tool),
                             string.Join(",", detectorComponent.InputComponents.Select(ip => ip?.Name).ToList()),
                             "A",
@@ -167,19 +167,19 @@ namespace PriraTor.AlignmentObjects.UIControls
                 duplicate.Parent = alignmentObject;
                 if (grid == sensorsGrid)
                 {
-                    grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
+                    grid.Rows.Add(blankMarker, GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
                          duplicate.ComponentResults?.ComponentExecutionTimeMs);
                 }
                 else if (grid == operatorsGrid)
                 {
-                    operatorsGrid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
+                    operatorsGrid.Rows.Add(blankMarker, GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
                         string.Join(",", duplicate.InputComponents.Select(ip => ip?.Name).ToList()), duplicate.ComponentResults?.ComponentExecutionTimeMs);
                 }
                 else if (grid == detectorsGrid)
                 {
-                    detectorsGrid.Rows.Add(new Bitmap(1, 1),
+                    detectorsGrid.Rows.Add(blankMarker,
                         GetComponentStatusIcon(duplicate.AlignmentComponentStatus), duplicate.Name,
                         duplicate.Guid, DescriptionLocalizedML.GetLocalizedDescription(duplicate.Tool),
                         string.Join(",", duplicate.InputComponents.Select(ip => ip?.Name).ToList()),
@@ -303,7 +303,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 {
                     row.DefaultCellStyle.BackColor = Color.White;
                     row.DefaultCellStyle.SelectionBackColor = Color.White;
-                    row.Cells[0].Value = new Bitmap(1, 1);
+                    row.Cells[0].Value = blankMarker;
                 }
             }
         }
@@ -457,14 +457,14 @@ namespace PriraTor.AlignmentObjects.UIControls
             if (grid == sensorsGrid)
             {
                 alignmentObject.AddComponent(component as SensorComponent);
-                grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
+                grid.Rows.Add(blankMarker, GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                         component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
                         component.ComponentResults?.ComponentExecutionTimeMs);
             }
             else if (grid == operatorsGrid)
             {
                 alignmentObject.AddComponent(component);
-                grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
+                grid.Rows.Add(blankMarker, GetComponentStatusIcon(component.AlignmentComponentStatus), component.Name,
                         component.Guid, DescriptionLocalizedML.GetLocalizedDescription(component.Tool),
                         string.Join(",", component.InputComponents.Select(ip => ip?.Name).ToList()), component.ComponentResults?.ComponentExecutionTimeMs);
             }
@@ -472,7 +472,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             {
                 var detectorComponent = component as DetectorComponent;
                 alignmentObject.AddComponent(detectorComponent);
-                grid.Rows.Add(new Bitmap(1, 1), GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
+                grid.Rows.Add(blankMarker, GetComponentStatusIcon(detectorComponent.AlignmentComponentStatus), detectorComponent.Name,
                         detectorComponent.Guid, DescriptionLocalizedML.GetLocalizedDescription(detectorComponent.Tool),
                         string.Join(",", detectorComponent.InputComponents.Select(ip => ip?.Name).ToList()),
                         "A",

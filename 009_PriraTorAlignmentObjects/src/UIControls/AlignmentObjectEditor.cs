@@ -74,6 +74,11 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         const string transformSuffix = "_Transform";
 
+        /// <summary>
+        /// The blank image of the marker column, one for every row: the rows are rebuilt often.
+        /// </summary>
+        static readonly Bitmap blankMarker = new Bitmap(1, 1);
+
 
         #endregion
         bool isSensorMinimized;
@@ -605,7 +610,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // Cell order must match the designer column order: display, status, name, guid,
                 // tool, time. The 1x1 bitmap keeps the image column from showing its default
                 // missing-image icon. Time is null when the sensor has no results.
-                var rowIndex = this.sensorsGrid.Rows.Add(new object[] {new Bitmap(1,1), GetComponentStatusIcon(sensor.AlignmentComponentStatus), sensor.Name, sensor.Guid, sensor.Tool.GetLocalizedDescription() , sensor.ComponentResults?.ComponentExecutionTimeMs });
+                var rowIndex = this.sensorsGrid.Rows.Add(new object[] {blankMarker, GetComponentStatusIcon(sensor.AlignmentComponentStatus), sensor.Name, sensor.Guid, sensor.Tool.GetLocalizedDescription() , sensor.ComponentResults?.ComponentExecutionTimeMs });
                 // Sensors listed in aOSensors but not contained in Sensors are drawn grey,
                 // including when selected.
                 if (!this.AlignmentObject.Sensors.Contains(sensor))
@@ -628,7 +633,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // Cell order is display, status, name, guid, tool, inputs, time. Inputs are the
                 // comma-joined names of the non-null input components, or an empty string when
                 // there are none.
-                var rowIndex = this.operatorsGrid.Rows.Add(new object[] { new Bitmap(1,1), GetComponentStatusIcon(op.AlignmentComponentStatus), op.Name, op.Guid, op.Tool.GetLocalizedDescription(), string.Join(",", op.InputComponents.Where(ip => ip != null).Select(ip => ip.Name).ToList()), op.ComponentResults?.ComponentExecutionTimeMs });
+                var rowIndex = this.operatorsGrid.Rows.Add(new object[] { blankMarker, GetComponentStatusIcon(op.AlignmentComponentStatus), op.Name, op.Guid, op.Tool.GetLocalizedDescription(), string.Join(",", op.InputComponents.Where(ip => ip != null).Select(ip => ip.Name).ToList()), op.ComponentResults?.ComponentExecutionTimeMs });
                 // Operators listed in aOOperators but not contained in Operators are drawn grey,
                 // including when selected.
                 if (!this.AlignmentObject.Operators.Contains(op))
@@ -651,7 +656,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // metric. Result and metric are null unless the results are
                 // DetectorComponentResults. The metric uses "0.###", so 1.23456 becomes "1.235"
                 // and 2 becomes "2".
-                this.detectorsGrid.Rows.Add(new object[] { new Bitmap(1, 1), GetComponentStatusIcon(det.AlignmentComponentStatus), det.Name, det.Guid, det.Tool.GetLocalizedDescription(), string.Join(",", det.InputComponents.Where(ip => ip != null).Select(ip => ip.Name).ToList()), "A", (det.ComponentResults as DetectorComponentResults)?.ResultPoseToString(), det.ComponentResults?.ComponentExecutionTimeMs, (det.ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###") });
+                this.detectorsGrid.Rows.Add(new object[] { blankMarker, GetComponentStatusIcon(det.AlignmentComponentStatus), det.Name, det.Guid, det.Tool.GetLocalizedDescription(), string.Join(",", det.InputComponents.Where(ip => ip != null).Select(ip => ip.Name).ToList()), "A", (det.ComponentResults as DetectorComponentResults)?.ResultPoseToString(), det.ComponentResults?.ComponentExecutionTimeMs, (det.ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###") });
             }
         }
 
