@@ -674,6 +674,8 @@ namespace PriraTor.AlignmentObjects.UIControls
             {
                 components.Dispose();
             }
+            if (disposing && alignmentObject != null)
+                alignmentObject.ImageDatabaseConfig.DatabasePathChanged -= _configPathChanged;
             base.Dispose(disposing);
         }
     }

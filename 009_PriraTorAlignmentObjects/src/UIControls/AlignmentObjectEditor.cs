@@ -108,6 +108,7 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         bool _isUiReady;       // set true in Load after eCopier redraw so setters run
         bool _isClosing;       // set true when user asks to close
+        Action<string> _configPathChanged;   // removed at Dispose
 
         int rowIndexFromMouseDown;
         int rowIndexOfItemUnderMouseToDrop;
@@ -244,13 +245,14 @@ namespace PriraTor.AlignmentObjects.UIControls
                 this.detectorsGrid.DragLeave += (s, e) => this.scrollManager.StopScrolling(this.detectorsGrid);
                 // The path may change on another thread. Once the handle exists the label update
                 // is posted to the UI thread. Before that it runs directly on the caller's thread.
-                this.alignmentObject.ImageDatabaseConfig.DatabasePathChanged += (path) =>
+                this._configPathChanged = (path) =>
                 {
                     if (this.IsHandleCreated && this.InvokeRequired)
                         this.BeginInvoke(new Action(() => SetCurrentDbLabel(path)));
                     else
                         SetCurrentDbLabel(path);
                 };
+                this.alignmentObject.ImageDatabaseConfig.DatabasePathChanged += this._configPathChanged;
             }
             else
             {
