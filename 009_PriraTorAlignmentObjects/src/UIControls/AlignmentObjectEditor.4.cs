@@ -622,6 +622,8 @@ namespace PriraTor.AlignmentObjects.UIControls
             }
         }
 
+        private ToolTip _currentDbToolTip;   // one for the label, disposed with components
+
         private void SetCurrentDbLabel(string fullPath)
         {
             lbl_currentDatabase.AutoEllipsis = true;
@@ -632,7 +634,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // Tag for copying.
             lbl_currentDatabase.Tag = fullPath;
             lbl_currentDatabase.Text = $"Current Database: {(string.IsNullOrWhiteSpace(fullPath) ? "(none)" : fullPath)}";
-            new ToolTip().SetToolTip(lbl_currentDatabase, fullPath);
+            (_currentDbToolTip ??= new ToolTip(components)).SetToolTip(lbl_currentDatabase, fullPath);
         }
 
         private void copyFullPathToolStripMenuItem_Click(object sender, EventArgs e)
