@@ -567,8 +567,10 @@ namespace PriraTor.AlignmentObjects.UIControls
                         continue;
                     }
 
-                    // Unlike RunForCurrentEntryAsync, this does not take _runLock.
-                    await RunCompleteAsync(token);
+                    // Like RunForCurrentEntryAsync, this takes _runLock, so no other run overlaps it.
+                    await _runLock.WaitAsync(token);
+                    try { await RunCompleteAsync(token); }
+                    finally { _runLock.Release(); }
 
                     ImageDatabaseStripControl.GroupRunStatus status =
                         alignmentObject.AlignmentStatus == AlignmentStatus.Pass
