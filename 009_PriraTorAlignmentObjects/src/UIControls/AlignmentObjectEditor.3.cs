@@ -282,8 +282,10 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
             }
             catch (OperationCanceledException) { }
-            catch (Exception)
+            catch (Exception ex)
             {
+                imageDatabaseStripControl.SetGroupStatus(ts.Value, ImageDatabaseStripControl.GroupRunStatus.Fail);
+                MessageBox.Show(ex.Message, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         public void AddNewRunData(RunData newRunData)
@@ -827,7 +829,10 @@ namespace PriraTor.AlignmentObjects.UIControls
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 
