@@ -567,8 +567,10 @@ namespace PriraTor.AlignmentObjects.UIControls
                         continue;
                     }
 
-                    // Unlike RunForCurrentEntryAsync, this does not take _runLock.
-                    await RunCompleteAsync(token);
+                    // Like RunForCurrentEntryAsync, this takes _runLock, so no other run overlaps it.
+                    await _runLock.WaitAsync(token);
+                    try { await RunCompleteAsync(token); }
+                    finally { _runLock.Release(); }
 
                     ImageDatabaseStripControl.GroupRunStatus status =
                         alignmentObject.AlignmentStatus == AlignmentStatus.Pass
@@ -622,6 +624,8 @@ namespace PriraTor.AlignmentObjects.UIControls
             }
         }
 
+        private ToolTip _currentDbToolTip;   // one for the label, disposed with components
+
         private void SetCurrentDbLabel(string fullPath)
         {
             lbl_currentDatabase.AutoEllipsis = true;
@@ -632,7 +636,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // Tag for copying.
             lbl_currentDatabase.Tag = fullPath;
             lbl_currentDatabase.Text = $"Current Database: {(string.IsNullOrWhiteSpace(fullPath) ? "(none)" : fullPath)}";
-            new ToolTip().SetToolTip(lbl_currentDatabase, fullPath);
+            (_currentDbToolTip ??= new ToolTip(components)).SetToolTip(lbl_currentDatabase, fullPath);
         }
 
         private void copyFullPathToolStripMenuItem_Click(object sender, EventArgs e)
@@ -674,6 +678,8 @@ namespace PriraTor.AlignmentObjects.UIControls
             {
                 components.Dispose();
             }
+            if (disposing && alignmentObject != null)
+                alignmentObject.ImageDatabaseConfig.DatabasePathChanged -= _configPathChanged;
             base.Dispose(disposing);
         }
     }
