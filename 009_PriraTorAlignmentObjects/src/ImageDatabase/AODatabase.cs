@@ -483,12 +483,13 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                             // batch is written within about 0.5 s.
                             if (DateTime.UtcNow >= lastWrite && batch.Count > 0)
                             {
-                                // None means no entry has been checked on this connection yet, so
-                                // check now.
-                                if (diskStatus == DiskSpaceGuard.DiskStatus.None)
-                                    diskStatus = DiskSpaceGuard.CanWrite(this.DbFilePath);
+                                // Checked again on each pass: the last entry taken may have found
+                                // the disk full while the entries before it wait in the batch.
+                                diskStatus = DiskSpaceGuard.CanWrite(this.DbFilePath);
                                 // On Full the batch is kept and this branch retries on every pass,
-                                // so the warning repeats only through the flag.
+                                // so the warning repeats only through the flag. Once the queue is
+                                // completed nothing more comes, so the batch is dropped, as an
+                                // entry taken on a full disk is.
                                 if (diskStatus != DiskSpaceGuard.DiskStatus.Full)
                                 {
                                     Flush(col, batch);
@@ -501,6 +502,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                                         break; // close this connection and outer loop will reopen
                                     }
                                 }
+                                else if (_queue.IsCompleted)
+                                    batch.Clear();
                                 if (diskStatus == DiskSpaceGuard.DiskStatus.Warning && !alreadyWarnedDiskWarning)
                                 {
                                     alreadyWarnedDiskWarning = WarnUser(diskStatus, this.DbFilePath, alreadyWarnedDiskWarning, alreadyWarnedDiskFull);
