@@ -558,9 +558,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
         // — call this right after you create your AODatabase on app/EVRARIAFile load:
         public void StartBackgroundWriter()
         {
-            // A task that has already ended still counts as running, so only a Stop call allows a
-            // new writer.
-            if (_writerTask != null) return; // <- guarantees single consumer
+            // A writer that has ended, e.g. faulted by a failed insert, is replaced by a new one.
+            if (_writerTask != null && !_writerTask.IsCompleted) return; // <- guarantees single consumer
 
             _cts = new CancellationTokenSource();
             _writerTask = Task.Run(() => WriterLoop(_cts.Token));
