@@ -534,6 +534,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                             var check = CheckSizeLimitAndRotateIfNeeded();
                             if (check) rotateNow = true;
                         }
+                        else
+                            batch.Clear(); // only a stop gets here: on a full disk the leftovers are dropped
                         if (diskStatus == DiskSpaceGuard.DiskStatus.Warning && !alreadyWarnedDiskWarning)
                         {
                             alreadyWarnedDiskWarning = WarnUser(diskStatus, this.DbFilePath, alreadyWarnedDiskWarning, alreadyWarnedDiskFull);
@@ -574,9 +576,9 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             _cts?.Cancel();
             try
             {
-                // If the writer does not end within two seconds it keeps running, but the
-                // reference is dropped and the token disposed, so a second writer can start.
-                _writerTask.Wait(TimeSpan.FromSeconds(2));
+                // The writer ends after writing what it holds, so no second writer can start beside
+                // it on the same queue and file.
+                _writerTask.Wait();
             }
             catch { /* tolerate */ }
             finally
