@@ -130,6 +130,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             if (!File.Exists(DbFilePath))
                 throw new FileNotFoundException("Database file not found: " + DbFilePath);
 
+            // If a writer or a previous process just closed the file, give the FS a moment to release.
+            WaitForExclusiveAccess(DbFilePath, TimeSpan.FromSeconds(3));
             // Belt & suspenders: verify exclusive access (no other process/handle)
             if (!TryProbeExclusiveAccess(DbFilePath, out var probeEx))
                 throw new FileLoadException("Database file may be in use: " + DbFilePath);
@@ -138,8 +140,6 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             // the same file without taking it.
             using (AcquirePathLease(DbFilePath)) // serialize all DB I/O to this file
             {
-                // Optional: if a previous process just exited, give the FS a moment to release.
-                WaitForExclusiveAccess(DbFilePath, TimeSpan.FromSeconds(3));
                 using (var db = new LiteDatabase(DbFilePath))
                 {
                     var col = db.GetCollection<ImageGroupEntry>("entries");
