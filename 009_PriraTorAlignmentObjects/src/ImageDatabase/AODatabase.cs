@@ -130,6 +130,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             if (!File.Exists(DbFilePath))
                 throw new FileNotFoundException("Database file not found: " + DbFilePath);
 
+            // If a writer or a previous process just closed the file, give the FS a moment to release.
+            WaitForExclusiveAccess(DbFilePath, TimeSpan.FromSeconds(3));
             // Belt & suspenders: verify exclusive access (no other process/handle)
             if (!TryProbeExclusiveAccess(DbFilePath, out var probeEx))
                 throw new FileLoadException("Database file may be in use: " + DbFilePath);
@@ -138,8 +140,6 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             // the same file without taking it.
             using (AcquirePathLease(DbFilePath)) // serialize all DB I/O to this file
             {
-                // Optional: if a previous process just exited, give the FS a moment to release.
-                WaitForExclusiveAccess(DbFilePath, TimeSpan.FromSeconds(3));
                 using (var db = new LiteDatabase(DbFilePath))
                 {
                     var col = db.GetCollection<ImageGroupEntry>("entries");
@@ -483,12 +483,13 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                             // batch is written within about 0.5 s.
                             if (DateTime.UtcNow >= lastWrite && batch.Count > 0)
                             {
-                                // None means no entry has been checked on this connection yet, so
-                                // check now.
-                                if (diskStatus == DiskSpaceGuard.DiskStatus.None)
-                                    diskStatus = DiskSpaceGuard.CanWrite(this.DbFilePath);
+                                // Checked again on each pass: the last entry taken may have found
+                                // the disk full while the entries before it wait in the batch.
+                                diskStatus = DiskSpaceGuard.CanWrite(this.DbFilePath);
                                 // On Full the batch is kept and this branch retries on every pass,
-                                // so the warning repeats only through the flag.
+                                // so the warning repeats only through the flag. Once the queue is
+                                // completed nothing more comes, so the batch is dropped, as an
+                                // entry taken on a full disk is.
                                 if (diskStatus != DiskSpaceGuard.DiskStatus.Full)
                                 {
                                     Flush(col, batch);
@@ -501,6 +502,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                                         break; // close this connection and outer loop will reopen
                                     }
                                 }
+                                else if (_queue.IsCompleted)
+                                    batch.Clear();
                                 if (diskStatus == DiskSpaceGuard.DiskStatus.Warning && !alreadyWarnedDiskWarning)
                                 {
                                     alreadyWarnedDiskWarning = WarnUser(diskStatus, this.DbFilePath, alreadyWarnedDiskWarning, alreadyWarnedDiskFull);
@@ -531,6 +534,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                             var check = CheckSizeLimitAndRotateIfNeeded();
                             if (check) rotateNow = true;
                         }
+                        else
+                            batch.Clear(); // only a stop gets here: on a full disk the leftovers are dropped
                         if (diskStatus == DiskSpaceGuard.DiskStatus.Warning && !alreadyWarnedDiskWarning)
                         {
                             alreadyWarnedDiskWarning = WarnUser(diskStatus, this.DbFilePath, alreadyWarnedDiskWarning, alreadyWarnedDiskFull);
@@ -555,9 +560,8 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
         // — call this right after you create your AODatabase on app/EVRARIAFile load:
         public void StartBackgroundWriter()
         {
-            // A task that has already ended still counts as running, so only a Stop call allows a
-            // new writer.
-            if (_writerTask != null) return; // <- guarantees single consumer
+            // A writer that has ended, e.g. faulted by a failed insert, is replaced by a new one.
+            if (_writerTask != null && !_writerTask.IsCompleted) return; // <- guarantees single consumer
 
             _cts = new CancellationTokenSource();
             _writerTask = Task.Run(() => WriterLoop(_cts.Token));
@@ -572,9 +576,9 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             _cts?.Cancel();
             try
             {
-                // If the writer does not end within two seconds it keeps running, but the
-                // reference is dropped and the token disposed, so a second writer can start.
-                _writerTask.Wait(TimeSpan.FromSeconds(2));
+                // The writer ends after writing what it holds, so no second writer can start beside
+                // it on the same queue and file.
+                _writerTask.Wait();
             }
             catch { /* tolerate */ }
             finally
