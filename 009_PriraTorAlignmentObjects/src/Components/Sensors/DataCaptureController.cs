@@ -133,7 +133,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 // it is disposed.
                 Stop();
 
-                bool retVal = false;
+                bool retVal = true;
 
                 lock (cameraProcessLock)
                 {
@@ -494,13 +494,18 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             {
                                 newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
                             }
-                            // On failure the entry just enqueued is dequeued again; this removes
-                            // the oldest pending owner, which is this one only when it is the sole
-                            // entry.
+                            // On failure the entry just enqueued is taken out again; the owners
+                            // queued before it stay, in their order.
                             if (!camera.TriggerCapture())
                             {
                                 // remove from pending queue
-                                pendingCameraOwners.TryDequeue(out var _);
+                                lock (cameraProcessLock)
+                                {
+                                    for (int i = pendingCameraOwners.Count; i > 0 && pendingCameraOwners.TryDequeue(out var queued); i--)
+                                    {
+                                        if (!ReferenceEquals(queued, newOwner)) pendingCameraOwners.Enqueue(queued);
+                                    }
+                                }
                                 sensorCamera.ImageCaptureFailed(newOwner.ScanPackStartFrame, newOwner.ScanPackEndFrame, Resources.CameraIsNotInitialized);
                                 return;
                             }
@@ -674,8 +679,13 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         return;
                     }
 
-                    // remove the failed owner from the queue
-                    pendingCameraOwners.TryDequeue(out var _);
+                    // remove the failed owner from the queue, unless the capture callback took it
+                    // since it was peeked
+                    lock (cameraProcessLock)
+                    {
+                        if (!pendingCameraOwners.TryPeek(out var head) || !ReferenceEquals(head, pendingOwner)) continue;
+                        pendingCameraOwners.TryDequeue(out var _);
+                    }
 
                     // Copied into locals so the queued work item captures this owner and message
                     // rather than values the next loop pass replaces.
