@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using PriraTor.AlignmentObjects;
@@ -150,6 +151,25 @@ namespace Robotics.Tests
             Assert.Equal(new SizeF(448, 336), new SizeF(a.Width, a.Height));
             // Each frame's pattern moves by 8 pixels: the two sensors got successive frames.
             Assert.Equal(8, Math.Abs((sbyte)(a.BitmapByteArray[0] - b.BitmapByteArray[0])));
+        }
+
+        [Fact]
+        public void CameraCaptureFrameGivesTheFrameOrNullWhenNoneComes()
+        {
+            Assert.True(DataCaptureController.Instance.Initialize());
+            var camera = (CameraBase)typeof(DataCaptureController).GetField("camera", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DataCaptureController.Instance);
+
+            var frame = Task.Run(camera.CaptureFrame);
+            Assert.True(frame.Wait(5000));
+            Assert.Equal(new Size(448, 336), frame.Result.Size);
+
+            // On the hardware trigger line the software trigger is lost: no frame comes.
+            DataInterface.Instance.Configuration.CameraProperties.CameraCaptureTimeoutMs = 100;
+            Assert.True(camera.SetTriggerSource(true));
+            var none = Task.Run(camera.CaptureFrame);
+            Assert.True(none.Wait(5000));
+            Assert.Null(none.Result);
+            Assert.True(camera.SetTriggerSource(false));
         }
 
         [Fact]

@@ -22,7 +22,8 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 		private string connectedModelName;
 
 		// Used to wait for the exposure to take place
-		private AutoResetEvent waitCompleteEvent;
+		private readonly AutoResetEvent waitCompleteEvent = new AutoResetEvent(false);
+		private volatile bool captureFrameWaiting;
 
 		// Stream threads: receive buffer and process buffer
 		private const int ReceiveBufferTimeoutMs = 200;
@@ -92,22 +93,24 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 		// Capture 2D Image
 		public override System.Drawing.Bitmap CaptureFrame()
 		{
+			// The event is reset and the wait announced before the trigger, so the processing
+			// thread sets it even for a frame that arrives at once.
+			this.waitCompleteEvent.Reset();
+			this.captureFrameWaiting = true;
 			bool triggerResult = this.TriggerCapture();
 			if (!triggerResult)
 			{
+				this.captureFrameWaiting = false;
 				return null;
 			}
 
-			// A fresh event is made for each capture, and the image handler is expected to set it.
-			// If no frame ever arrives, this thread blocks forever.
-			this.waitCompleteEvent = new AutoResetEvent(false);
-			this.waitCompleteEvent.Reset();
-			this.waitCompleteEvent.WaitOne();   // infinite timeout
-			this.waitCompleteEvent = null;
+			// If no frame arrives within the capture time-out, null is returned.
+			bool frameArrived = this.waitCompleteEvent.WaitOne(TimeSpan.FromMilliseconds(Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.CameraCaptureTimeoutMs));
+			this.captureFrameWaiting = false;
 
 			// This returns whatever LastCapturedFrame holds when the event fires, which is not
 			// necessarily the frame this trigger produced.
-			return this.LastCapturedFrame;
+			return frameArrived ? this.LastCapturedFrame : null;
 		}
 
 		/// <summary>
@@ -218,6 +221,11 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 						bitmapInfo = new BitmapInfo(data.PixelData, (int)FOVSize.Width, (int)FOVSize.Height, BindableTransform.IDENTITY_TRANSFORM, true, returnToPoolCallback);
 					}
 					CameraImageCapturedEvent?.Invoke(bitmapInfo, data.IsIncomplete);
+					if (this.captureFrameWaiting)
+					{
+						this.LastCapturedFrame = bitmapInfo?.GetGrayscaleBitmap();
+						this.waitCompleteEvent.Set();
+					}
 				}
 				else
 				{
@@ -311,6 +319,8 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 					this.device = cameraSystem.CreateDevice(device);
 					if (!this.device.IsConnected)
 					{
+						CloseAndDestroy();
+						this.device = null;
 						return false;
 					}
 
@@ -321,7 +331,9 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 					this.IsConnected = true;
 					this.device.StartStream(BufferStreams);
 					// The warm-up capture pulls one frame through a software trigger and discards
-					// it, then restores the configured trigger source.
+					// it, then restores the configured trigger source. TryGetBuffer takes no frame
+					// while keepRunning is false, as an earlier Disconnect leaves it.
+					this.keepRunning = true;
 					WarmUpCapture();
 
 					// Ensure the frame queue is created before the capture threads are started.
@@ -342,7 +354,13 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 			catch (Exception)
 			{
 				// Any failure partway through connecting is cleaned up through Disconnect. It
-				// returns early if IsConnected was never set.
+				// returns early if IsConnected was never set, so the created device is destroyed
+				// here then.
+				if (!this.IsConnected)
+				{
+					CloseAndDestroy();
+					this.device = null;
+				}
 				Disconnect();
 				success = false;
 			}
@@ -381,7 +399,9 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 			#pragma warning disable CA1031
 			catch (Exception)
 			{
-				// Expected when camera is not looking at an image
+				// Expected when camera is not looking at an image; the configured trigger source
+				// is put back all the same.
+				SetTriggerSource(Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.HardwareTrigger);
 			}
 			#pragma warning restore CA1031
 		}
@@ -899,6 +919,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 					{
 						Disconnect();
 					}
+					this.waitCompleteEvent.Dispose();
 				}
 			);
 		}
