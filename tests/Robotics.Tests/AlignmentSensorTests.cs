@@ -154,6 +154,26 @@ namespace Robotics.Tests
         }
 
         [Fact]
+        public void CameraSensorExcludesTheCaptureDelayNotTheTimeAfterTheFrame()
+        {
+            Assert.True(DataCaptureController.Instance.Initialize());
+            var ao = new AlignmentObject("ao");
+            var camera = new SensorCamera("camera", Guid.NewGuid());
+            ao.AddComponent(camera);
+            ao.AddComponent(new PriraTor.AlignmentObjects.Components.Detectors.DetectorEdge("edge", Guid.NewGuid()) { InputComponents = { camera } });
+
+            // As the editor's Run button does, but the sensor runs a second after its frame came.
+            camera.ResetComponentPrimaryExecution();
+            ao.QueueAllSensorScanControllerCommands();
+            Thread.Sleep(1500);
+            camera.ComponentExecutePrimary().Wait();
+
+            Assert.Equal(AlignmentComponentStatus.Pass, camera.AlignmentComponentStatus);
+            var excludedUs = (long)typeof(SensorCamera).GetProperty("ExcludedDowntimeUs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(camera);
+            Assert.InRange(excludedUs, 1, 1000000);
+        }
+
+        [Fact]
         public void CameraCaptureFrameGivesTheFrameOrNullWhenNoneComes()
         {
             Assert.True(DataCaptureController.Instance.Initialize());

@@ -113,9 +113,10 @@ public class SensorCamera : SensorComponent, System.Runtime.Serialization.IDeser
 		// imageCapturedAtUs - set in ImageCaptured
 		if (this.imageCapturedAtUs > 0)
 		{
-			// This measures the time from frame arrival to the end of this execution. For example,
-			// a frame received 3,000 µs before this line adds 3,000 µs of downtime.
-			totalWaitTime = TimeKeeper.GetMicroseconds() - imageCapturedAtUs;
+			// This measures the time from the creation of the commands to the frame's arrival. For
+			// example, a frame received 3,000 µs after QueueSensorScannerCommands adds 3,000 µs of
+			// downtime.
+			totalWaitTime = imageCapturedAtUs - this._startTimeUs;
 
 			// Make sure positive just in case
 			if (totalWaitTime < 0)
