@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using PriraTor.AlignmentObjects;
@@ -150,6 +151,45 @@ namespace Robotics.Tests
             Assert.Equal(new SizeF(448, 336), new SizeF(a.Width, a.Height));
             // Each frame's pattern moves by 8 pixels: the two sensors got successive frames.
             Assert.Equal(8, Math.Abs((sbyte)(a.BitmapByteArray[0] - b.BitmapByteArray[0])));
+        }
+
+        [Fact]
+        public void CameraSensorExcludesTheCaptureDelayNotTheTimeAfterTheFrame()
+        {
+            Assert.True(DataCaptureController.Instance.Initialize());
+            var ao = new AlignmentObject("ao");
+            var camera = new SensorCamera("camera", Guid.NewGuid());
+            ao.AddComponent(camera);
+            ao.AddComponent(new PriraTor.AlignmentObjects.Components.Detectors.DetectorEdge("edge", Guid.NewGuid()) { InputComponents = { camera } });
+
+            // As the editor's Run button does, but the sensor runs a second after its frame came.
+            camera.ResetComponentPrimaryExecution();
+            ao.QueueAllSensorScanControllerCommands();
+            Thread.Sleep(1500);
+            camera.ComponentExecutePrimary().Wait();
+
+            Assert.Equal(AlignmentComponentStatus.Pass, camera.AlignmentComponentStatus);
+            var excludedUs = (long)typeof(SensorCamera).GetProperty("ExcludedDowntimeUs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(camera);
+            Assert.InRange(excludedUs, 1, 1000000);
+        }
+
+        [Fact]
+        public void CameraCaptureFrameGivesTheFrameOrNullWhenNoneComes()
+        {
+            Assert.True(DataCaptureController.Instance.Initialize());
+            var camera = (CameraBase)typeof(DataCaptureController).GetField("camera", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DataCaptureController.Instance);
+
+            var frame = Task.Run(camera.CaptureFrame);
+            Assert.True(frame.Wait(5000));
+            Assert.Equal(new Size(448, 336), frame.Result.Size);
+
+            // On the hardware trigger line the software trigger is lost: no frame comes.
+            DataInterface.Instance.Configuration.CameraProperties.CameraCaptureTimeoutMs = 100;
+            Assert.True(camera.SetTriggerSource(true));
+            var none = Task.Run(camera.CaptureFrame);
+            Assert.True(none.Wait(5000));
+            Assert.Null(none.Result);
+            Assert.True(camera.SetTriggerSource(false));
         }
 
         [Fact]
