@@ -200,6 +200,47 @@ namespace Robotics.Tests
         private static IEnumerable<GridItem> Flatten(GridItem item) =>
             new[] { item }.Concat(item.GridItems.Cast<GridItem>().SelectMany(Flatten));
 
+        private static int Handlers(object source, string eventField) =>
+            ((Delegate)source.GetType().GetField(eventField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source))?.GetInvocationList().Length ?? 0;
+
+        // As the editor opens it; the answer runs once the editor's first run is done.
+        private void EditComponent(AlignmentComponent component, Action<Form> answer) =>
+            Answering(d =>
+            {
+                Pump(() => Get<Button>(d, "buttonExecuteCompleteProcess").Enabled);
+                answer(d);
+                d.Close();
+            }, () => OnEditorThread(() => new AlignmentComponentEditorForm(component, ao, editor).ShowDialog()));
+
+        [Fact]
+        public void TheComponentEditorBindsTheRegionOnceAndDisposesTheInputViewsItReplaces()
+        {
+            Open();
+            Run();
+
+            // Each completed run reloads the views: the detector's region stays bound to the view
+            // once, and is let go when the editor closes.
+            var point = edge.Aoi.CenterLocation.Point;
+            int bound = 0;
+            EditComponent(edge, d =>
+            {
+                Call(d, "OnComponentCompleted");
+                Call(d, "OnComponentCompleted");
+                bound = Handlers(point, "PointLocationChanged");
+            });
+            Assert.Equal(1, bound);
+            Assert.Equal(0, Handlers(point, "PointLocationChanged"));
+
+            // The operator's input view that a completed run replaces is disposed.
+            Control replaced = null;
+            EditComponent(shift, d =>
+            {
+                replaced = (Control)Get<TabControl>(d, "tabControlVisualization").TabPages[0].Tag;
+                Call(d, "OnComponentCompleted");
+            });
+            Assert.True(replaced.IsDisposed);
+        }
+
         [Fact]
         public void RunShowsStatusPoseTimesAndMetrics()
         {

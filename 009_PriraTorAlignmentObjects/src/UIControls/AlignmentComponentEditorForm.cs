@@ -62,6 +62,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         private bool inputChanged;
         private AlignmentComponentTools shownTool;
         private OperatorCategories shownOperatorCategory;
+        private Action unbindAoi;
         #endregion
         /// <summary>
         /// The tabs must exist before any image is loaded, so InitializeVisualization runs first.
@@ -316,8 +317,8 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         /// <summary>
         /// For operators, input i is drawn into tab i. This requires that there are no more inputs
-        /// than input tabs. Each load creates a new control for each tab and replaces whatever the
-        /// tab held before. Inputs with no valid 2D processing bitmap leave their tab as it was.
+        /// than input tabs. Each load creates a new control for each tab and replaces (and disposes)
+        /// the control the tab held before. Inputs with no valid 2D processing bitmap leave their tab as it was.
         /// </summary>
         private void LoadInputImages()
         {
@@ -373,6 +374,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                             //Capture the input image transform for later usage.
                             inputImageVisualizationsControl.Transform =
                                 bmp.Transform;
+                            (tabPage.Tag as Control)?.Dispose();
                             tabPage.Controls.Clear();
                             tabPage.Controls.Add(
                                 inputImageVisualizationsControl);
@@ -425,16 +427,20 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// Two-way binding between the control on the region's tab and the component's region. Dragging in the
         /// view writes pixel values back through the control's transforms. Changing the region from
         /// the grid moves and resizes the view. The two false arguments to SetAOICenter are passed
-        /// so the view does not echo the change back.
+        /// so the view does not echo the change back. Each run binds again, so the last binding is
+        /// undone first; closing the window or replacing the component undoes it too.
         /// </summary>
         private void BindToAoiComponent(IAoiComponent aoiComponent)
         {
+            unbindAoi?.Invoke();
             if (AlignmentComponent.InputComponents.Count > 0) {
                 var tabPage = AoiTabPage();
                 var visualControl = tabPage.Controls
                     .OfType<ImageVisualizationsControl>().FirstOrDefault();
                 if (visualControl != null) {
-                    visualControl.CenterChanged += (_, __) => {
+                    var region = aoiComponent.Aoi;
+                    EventHandler viewCenter, viewSize, viewRotation = null, regionCenter, regionWidth, regionHeight, regionRotation = null;
+                    visualControl.CenterChanged += viewCenter = (_, __) => {
                         aoiComponent.Aoi.CenterLocation.Point.SetXY(
                             visualControl.AOICenter.X,
                             visualControl.AOICenter.Y,
@@ -442,7 +448,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                             visualControl.OffsetY,
                             visualControl.Pix2WorkXform);
                     };
-                    visualControl.SizeChanged += (_, __) => {
+                    visualControl.SizeChanged += viewSize = (_, __) => {
                         aoiComponent.Aoi.Size.SetSize(
                             visualControl.AOIWidth,
                             visualControl.AOIHeight,
@@ -452,14 +458,14 @@ namespace PriraTor.AlignmentObjects.UIControls
                     // Rotation is bound in either direction only when the region allows rotation.
                     // Regions without rotation keep their angle whatever the view does.
                     if (aoiComponent.Aoi.RotationAllowed) {
-                        visualControl.RotationChanged += (_, __) => {
+                        visualControl.RotationChanged += viewRotation = (_, __) => {
                             aoiComponent.Aoi.AngleRz =
                                 visualControl.AOIRotation;
                         };
                     }
 
                     aoiComponent.Aoi.CenterLocation.Point.PointLocationChanged +=
-                        (_, __) => {
+                        regionCenter = (_, __) => {
                             visualControl.SetAOICenter(
                                 new PointF(
                                     (float)aoiComponent.Aoi.CenterLocation.Point
@@ -469,25 +475,35 @@ namespace PriraTor.AlignmentObjects.UIControls
                         };
                     // Width and height both resize from the full current size, so changing one
                     // keeps the other.
-                    aoiComponent.Aoi.Size.WidthChanged += (_, __) => {
+                    aoiComponent.Aoi.Size.WidthChanged += regionWidth = (_, __) => {
                         visualControl.SetSize(
                             (float)aoiComponent.Aoi.Size.Width,
                             (float)aoiComponent.Aoi.Size.Height);
                     };
-                    aoiComponent.Aoi.Size.HeightChanged += (_, __) => {
+                    aoiComponent.Aoi.Size.HeightChanged += regionHeight = (_, __) => {
                         visualControl.SetSize(
                             (float)aoiComponent.Aoi.Size.Width,
                             (float)aoiComponent.Aoi.Size.Height);
                     };
 
                     if (aoiComponent.Aoi.RotationAllowed) {
-                        aoiComponent.Aoi.RotationChanged += (_, __) => {
+                        aoiComponent.Aoi.RotationChanged += regionRotation = (_, __) => {
                             visualControl
                                 .AOIRotation =
                                 (float)aoiComponent.Aoi
                                     .AngleRz;
                         };
                     }
+
+                    unbindAoi = () => {
+                        visualControl.CenterChanged -= viewCenter;
+                        visualControl.SizeChanged -= viewSize;
+                        visualControl.RotationChanged -= viewRotation;
+                        region.CenterLocation.Point.PointLocationChanged -= regionCenter;
+                        region.Size.WidthChanged -= regionWidth;
+                        region.Size.HeightChanged -= regionHeight;
+                        region.RotationChanged -= regionRotation;
+                    };
                 }
             }
         }
@@ -685,6 +701,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                     patternMatcher.TrainingImageUpdated -=
                         PatternMatcher_TrainingImageUpdated;
                 }
+                unbindAoi?.Invoke();
 
                 imageVisualizationsControl?.ClearImage();
                 imageVisualizationsControl?.Dispose();
@@ -913,6 +930,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             if (alignmentComponent is IPatternMatcher patternMatcher) {
                 patternMatcher.TrainingImageUpdated -= PatternMatcher_TrainingImageUpdated;
             }
+            unbindAoi?.Invoke();
             
             //Replace with an equivalent component
             AlignmentComponent oldComponent = alignmentComponent;
