@@ -509,8 +509,8 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
 
         /// <summary>
-        /// Shows what the last run produced. The control is added to the result page only when the
-        /// page is empty. Both event handlers are attached again on every call.
+        /// Shows what the last run produced. The control is added to the result page, with its two
+        /// event handlers, only when the page is empty.
         /// </summary>
         private void LoadResultImage(
             bool fromInitalization = false)
@@ -530,12 +530,12 @@ namespace PriraTor.AlignmentObjects.UIControls
 
             if (resultsTabPage.Controls.Count == 0) {
                 resultsTabPage.Controls.Add(imageVisualizationsControl);
+                imageVisualizationsControl.ExpandVisualization +=
+                    ImageVisualizationsControl_ExpandVisualization;
+                imageVisualizationsControl.PropertyChanged +=
+                    ImageVisualizationsControl_PropertyChanged;
             }
 
-            imageVisualizationsControl.ExpandVisualization +=
-                ImageVisualizationsControl_ExpandVisualization;
-            imageVisualizationsControl.PropertyChanged +=
-                ImageVisualizationsControl_PropertyChanged;
             // A non-sensor component with no inputs can only produce a result in execute-only
             // mode. Otherwise the user is warned, and nothing is drawn.
             if (alignmentComponent is not SensorComponent &&
