@@ -201,6 +201,10 @@ namespace Robotics.Tests
             Assert.Contains("not licensed", result.ErrorMessage);
             Assert.Contains("CogPMAlignTool", result.ErrorMessage);
             Assert.Equal(AlignmentComponentStatus.Fail, patMax.AlignmentComponentStatus);
+
+            // Without a toolset, and without an input, the run ends the same way.
+            patMax.CognexToolsetWrapper = null;
+            Assert.Contains("not licensed", Run<DetectorComponentResults>(patMax).ErrorMessage);
         }
 
         [Fact]

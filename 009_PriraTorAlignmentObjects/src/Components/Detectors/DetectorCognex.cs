@@ -580,10 +580,10 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             }
             else
             {
-                // With no input there is no image to process. The toolset is cleared and run so
-                // that stale results from a previous image are not reported.
-                _cogToolset.ClearInputImage();
-                _cogToolset.Run();
+                // With no input there is no image to process. The toolset, when there is one, is
+                // cleared and run so that stale results from a previous image are not reported.
+                _cogToolset?.ClearInputImage();
+                _cogToolset?.Run();
             }
 
             deriv = BuildResultsObj(inputResults);
@@ -663,9 +663,8 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             }
             else if (!IsValid)
             {
-                // This line is reached only when IsValid is false. IsValid is false when
-                // _cogToolset is null, in which case this dereference throws.
-                strError = _cogToolset.DeserializationError;
+                // IsValid is also false when there is no toolset; the error is then empty.
+                strError = DeserializationError;
                 detectorResult = DetectorResultEnum.Fail;
             }
             else if (!UpdateResultError(ref strError))
