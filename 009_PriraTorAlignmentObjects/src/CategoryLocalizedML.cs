@@ -17,8 +17,7 @@ namespace PriraTor.AlignmentObjects
 
         /// <summary>
         /// Unlike the other attributes, this lookup uses the provider's own ResourceManager.
-        /// GetString returns null when the key is missing, so the key fallback applies only when
-        /// there is no manager.
+        /// Without a manager, or when the key is missing from it, the key itself is returned.
         /// </summary>
         internal static string LookupResource(Type resourceManagerProvider, string resourceKey)
         {
@@ -28,7 +27,7 @@ namespace PriraTor.AlignmentObjects
                 {
                     System.Resources.ResourceManager resourceManager = (System.Resources.ResourceManager)staticPropertyInfo.GetValue(null, null);
 
-                    return resourceManager.GetString(resourceKey);
+                    return resourceManager.GetString(resourceKey) ?? resourceKey;
                 }
             }
             return resourceKey; // Fallback with the key name
