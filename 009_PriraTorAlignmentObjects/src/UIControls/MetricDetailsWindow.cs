@@ -172,6 +172,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 {
                     AlignmentObject.FavoriteMetrics.Remove(metricKey);
                     analysisTable.CurrentCell.Style.BackColor = Color.White;
+                    analysisTable.CurrentCell.Style.SelectionBackColor = Color.Empty;
                 }
             }
         }
@@ -211,13 +212,13 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
 
         /// <summary>
-        /// Only the time column gets a numeric comparison, so 10 sorts after 9 rather than between
-        /// 1 and 2. Every other column falls back to the grid's default comparison of the formatted
-        /// strings, so "-1.000" and "10.000" order as text, not as numbers.
+        /// The columns after Run hold numbers as formatted text; they are compared as numbers, so
+        /// 10 sorts after 9 rather than between 1 and 2, and -1.000 before 0.500. Run keeps the
+        /// grid's default comparison of its whole numbers.
         /// </summary>
         private void SortByValue(DataGridViewSortCompareEventArgs e)
         {
-            if (e.Column == timeColumn2)
+            if (e.Column != runColumn)
             {
                 double val1 = double.Parse(e.CellValue1.ToString());
                 double val2 = double.Parse(e.CellValue2.ToString());
