@@ -112,18 +112,17 @@ namespace SvgParser
 
 
         /// <summary>
-        /// Every node read adds a recursion level through the tail call below, so stack depth grows
-        /// with the number of nodes in the document.
+        /// Reads the nodes of one level in a loop; only svg, g and defs add a recursion level, so
+        /// stack depth grows with the nesting of the document, not with its number of nodes.
         /// </summary>
         private static void readSVG(Xml.XmlReader reader, SvgNode parent)
         {
-            if (reader.Read())
+            while (reader.Read())
             {
                 if (reader.NodeType == Xml.XmlNodeType.Element)
                 {
-                    // Unmatched elements such as defs are skipped but not their content. Their
-                    // child shapes are read by this same reader and attached to the current
-                    // parent.
+                    // Unmatched elements are skipped but not their content. Their child shapes
+                    // are read by this same reader and attached to the current parent.
                     switch (reader.Name)
                     {
                         case "svg":
@@ -153,6 +152,15 @@ namespace SvgParser
                                 readSVG(gReader, g);
                             }
                             parent.Children.AddLast(g);
+                            break;
+                        case "defs":
+                            // Shapes inside defs are read, so a use element finds them by id, but
+                            // they hang on a node outside the tree and are not drawn.
+                            Xml.XmlReader defsReader = reader.ReadSubtree();
+                            if (defsReader.Read())
+                            {
+                                readSVG(defsReader, new SvgNode { shape = new Root(), Children = new LinkedList<SvgNode>() });
+                            }
                             break;
                         case "circle":
                             SvgNode circle = new SvgNode { Parent = parent, Children = null };
@@ -204,8 +212,6 @@ namespace SvgParser
                             break;
                     }
                 }
-                readSVG(reader, parent);
-
             }
         }
 
