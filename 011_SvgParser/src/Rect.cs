@@ -68,8 +68,6 @@ namespace SvgParser
                 attributes.TryGetValue("height", out string sh);
                 getUnits(sx, out float x, 0);
                 getUnits(sy, out float y, 0);
-                // y is negated because SVG y grows downward.
-                y = -y;
                 getUnits(sw, out float w, 0);
                 getUnits(sh, out float h, 0);
                 attributes.TryGetValue("rx", out string srx);
@@ -81,16 +79,17 @@ namespace SvgParser
                 {
 
                     Vectors = new VectorList(new BoxProperties(w, h));
-                    // Puts the box centre at x + w/2 and the already negated y - h/2. With x=5,
-                    // y=10, w=20, h=4 that is (15, -12).
-                    Vectors.Shift(x + w / 2, y - h / 2);
+                    // Puts the box centre at x + w/2 and -(y + h/2), negated because SVG y grows
+                    // downward. With x=5, y=10, w=20, h=4 that is (15, -12).
+                    Vectors.Shift(x + w / 2, -y - h / 2);
                 }
                 else
                 {
                     // One given radius serves both axes: rx=3 with no ry gives ry=3.
                     rx = (rx == 0 ? ry : rx);
                     ry = (ry == 0 ? rx : ry);
-                    // These RectangleF values act only as X/Y holders for edge end points.
+                    // These RectangleF values act only as X/Y holders for edge end points, in SVG
+                    // orientation; y is negated when each Vector and arc is made.
                     RectangleF rect, midbot, midright, midtop, midleft;
                     rect = new RectangleF();
                     midbot = new RectangleF();
