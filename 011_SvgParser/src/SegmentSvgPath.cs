@@ -63,7 +63,7 @@ namespace SvgParser
 
         public override string ToString()
         {
-            return $"H{End.ToSvgString()}";
+            return $"L{End.ToSvgString()}";
         }
     }
 
