@@ -28,8 +28,8 @@ namespace SvgParser
                 {
                     SvgNode child = this.Children.ElementAt(i++).Copy();
                     child.Parent = node;
-                    // AddFirst reverses the children relative to the source list.
-                    node.Children.AddFirst(child);
+                    // AddLast keeps the children in the order of the source list.
+                    node.Children.AddLast(child);
                 }
                 return node;
             }
