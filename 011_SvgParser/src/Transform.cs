@@ -13,7 +13,7 @@ namespace SvgParser
         {
             try
             {
-                Dictionary<string, List<float>> transformDict = parse(transforms);
+                List<KeyValuePair<string, List<float>>> transformDict = parse(transforms);
                 // Entries are applied from last to first, so the rightmost transform in the
                 // attribute acts on the points first, as in nested transforms. Order matters: a
                 // translate then a rotate does not equal a rotate then a translate.
@@ -181,11 +181,13 @@ namespace SvgParser
             return ret;
         }
 
-        private static Dictionary<string, List<float>> parse(string transforms)
+        private static List<KeyValuePair<string, List<float>>> parse(string transforms)
         {
             try
             {
-                Dictionary<string, List<float>> transformDict = new Dictionary<string, List<float>>();
+                // A list, not a dictionary, so a name may come more than once, as in
+                // "translate(1) rotate(30) translate(-1)", and the order is kept.
+                List<KeyValuePair<string, List<float>>> transformDict = new List<KeyValuePair<string, List<float>>>();
                 // Each pass takes the text before "(" as the name and the text up to the next ")"
                 // as the arguments; the loop stops when no further "(" is found.
                 for (int start = 0, i = transforms.IndexOf("("); start >= 0 && i >= 0; start = i + 1, i = transforms.IndexOf("(", start))
@@ -202,9 +204,7 @@ namespace SvgParser
                             matchKey += match.ToString();
                     }
                     List<float> vals = getValues(transforms.Substring(start, i - start));
-                    // Add throws on a repeated name, so "translate(1) translate(2)" in one
-                    // attribute fails with an SvgException.
-                    transformDict.Add(matchKey, vals);
+                    transformDict.Add(new KeyValuePair<string, List<float>>(matchKey, vals));
                 }
                 return transformDict;
             }
