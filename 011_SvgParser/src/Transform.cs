@@ -219,8 +219,8 @@ namespace SvgParser
             try
             {
                 List<float> valueList = new List<float>();
-                // Exponent forms such as "1e3" split into separate numbers, and ".5" is read as 5.
-                var matches = Regex.Matches(vals, @"[+-]?\d+(\.\d+)?");
+                // Numbers may start with a decimal point (".5") and carry an exponent ("1e3").
+                var matches = Regex.Matches(vals, @"[+-]?(\d*\.\d+|\d+\.?)([eE][+-]?\d+)?");
                 foreach (var match in matches)
                 {
                     string matchStr = match.ToString();
