@@ -57,7 +57,7 @@ namespace SvgParser
             try
             {
                 Vectors = new VectorList();
-                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)");
+                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
                 List<float> l = new List<float>(4);
                 // l holds one pending segment as x1, y1, x2, y2 in SVG orientation. y is negated
                 // only when a Vector is built.
@@ -68,7 +68,7 @@ namespace SvgParser
                     {
                         // Dividing by 3.7795 turns px into mm (96 px per 25.4 mm), so 37.795
                         // becomes 10.
-                        float value = Convert.ToSingle(stringValue) / 3.7795F;
+                        float value = Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture) / 3.7795F;
                         if (l.Count < 4) l.Add(value);
                         else
                         {

@@ -56,7 +56,7 @@ namespace SvgParser
             try
             {
                 Vectors = new VectorList();
-                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)");
+                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
                 // Pending segment as x1, y1, x2, y2 in SVG orientation. y is negated when the
                 // Vector is made.
                 List<float> l = new List<float>(4);
@@ -66,7 +66,7 @@ namespace SvgParser
                     if (!string.IsNullOrEmpty(stringValue))
                     {
                         // px to mm: 37.795 becomes 10.
-                        float value = Convert.ToSingle(stringValue) / 3.7795F;
+                        float value = Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture) / 3.7795F;
                         if (l.Count < 4) l.Add(value);
                         else
                         {

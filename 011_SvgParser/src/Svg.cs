@@ -86,8 +86,8 @@ namespace SvgParser
         }
 
         /// <summary>
-        /// Numbers need a digit before any decimal point. They are returned unscaled, in file
-        /// units, without the mm conversion.
+        /// Numbers may start with a decimal point and carry an exponent. They are returned
+        /// unscaled, in file units, without the mm conversion.
         /// </summary>
         private List<float> getValues(string vals)
         {
@@ -95,12 +95,12 @@ namespace SvgParser
             {
                 List<float> values = new List<float>();
 
-                MatchCollection chars = Regex.Matches(vals, "[+-]?\\d+(\\.\\d+)?");
+                MatchCollection chars = Regex.Matches(vals, "[+-]?(\\d*\\.\\d+|\\d+)([eE][+-]?\\d+)?");
                 foreach (var v in chars)
                 {
                     string stringValue = v.ToString();
                     if (!string.IsNullOrEmpty(stringValue))
-                        values.Add(Convert.ToSingle(stringValue));
+                        values.Add(Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 return values;
