@@ -44,11 +44,10 @@ namespace SvgParser
                 // "Parser.Parse(): " prefix.
                 if (File.Exists(file) && file.EndsWith(".svg"))
                 {
-                    FileStream stream = File.OpenRead(file);
-
-                    svg = Parse(stream, segments);
-
-                    stream.Close();
+                    using (FileStream stream = File.OpenRead(file))
+                    {
+                        svg = Parse(stream, segments);
+                    }
 
                     return svg;
 
