@@ -94,12 +94,12 @@ namespace SvgParser
                 PointerDict.newDict();
                 //shift
                 VectorList svg_extent = new VectorList(new ExtentProperties(root.shape.Vectors, 2));
-                // The names are swapped: shift_w comes from Y and shift_h from X. Signs are
-                // dropped, so a centre of (30, -40) and one of (-30, 40) both give Shift(-30, 40).
-                float shift_w = Math.Abs(svg_extent.Center.Y);
-                float shift_h = Math.Abs(svg_extent.Center.X);
+                // Moves the centre of the extent to the origin: a centre of (30, -40) gives
+                // Shift(-30, 40), one of (-30, 40) gives Shift(30, -40).
+                float shift_w = svg_extent.Center.X;
+                float shift_h = svg_extent.Center.Y;
 
-                root.shape.Vectors.Shift(-shift_h, shift_w);
+                root.shape.Vectors.Shift(-shift_w, -shift_h);
 
                 return root.shape.Vectors;
             }
