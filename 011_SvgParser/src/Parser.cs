@@ -68,6 +68,8 @@ namespace SvgParser
             try
             {
                 VectorList vectors = new VectorList();
+                // Ids left over from a parse that failed before its end would clash with this one.
+                PointerDict.newDict();
 
                 // With no resolver, external resources are not fetched. DTD parsing still expands
                 // entities declared inside the document.
