@@ -25,6 +25,8 @@ namespace SvgParser
         {
             try
             {
+                // A copy of a use parsed before carries its vectors; they are built again here.
+                Vectors = new VectorList();
                 attributes.TryGetValue("href", out string href);
                 // Strips '#' from "#id". Without href, Replace on null throws and the caller gets
                 // SvgException.
