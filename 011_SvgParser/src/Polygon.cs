@@ -90,7 +90,7 @@ namespace SvgParser
                 Vector e = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
                 // Closing edge. "0,0 37.795,0 37.795,37.795" gives (0,0)-(10,0), (10,0)-(10,-10),
                 // then (10,-10)-(0,0).
-                Vector s = new Vector(e.End, Vectors.Element(0).Start);
+                Vector s = new Vector(e.End, Vectors.Count > 0 ? Vectors.Element(0).Start : e.Start);
                 Vectors.Append(e);
                 Vectors.Append(s);
 
