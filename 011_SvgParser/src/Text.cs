@@ -13,7 +13,8 @@ namespace SvgParser
     internal class Text : SvgShape
     {
         /// <summary>
-        /// Text content. This class never sets it, so it must be assigned before Parse.
+        /// Text content. The constructor never sets it, so it must be assigned before Parse; Copy
+        /// carries it over.
         /// </summary>
         public string text;
         private XmlReader reader;
@@ -113,6 +114,7 @@ namespace SvgParser
             {
                 return new Text(reader, node)
                 {
+                    text = this.text,
                     Vectors = new VectorList(Vectors),
                     attributes = new Dictionary<string, string>(attributes)
                 };
