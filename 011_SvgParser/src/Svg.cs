@@ -107,7 +107,7 @@ namespace SvgParser
             }
             catch (Exception ex)
             {
-                throw new SvgException(string.Format("Svg.getValues", ex.Message));
+                throw new SvgException(string.Format("Svg.getValues(): {0}", ex.Message));
             }
         }
 
