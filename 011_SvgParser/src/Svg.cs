@@ -163,11 +163,11 @@ namespace SvgParser
             try
             {
                 // The clone gets its own attribute dictionary after the constructor rereads the
-                // reader.
+                // reader, or none when this shape has none.
                 return new Svg(reader, node)
                 {
                     Vectors = new VectorList(Vectors),
-                    attributes = new Dictionary<string, string>(attributes)
+                    attributes = attributes != null ? new Dictionary<string, string>(attributes) : null
                 };
             }
             catch (Exception ex)
