@@ -44,11 +44,10 @@ namespace SvgParser
                 // "Parser.Parse(): " prefix.
                 if (File.Exists(file) && file.EndsWith(".svg"))
                 {
-                    FileStream stream = File.OpenRead(file);
-
-                    svg = Parse(stream, segments);
-
-                    stream.Close();
+                    using (FileStream stream = File.OpenRead(file))
+                    {
+                        svg = Parse(stream, segments);
+                    }
 
                     return svg;
 
@@ -69,6 +68,8 @@ namespace SvgParser
             try
             {
                 VectorList vectors = new VectorList();
+                // Ids left over from a parse that failed before its end would clash with this one.
+                PointerDict.newDict();
 
                 // With no resolver, external resources are not fetched. DTD parsing still expands
                 // entities declared inside the document.
@@ -95,12 +96,12 @@ namespace SvgParser
                 PointerDict.newDict();
                 //shift
                 VectorList svg_extent = new VectorList(new ExtentProperties(root.shape.Vectors, 2));
-                // The names are swapped: shift_w comes from Y and shift_h from X. Signs are
-                // dropped, so a centre of (30, -40) and one of (-30, 40) both give Shift(-30, 40).
-                float shift_w = Math.Abs(svg_extent.Center.Y);
-                float shift_h = Math.Abs(svg_extent.Center.X);
+                // Moves the centre of the extent to the origin: a centre of (30, -40) gives
+                // Shift(-30, 40), one of (-30, 40) gives Shift(30, -40).
+                float shift_w = svg_extent.Center.X;
+                float shift_h = svg_extent.Center.Y;
 
-                root.shape.Vectors.Shift(-shift_h, shift_w);
+                root.shape.Vectors.Shift(-shift_w, -shift_h);
 
                 return root.shape.Vectors;
             }
@@ -112,18 +113,17 @@ namespace SvgParser
 
 
         /// <summary>
-        /// Every node read adds a recursion level through the tail call below, so stack depth grows
-        /// with the number of nodes in the document.
+        /// Reads the nodes of one level in a loop; only svg, g and defs add a recursion level, so
+        /// stack depth grows with the nesting of the document, not with its number of nodes.
         /// </summary>
         private static void readSVG(Xml.XmlReader reader, SvgNode parent)
         {
-            if (reader.Read())
+            while (reader.Read())
             {
                 if (reader.NodeType == Xml.XmlNodeType.Element)
                 {
-                    // Unmatched elements such as defs are skipped but not their content. Their
-                    // child shapes are read by this same reader and attached to the current
-                    // parent.
+                    // Unmatched elements are skipped but not their content. Their child shapes
+                    // are read by this same reader and attached to the current parent.
                     switch (reader.Name)
                     {
                         case "svg":
@@ -153,6 +153,15 @@ namespace SvgParser
                                 readSVG(gReader, g);
                             }
                             parent.Children.AddLast(g);
+                            break;
+                        case "defs":
+                            // Shapes inside defs are read, so a use element finds them by id, but
+                            // they hang on a node outside the tree and are not drawn.
+                            Xml.XmlReader defsReader = reader.ReadSubtree();
+                            if (defsReader.Read())
+                            {
+                                readSVG(defsReader, new SvgNode { shape = new Root(), Children = new LinkedList<SvgNode>() });
+                            }
                             break;
                         case "circle":
                             SvgNode circle = new SvgNode { Parent = parent, Children = null };
@@ -204,8 +213,6 @@ namespace SvgParser
                             break;
                     }
                 }
-                readSVG(reader, parent);
-
             }
         }
 

@@ -86,8 +86,8 @@ namespace SvgParser
         }
 
         /// <summary>
-        /// Numbers need a digit before any decimal point. They are returned unscaled, in file
-        /// units, without the mm conversion.
+        /// Numbers may start with a decimal point and carry an exponent. They are returned
+        /// unscaled, in file units, without the mm conversion.
         /// </summary>
         private List<float> getValues(string vals)
         {
@@ -95,19 +95,19 @@ namespace SvgParser
             {
                 List<float> values = new List<float>();
 
-                MatchCollection chars = Regex.Matches(vals, "[+-]?\\d+(\\.\\d+)?");
+                MatchCollection chars = Regex.Matches(vals, "[+-]?(\\d*\\.\\d+|\\d+)([eE][+-]?\\d+)?");
                 foreach (var v in chars)
                 {
                     string stringValue = v.ToString();
                     if (!string.IsNullOrEmpty(stringValue))
-                        values.Add(Convert.ToSingle(stringValue));
+                        values.Add(Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 return values;
             }
             catch (Exception ex)
             {
-                throw new SvgException(string.Format("Svg.getValues", ex.Message));
+                throw new SvgException(string.Format("Svg.getValues(): {0}", ex.Message));
             }
         }
 
@@ -163,11 +163,11 @@ namespace SvgParser
             try
             {
                 // The clone gets its own attribute dictionary after the constructor rereads the
-                // reader.
+                // reader, or none when this shape has none.
                 return new Svg(reader, node)
                 {
                     Vectors = new VectorList(Vectors),
-                    attributes = new Dictionary<string, string>(attributes)
+                    attributes = attributes != null ? new Dictionary<string, string>(attributes) : null
                 };
             }
             catch (Exception ex)
