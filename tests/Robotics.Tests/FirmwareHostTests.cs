@@ -229,10 +229,16 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void ThePasswordDialogsTitleFollowsItsViewModel()
+        public void ThePasswordDialogHidesThePasswordAndItsTitleFollowsItsViewModel()
         {
             Start(() => new MainForm(new[] { "password" }));
             var dialog = Open<DialogPassword>();
+            Assert.NotEqual('\0', OnUi(() =>
+            {
+                TextBox password = All(dialog).OfType<TextBox>().Single();
+                password.Text = "secret";
+                return password.PasswordChar;
+            }));
             Assert.Equal("Enter Engineering Password", OnUi(() => dialog.Text));
             Assert.Equal("stale", OnUi(() => { dialog.DataContext.DialogTitle = "stale"; return dialog.Text; }));
             Assert.Equal("Enter Engineering Password", OnUi(() =>

@@ -83,6 +83,7 @@ namespace FirmwareUpdate.Views
             this.textBox1.Name = "textBox1";
             this.textBox1.Size = new System.Drawing.Size(210, 20);
             this.textBox1.TabIndex = 1;
+            this.textBox1.UseSystemPasswordChar = true;
             // 
             // evrariaScanButtonCancel
             // 
