@@ -7,12 +7,14 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Windows.Threading;
 using FirmwareUpdate.ViewModels;
 using FirmwareUpdate.ViewModels.LogEntries;
 using FirmwareUpdateUtilities;
 using FirmwareUpdateUtilities.Interfaces;
 using ScanPackHelper;
 using ThreeDScanning;
+using Utilities;
 using Xunit;
 using static ScanPackHelper.ScanPackLib;
 
@@ -73,6 +75,25 @@ namespace Robotics.Tests
             ViewModelFirmwareRecord record = screen.InstantiateRecord(screen, name);
             record.ControllerVersionInfo = new List<ControllerVersionInfo> { new ControllerVersionInfo("Linux system infrastructure", "P-100", systemVersion, false) };
             record.CurrentVersion = new CanonicalVersionNumber(false, systemVersion).ToString();
+            return record;
+        }
+
+        /// <summary>Ticks ctrl-a (at 3.8, with its handle and in the given state) for 4.1.2.0 and starts its job.</summary>
+        static ViewModelFirmwareRecord StartJob(ViewModelFirmwareUpgrade screen, ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus status)
+        {
+            ViewModelFirmwareRecord record = Record(screen, "ctrl-a", "3.8.0.0");
+            uint sdh = 0;
+            spk_get_sync_domain("ctrl-a", ref sdh);
+            record.Sdh = sdh;
+            record.ScannerInfo = new SyncDomainInformation { m_LaserPathVersion = "4.1" };
+            record.DecodedStatsScanner = status;
+            record.IsDisabledByVersion = false;
+            record.SelectedVersion = "4.1.2.0";
+            record.IsControllerSelectedForUpgrade = true;
+
+            record.SetIsAvailableProxy();
+            record.StartProgressBar();
+            record.ButtonClicked();
             return record;
         }
 
@@ -202,24 +223,45 @@ namespace Robotics.Tests
             {
                 // The image goes missing after the screen has listed it.
                 File.Delete(Path.Combine(root, "ControllerUpgrades", "4.1.2", "evraria-4.1.0.0.EVRARIA"));
-                ViewModelFirmwareRecord record = Record(screen, "ctrl-a", "3.8.0.0");
-                uint sdh = 0;
-                spk_get_sync_domain("ctrl-a", ref sdh);
-                record.Sdh = sdh;
-                record.ScannerInfo = new SyncDomainInformation { m_LaserPathVersion = "4.1" };
-                record.DecodedStatsScanner = ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.AVAILABLE;
-                record.IsDisabledByVersion = false;
-                record.SelectedVersion = "4.1.2.0";
-                record.IsControllerSelectedForUpgrade = true;
-
-                record.SetIsAvailableProxy();
-                record.StartProgressBar();
-                record.ButtonClicked();
+                ViewModelFirmwareRecord record = StartJob(screen, ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.AVAILABLE);
 
                 SpinWait.SpinUntil(() => !record.ProgressInformation.IsInProgress, TimeSpan.FromSeconds(10));
                 Assert.Equal("Your prior request has failed", record.ProgressInformation.FailedText);
                 Assert.Contains(record.ViewModelLogControl.LogEntries, x => x.Text.Contains("Transfer Failed: evraria-4.1.0.0.EVRARIA"));
                 Assert.False(record.IsControllerSelectedForUpgrade);
+            }
+        }
+
+        [Fact]
+        public void TheSecondCopyOfAJobOnAControllerConnectedAtStartOpensItsHandleAgain()
+        {
+            Simulate(ControllerA);
+            // The record tells the host through the UI thread's dispatcher that the controller is unlocked.
+            var pumping = new ManualResetEventSlim();
+            new Thread(() => { new ViewModelBase(Dispatcher.CurrentDispatcher); pumping.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
+            pumping.Wait();
+            using (var screen = new ViewModelFirmwareUpgradeUpgrade(manager, true))
+            {
+                // Connected at start (READY), so each step ends by closing the controller's handle.
+                ViewModelFirmwareRecord record = StartJob(screen, ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.READY);
+                uint sdh = record.Sdh;
+                Func<string> log = () => { lock (record.ViewModelLogControl.LogEntries) return string.Join("\n", record.ViewModelLogControl.LogEntries.Select(x => x.Text)); };
+                // As the screen's polling does after each step, the versions and the web page's RPMs are read again.
+                Action poll = () =>
+                {
+                    record.ControllerVersionInfo = manager.GetVersionInfo(record, sdh, manager.ScanPackLock, true);
+                    record.ScannerInfo = new SyncDomainInformation { m_LaserPathVersion = "4.1", m_LaserIpaddress = "127.0.0.2" };
+                };
+
+                // The EVRARIA image first, then the RPM.
+                SpinWait.SpinUntil(() => log().Contains("Transfer of file evraria-4.1.0.0.EVRARIA Successful"), TimeSpan.FromSeconds(10));
+                poll();
+                SpinWait.SpinUntil(() => log().Contains("marking-app-4.1.2-r3.armv7.RPM") || !record.ProgressInformation.IsInProgress, TimeSpan.FromSeconds(120));
+                poll();
+                SpinWait.SpinUntil(() => !record.ProgressInformation.IsInProgress, TimeSpan.FromSeconds(120));
+                Assert.Contains("Transfer of file marking-app-4.1.2-r3.armv7.RPM Successful", log());
+                // Both steps were verified: the job went on to restore the files.
+                Assert.Contains("Restore starting.", log());
             }
         }
     }

@@ -777,6 +777,9 @@ namespace FirmwareUpdate.ViewModels
                 // whether this record owns the connection.
                 SetIsConnectedAtStartFlag();
 
+                // An earlier subset or version of this job may have closed the handle.
+                ReEstablishSyncDomainIfNecessary();
+
                 // copy the files to the Scanner
 
                 int numCopiedSuccessfully = 0;
