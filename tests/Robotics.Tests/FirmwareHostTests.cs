@@ -148,6 +148,9 @@ namespace Robotics.Tests
             });
             Assert.Same(b, model.SelectedRecord);
             Assert.Same(b.ViewModelLogControl, log.DataContext);
+            // Another name of the same length shows only its own controller.
+            OnUi(() => All(screen).OfType<TextBox>().Single().Text = "ctrl-a");
+            Assert.Equal(new[] { "ctrl-a" }, OnUi(() => model.Controllers.Select(x => x.Name).ToArray()));
         }
 
         [Fact]

@@ -761,19 +761,10 @@ namespace FirmwareUpdate.ViewModels
             {
                 if (filterByNameText != value)
                 {
-                    // The old and new lengths choose the direction of the move. A longer filter
-                    // can only hide more records and a shorter or equal one can only reveal them,
-                    // so only one list needs scanning. A same-length change of text only brings
-                    // records back.
-                    int oldLength =
-                        string.IsNullOrEmpty(filterByNameText) ?
-                        0 : filterByNameText.Length;
-
+                    // A new text need not contain the old one or be part of it (ctrl-a becomes
+                    // ctrl-b), so it can hide records and bring others back: both lists are
+                    // scanned.
                     filterByNameText = value;
-
-                    int newLength =
-                        string.IsNullOrEmpty(filterByNameText) ?
-                        0 : filterByNameText.Length;
 
                     OnPropertyChanged();
 
@@ -791,9 +782,8 @@ namespace FirmwareUpdate.ViewModels
                         var recordsToRemove = new List<ViewModelFirmwareRecord>();
                         bool atLeastOneRecordToMove = false;
 
-                        if (oldLength < newLength)
                         {
-                            // More digits to match, thus more filtering
+                            // Records that no longer match are filtered out.
 
                             foreach (ViewModelFirmwareRecord firmwareRecord in controllers)
                             {
@@ -816,9 +806,9 @@ namespace FirmwareUpdate.ViewModels
                                 }
                             }
                         }
-                        else
                         {
-                            // Fewer digits to match, thus less filtering
+                            // Records that match again are put back.
+                            recordsToRemove.Clear();
 
                             foreach (ViewModelFirmwareRecord firmwareRecord in controllersFiltered)
                             {
