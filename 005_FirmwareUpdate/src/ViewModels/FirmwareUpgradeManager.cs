@@ -97,8 +97,9 @@ namespace FirmwareUpdate.ViewModels
             DialogResult dialogResult = DialogResult.Cancel;
 
             DialogPassword passwordDialog = new DialogPassword(loggingForm, new ViewModelPassword(this));
-            // Closes the dialog when the using block ends, whether ShowDialog returns or throws.
-            using (new DisposeActionCaller(() => { passwordDialog.Close(); }))
+            // Closes and disposes the dialog when the using block ends, whether ShowDialog returns
+            // or throws.
+            using (new DisposeActionCaller(() => { passwordDialog.Close(); passwordDialog.Dispose(); }))
             {
                 dialogResult = passwordDialog.ShowDialog();
             }
@@ -179,6 +180,7 @@ namespace FirmwareUpdate.ViewModels
             ownerCheckForUpgrade = owner;
             scannerNameCheckForUpgrade = scannerName;
             sdhCheckForUpgrade = sdh;
+            timerUpgradeCheck.Stop();
             timerUpgradeCheck.Start();
         }
 
@@ -240,6 +242,7 @@ namespace FirmwareUpdate.ViewModels
         /// </summary>
         public void ProcessHotkey()
         {
+            this.timerApplyRPMButtonStateEnabledClear.Stop();
             this.timerApplyRPMButtonStateEnabledClear.Start();
             ApplyRPMButtonStateEnabled = true;
         }
