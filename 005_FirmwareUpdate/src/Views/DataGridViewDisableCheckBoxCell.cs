@@ -35,6 +35,7 @@ namespace FirmwareUpdate.Views
                     // Text sits at a fixed 2-pixel inset from the top-left corner, not centred as
                     // the default button text would be.
                     g.DrawString(bt.IsEnabled == true ? bt.ButtonText : bt.ButtonTextDisabled, cellStyle.Font, textBrush, cellBounds.X + 2, cellBounds.Y + 2);
+                    textBrush.Dispose();
                 }
                 else
                 {

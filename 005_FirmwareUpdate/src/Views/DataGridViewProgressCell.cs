@@ -124,6 +124,7 @@ namespace FirmwareUpdate.Views
                         // Adding 0.5 rounds the width. Height - 1 leaves the bottom grid line
                         // visible.
                         g.FillRectangle(bar, Convert.ToInt32(startPercentage * w + x), cellBounds.Y, Convert.ToInt32(0.5 + localProgress), cellBounds.Height - 1);
+                        bar.Dispose();
                         if (bt.IsDrawText == true && bt.IsMarqueeMode == false)
                         {
                             // Centre minus 5 px roughly centres short labels such as "45%".
@@ -146,6 +147,8 @@ namespace FirmwareUpdate.Views
                             cellBounds.X + 6, cellBounds.Y + 2);
                         }
                     }
+                    brushWithForeColor.Dispose();
+                    brushWithSelectedForeColor.Dispose();
                 }
 
 
