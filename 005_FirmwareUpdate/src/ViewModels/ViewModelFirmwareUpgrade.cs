@@ -6,6 +6,7 @@ using FirmwareUpdateUtilities.Interfaces;
 using Utilities;
 using ScanPackHelper;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -67,10 +68,10 @@ namespace FirmwareUpdate.ViewModels
             bool isFilterRecordsBasedOnVersion,
             bool startPollingThread) : base(parent)
         {
-            clientDictionary = new Dictionary<uint, HttpClient>();
+            clientDictionary = new ConcurrentDictionary<uint, HttpClient>();
             // Key 0 holds the default-interface client that FetchHttpClient falls back to; it must
             // exist before any lookup.
-            clientDictionary.Add(0u, new HttpClient());
+            clientDictionary.TryAdd(0u, new HttpClient());
 
             pollingThreadViewModelFirmwareUpgrade = startPollingThread;
             // The parent must be non-null here even though later lines use parent?.
@@ -175,11 +176,11 @@ namespace FirmwareUpdate.ViewModels
             object sender,
             ElapsedEventArgs e)
         {
-            // The timer fires on a thread-pool thread. This first scan only decides whether to
-            // post work at all; the UI-thread lambda scans again because the collection may have
-            // changed in between.
+            // The timer fires on a thread-pool thread. This first scan, of a snapshot as the UI
+            // thread may add or move records meanwhile, only decides whether to post work at all;
+            // the UI-thread lambda scans again because the collection may have changed in between.
             ViewModelFirmwareRecord result =
-                Controllers.Where(
+                Controllers.ToList().Where(
                     (x) =>
                     x.ProgressInformation.IsInProgress).FirstOrDefault();
 
@@ -1265,7 +1266,7 @@ namespace FirmwareUpdate.ViewModels
 
         ViewModelProgressBar viewModelProgressBar;
 
-        Dictionary<uint, HttpClient> clientDictionary;
+        ConcurrentDictionary<uint, HttpClient> clientDictionary;
         List<ViewModelFirmwareRecord> controllersFiltered;
 
         public Dictionary<uint, string> Flags = new Dictionary<uint, string>
@@ -1567,7 +1568,8 @@ namespace FirmwareUpdate.ViewModels
                     // Resource names are the namespace prefix plus the file key; a missing
                     // resource gives a null stream, and that error is caught to give a null
                     // result.
-                    Icon _icon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName));
+                    using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName))
+                    using (Icon _icon = new Icon(stream))
                     using (MemoryStream ms = new MemoryStream())
                     {
                         _icon.Save(ms);
@@ -1576,7 +1578,8 @@ namespace FirmwareUpdate.ViewModels
                 }
                 else
                 {
-                    Image _icon = Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName));
+                    using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName))
+                    using (Image _icon = Image.FromStream(stream))
                     using (MemoryStream ms = new MemoryStream())
                     {
                         _icon.Save(ms, _format);
@@ -1690,7 +1693,7 @@ namespace FirmwareUpdate.ViewModels
 
                     HttpClient client = new HttpClient(handler);
 
-                    clientDictionary.Add(
+                    clientDictionary.TryAdd(
                         outgoingIPAddress,
                         client);
                 }
