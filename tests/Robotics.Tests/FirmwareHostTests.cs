@@ -148,6 +148,9 @@ namespace Robotics.Tests
             });
             Assert.Same(b, model.SelectedRecord);
             Assert.Same(b.ViewModelLogControl, log.DataContext);
+            // Another name of the same length shows only its own controller.
+            OnUi(() => All(screen).OfType<TextBox>().Single().Text = "ctrl-a");
+            Assert.Equal(new[] { "ctrl-a" }, OnUi(() => model.Controllers.Select(x => x.Name).ToArray()));
         }
 
         [Fact]
@@ -229,10 +232,16 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void ThePasswordDialogsTitleFollowsItsViewModel()
+        public void ThePasswordDialogHidesThePasswordAndItsTitleFollowsItsViewModel()
         {
             Start(() => new MainForm(new[] { "password" }));
             var dialog = Open<DialogPassword>();
+            Assert.NotEqual('\0', OnUi(() =>
+            {
+                TextBox password = All(dialog).OfType<TextBox>().Single();
+                password.Text = "secret";
+                return password.PasswordChar;
+            }));
             Assert.Equal("Enter Engineering Password", OnUi(() => dialog.Text));
             Assert.Equal("stale", OnUi(() => { dialog.DataContext.DialogTitle = "stale"; return dialog.Text; }));
             Assert.Equal("Enter Engineering Password", OnUi(() =>
