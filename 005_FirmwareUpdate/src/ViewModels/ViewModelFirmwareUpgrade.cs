@@ -783,51 +783,49 @@ namespace FirmwareUpdate.ViewModels
                         var recordsToRemove = new List<ViewModelFirmwareRecord>();
                         bool atLeastOneRecordToMove = false;
 
+                        // Records that no longer match are filtered out.
+
+                        foreach (ViewModelFirmwareRecord firmwareRecord in controllers)
                         {
-                            // Records that no longer match are filtered out.
-
-                            foreach (ViewModelFirmwareRecord firmwareRecord in controllers)
+                            if (!firmwareRecord.IsVisible)
                             {
-                                if (!firmwareRecord.IsVisible)
-                                {
-                                    // This one should be "filtered" out.
-                                    recordsToRemove.Add(firmwareRecord);
-                                    atLeastOneRecordToMove = true;
-                                }
-                            }
-
-                            if (atLeastOneRecordToMove)
-                            {
-                                // Moves happen after the scan of the source list, because removing
-                                // from a collection while enumerating it would throw.
-                                foreach (ViewModelFirmwareRecord firmwareRecordSlated in recordsToRemove)
-                                {
-                                    controllers.Remove(firmwareRecordSlated);
-                                    controllersFiltered.Add(firmwareRecordSlated);
-                                }
+                                // This one should be "filtered" out.
+                                recordsToRemove.Add(firmwareRecord);
+                                atLeastOneRecordToMove = true;
                             }
                         }
+
+                        if (atLeastOneRecordToMove)
                         {
-                            // Records that match again are put back.
-                            recordsToRemove.Clear();
-
-                            foreach (ViewModelFirmwareRecord firmwareRecord in controllersFiltered)
+                            // Moves happen after the scan of the source list, because removing
+                            // from a collection while enumerating it would throw.
+                            foreach (ViewModelFirmwareRecord firmwareRecordSlated in recordsToRemove)
                             {
-                                if (firmwareRecord.IsVisible)
-                                {
-                                    // This one should be put "back" in visible category.
-                                    recordsToRemove.Add(firmwareRecord);
-                                    atLeastOneRecordToMove = true;
-                                }
+                                controllers.Remove(firmwareRecordSlated);
+                                controllersFiltered.Add(firmwareRecordSlated);
                             }
+                        }
 
-                            if (atLeastOneRecordToMove)
+                        // Records that match again are put back.
+                        recordsToRemove.Clear();
+                        atLeastOneRecordToMove = false;
+
+                        foreach (ViewModelFirmwareRecord firmwareRecord in controllersFiltered)
+                        {
+                            if (firmwareRecord.IsVisible)
                             {
-                                foreach (ViewModelFirmwareRecord firmwareRecordSlated in recordsToRemove)
-                                {
-                                    controllersFiltered.Remove(firmwareRecordSlated);
-                                    controllers.Add(firmwareRecordSlated);
-                                }
+                                // This one should be put "back" in visible category.
+                                recordsToRemove.Add(firmwareRecord);
+                                atLeastOneRecordToMove = true;
+                            }
+                        }
+
+                        if (atLeastOneRecordToMove)
+                        {
+                            foreach (ViewModelFirmwareRecord firmwareRecordSlated in recordsToRemove)
+                            {
+                                controllersFiltered.Remove(firmwareRecordSlated);
+                                controllers.Add(firmwareRecordSlated);
                             }
                         }
                     }
