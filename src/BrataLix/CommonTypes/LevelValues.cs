@@ -33,14 +33,14 @@ namespace BrataLix.CommonTypes
 		}
 
 
-		public LevelValues(int iB, int iG, int iW, int oB, int oW, int m)
+		public LevelValues(int inputBlack, int inputGray, int inputWhite, int outputBlack, int outputWhite, int maxLevels)
 		{
-			inputBlack = iB;
-			inputGray = iG;
-			inputWhite = iW; 
-			outputBlack = oB;
-			outputWhite = oW;
-			maxLevels = m; 
+			this.inputBlack = inputBlack;
+			this.inputGray = inputGray;
+			this.inputWhite = inputWhite; 
+			this.outputBlack = outputBlack;
+			this.outputWhite = outputWhite;
+			this.maxLevels = maxLevels; 
 		}
 
         /// <summary>
