@@ -35,11 +35,11 @@ namespace BrataLix.CommonTypes
 		/// Copies only as many entries as the source levels' MaxLevels, so that must not exceed the
 		/// source LUT length or Array.Copy throws.
 		/// </summary>
-		public LUTContainer(LUTContainer l)
+		public LUTContainer(LUTContainer other)
 		{
-            LevelValues lv = l.LevelValues; 
+            LevelValues lv = other.LevelValues; 
             lut = new int[lv.MaxLevels];
-            Array.Copy(l.LUT, lut, lut.Length);
+            Array.Copy(other.LUT, lut, lut.Length);
 			levelValues = new LevelValues(lv);
 		}
 

@@ -44,16 +44,16 @@ namespace BrataLix.CommonTypes
 		}
 
         /// <summary>
-        /// Field-by-field copy; throws if l is null.
+        /// Field-by-field copy; throws if other is null.
         /// </summary>
-        public LevelValues(LevelValues l)
+        public LevelValues(LevelValues other)
         {
-            inputBlack  = l.InputBlack;
-            inputGray   = l.InputGray;
-            inputWhite  = l.InputWhite; 
-            outputBlack = l.OutputBlack;
-            outputWhite = l.OutputWhite;
-            maxLevels = l.MaxLevels; 
+            inputBlack  = other.InputBlack;
+            inputGray   = other.InputGray;
+            inputWhite  = other.InputWhite; 
+            outputBlack = other.OutputBlack;
+            outputWhite = other.OutputWhite;
+            maxLevels = other.MaxLevels; 
         }
 
 		/// <summary>
