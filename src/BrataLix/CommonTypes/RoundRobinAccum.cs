@@ -26,12 +26,12 @@ namespace BrataLix.CommonTypes
             }
         }
 
-        public void AddValue(T v)
+        public void AddValue(T value)
         {
             // Removes the value being overwritten before adding the new one; unused slots hold
             // default(T), zero for numbers, so the sum stays right while the buffer fills.
-            sum = SubtractAdd(sum, values[pos], v);
-            values[pos] = v;
+            sum = SubtractAdd(sum, values[pos], value);
+            values[pos] = value;
             pos++;
             if (pos >= values.Length)
                 pos = 0;
