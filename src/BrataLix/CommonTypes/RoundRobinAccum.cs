@@ -74,7 +74,7 @@ namespace BrataLix.CommonTypes
         /// </summary>
         protected override double CalcAverage()
         {
-            return sum / (double)count;
+            return sum / count;
         }
 
         protected override double SubtractAdd(double accum, double subtract, double add)
