@@ -3,26 +3,27 @@ using System;
 namespace ThreeDScanning
 {
     /// <summary>
-    /// Text and category are set only in the constructor, so a raised message never changes.
+    /// Holds a message and its type; both are set only by the constructor and never change.
     /// </summary>
     public class LogEventArgs : EventArgs
     {
-        private String LogText;
+        private string LogText;
         private EventsMsgType MessageType;
 
-        public LogEventArgs(String msg, EventsMsgType msgType)
+        public LogEventArgs(string msg, EventsMsgType msgType)
         {
-            this.LogText = msg;
-            this.MessageType = msgType;
+            LogText = msg;
+            MessageType = msgType;
         }
 
-        public String GetLogText()
+        public string GetLogText()
         {
-            return (this.LogText);
+            return LogText;
         }
+
         public EventsMsgType GetMessageType()
         {
-            return (this.MessageType);
+            return MessageType;
         }
     }
 
