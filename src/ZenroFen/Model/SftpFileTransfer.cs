@@ -26,7 +26,7 @@ namespace ZenroFen.Model
         private static Logger logger = LogManager.GetCurrentClassLogger();
         // The host key each device presented first, by device Id; a later different key is refused.
         private static readonly ConcurrentDictionary<string, string> knownHostKeys = new ConcurrentDictionary<string, string>();
-        private SftpClient sftpc;
+        private SftpClient sftpClient;
         private RSAKeyInUse rsaKeyInUse;
         private DateTime sftpOpenDateTime;
         private string rootDirectory;
@@ -99,18 +99,18 @@ namespace ZenroFen.Model
                                                 new PrivateKeyAuthenticationMethod(LaserInfo.UserName, new PrivateKeyFile[] { privateKeyFile }));
                 connectionInfo.Timeout = new TimeSpan(0, 0, 1);
 
-                sftpc?.Dispose();
-                sftpc = new SftpClient(connectionInfo);
-                sftpc.HostKeyReceived += LocalHostKeyReceived;
-                sftpc.OperationTimeout = new TimeSpan(0, 0, 2);
-                sftpc.ErrorOccurred += ErrorOccurred;
-                sftpc.KeepAliveInterval = new TimeSpan(0, 0, 30);
-                sftpc.Connect();
+                sftpClient?.Dispose();
+                sftpClient = new SftpClient(connectionInfo);
+                sftpClient.HostKeyReceived += LocalHostKeyReceived;
+                sftpClient.OperationTimeout = new TimeSpan(0, 0, 2);
+                sftpClient.ErrorOccurred += ErrorOccurred;
+                sftpClient.KeepAliveInterval = new TimeSpan(0, 0, 30);
+                sftpClient.Connect();
                 success = true;
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                logger.Error(PrependHostInfo(ex1.ConstructExceptionDescription($"{RSAKeyIndicator} {rsaKeyDescription}", true)));
+                logger.Error(PrependHostInfo(ex.ConstructExceptionDescription($"{RSAKeyIndicator} {rsaKeyDescription}", true)));
             }
 
             return success;
@@ -132,10 +132,10 @@ namespace ZenroFen.Model
                     logger.Error(PrependHostInfo($"SftpTransfer host key {host3} differs from the one this device presented before; connection refused."));
                 }
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
                 e.CanTrust = false;
-                logger.Error(PrependHostInfo(ex1));
+                logger.Error(PrependHostInfo(ex));
             }
         }
 
@@ -146,9 +146,9 @@ namespace ZenroFen.Model
                 TimeSpan sftpOpenDuration = DateTime.Now - sftpOpenDateTime;
                 SftpError?.Invoke(this, new SftpErrorEventArgs { TotalConnectionOpenTime = sftpOpenDuration, Exception = e.Exception });
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                logger.Error(PrependHostInfo(ex1));
+                logger.Error(PrependHostInfo(ex));
             }
         }
 
@@ -156,16 +156,16 @@ namespace ZenroFen.Model
         {
             try
             {
-                if (sftpc != null)
+                if (sftpClient != null)
                 {
-                    sftpc.ConnectionInfo.Timeout = new TimeSpan(0);
-                    sftpc.Disconnect();
-                    sftpc.Dispose();
+                    sftpClient.ConnectionInfo.Timeout = new TimeSpan(0);
+                    sftpClient.Disconnect();
+                    sftpClient.Dispose();
                 }
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                logger.Error(PrependHostInfo(ex1));
+                logger.Error(PrependHostInfo(ex));
             }
 
             return true;
@@ -175,12 +175,12 @@ namespace ZenroFen.Model
         {
             try
             {
-                sftpc.UploadFile(file, ProbeDefFolderOnInterfaceBox + ProbeDefFilename, null);
+                sftpClient.UploadFile(file, ProbeDefFolderOnInterfaceBox + ProbeDefFilename, null);
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                logger.Error(PrependHostInfo(ex1));
-                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(PrependHostInfo(ex1.Message), "Error from sftp SendFile"));
+                logger.Error(PrependHostInfo(ex));
+                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(PrependHostInfo(ex.Message), "Error from sftp SendFile"));
             }
         }
 
@@ -188,12 +188,12 @@ namespace ZenroFen.Model
         {
             try
             {
-                sftpc.UploadFile(file, targetFilename, null);
+                sftpClient.UploadFile(file, targetFilename, null);
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                logger.Error(PrependHostInfo($"{targetFilename} Exception: {ex1}"));
-                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp SendFile"));
+                logger.Error(PrependHostInfo($"{targetFilename} Exception: {ex}"));
+                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp SendFile"));
             }
         }
 
@@ -202,11 +202,11 @@ namespace ZenroFen.Model
         {
             try
             {
-                sftpc.DeleteFile(ProbeDefFolderOnInterfaceBox + ProbeDefFilename);
+                sftpClient.DeleteFile(ProbeDefFolderOnInterfaceBox + ProbeDefFilename);
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp DeleteFile"));
+                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp DeleteFile"));
             }
         }
 
@@ -215,11 +215,11 @@ namespace ZenroFen.Model
             bool exists = false;
             try
             {
-                exists = sftpc.Exists(ProbeDefFolderOnInterfaceBox + ProbeDefFilename);
+                exists = sftpClient.Exists(ProbeDefFolderOnInterfaceBox + ProbeDefFilename);
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
-                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp ProbeDefExists"));
+                CurrentApplication.Instance.Dispatcher.Invoke(() => System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp ProbeDefExists"));
             }
             return exists;
         }
@@ -229,14 +229,14 @@ namespace ZenroFen.Model
             MemoryStream stream = new MemoryStream();
             try
             {
-                sftpc.DownloadFile(DictionaryFullPathOnInterfaceBox, stream, null);
+                sftpClient.DownloadFile(DictionaryFullPathOnInterfaceBox, stream, null);
             }
-            catch (System.Exception ex1)
+            catch (System.Exception ex)
             {
                 CurrentApplication.Instance.Dispatcher.Invoke(() =>
                 {
                     System.Windows.Forms.MessageBox.Show("Error copying dictionary file /home/laser/dictionary.txt");
-                    System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp GetDictionary");
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp GetDictionary");
                 });
             }
 
@@ -245,14 +245,14 @@ namespace ZenroFen.Model
                 string retryDictionaryPath = DictionaryFullPathOnInterfaceBox.Replace("/laser/", "/root/");
                 try
                 {
-                    sftpc.DownloadFile(retryDictionaryPath, stream, null);
+                    sftpClient.DownloadFile(retryDictionaryPath, stream, null);
                 }
-                catch (System.Exception ex1)
+                catch (System.Exception ex)
                 {
                     CurrentApplication.Instance.Dispatcher.Invoke(() =>
                     {
                         System.Windows.Forms.MessageBox.Show("Error copying dictionary file " + retryDictionaryPath);
-                        System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp GetDictionary");
+                        System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp GetDictionary");
                     });
                 }
 
@@ -270,14 +270,14 @@ namespace ZenroFen.Model
             MemoryStream stream = new MemoryStream();
             try
             {
-                sftpc.DownloadFile(ProbeDefFolderOnInterfaceBox + ProbeDefFilename, stream, null);
+                sftpClient.DownloadFile(ProbeDefFolderOnInterfaceBox + ProbeDefFilename, stream, null);
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 CurrentApplication.Instance.Dispatcher.Invoke(() =>
                 {
                     System.Windows.Forms.MessageBox.Show("Error copying ProbeDef file /home/laser/ProbeDef.xml");
-                    System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp GetProbeDefFile");
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp GetProbeDefFile");
                 });
             }
 
@@ -310,9 +310,9 @@ namespace ZenroFen.Model
 
         private void GetFileViaScanPack(MemoryStream streamLocal, string filename)
         {
-            uint sdh = 0;
+            uint syncDomainHandle = 0;
             string laserName = LaserInfo.IdWithDotLocalDotExtension;
-            var result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_get_sync_domain(laserName, ref sdh), scanPackRetriesMax, scanPackRetryDelayMs);
+            var result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_get_sync_domain(laserName, ref syncDomainHandle), scanPackRetriesMax, scanPackRetryDelayMs);
             if (result != 0)
                 return;
 
@@ -324,7 +324,7 @@ namespace ZenroFen.Model
             try
             {
                 Directory.CreateDirectory(localPath);
-                result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_copy_file(sdh,
+                result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_copy_file(syncDomainHandle,
                     remoteFileName, localPath, remotePath, CopyDirection.FromScanner), scanPackRetriesMax, scanPackRetryDelayMs);
                 if (result == 0)
                 {
@@ -333,12 +333,12 @@ namespace ZenroFen.Model
                         var encoding = Encoding.GetEncoding("iso-8859-1");
                         using (BinaryReader streamBinaryReader = new BinaryReader(filestream, encoding))
                         {
-                            var position = streamBinaryReader.BaseStream.Length;
-                            using (BinaryWriter sr = new BinaryWriter(streamLocal, encoding, true))
+                            var length = streamBinaryReader.BaseStream.Length;
+                            using (BinaryWriter streamBinaryWriter = new BinaryWriter(streamLocal, encoding, true))
                             {
-                                while (!streamBinaryReader.FEOF(position))
+                                while (!streamBinaryReader.FEOF(length))
                                 {
-                                    sr.Write(streamBinaryReader.ReadByte());
+                                    streamBinaryWriter.Write(streamBinaryReader.ReadByte());
                                 }
                             }
                         }
@@ -371,7 +371,7 @@ namespace ZenroFen.Model
             {
                 if(rsaKeyInUse != RSAKeyInUse.Neither) 
                 {
-                    sftpc.DownloadFile(filename, stream, null);
+                    sftpClient.DownloadFile(filename, stream, null);
                 }
 
                 if(stream.Length <= 0)
@@ -385,12 +385,12 @@ namespace ZenroFen.Model
                 }
 
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 if (string.IsNullOrEmpty(filename))
                     filename = "Empty";
                 methodDescription = FormulateMethodDescription(filename, desc);
-                logger.Error(PrependHostInfo($"{methodDescription} Exception: {ex1.Message}"));
+                logger.Error(PrependHostInfo($"{methodDescription} Exception: {ex.Message}"));
                 if (stream.Length <= 0)
                 {
                     stream = null;
@@ -405,25 +405,25 @@ namespace ZenroFen.Model
             try
             {
                 MemoryStream file = new MemoryStream();
-                sftpc.UploadFile(file, LaserInfo.ConfigurationPath + "reboot", null);
+                sftpClient.UploadFile(file, LaserInfo.ConfigurationPath + "reboot", null);
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 CurrentApplication.Instance.Dispatcher.Invoke(() =>
                 {
                     System.Windows.Forms.MessageBox.Show("Restart controller failed");
-                    System.Windows.Forms.MessageBox.Show(ex1.Message, "Error from sftp RebootController");
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "Error from sftp RebootController");
                 });
             }
         }
 
         private List<string> ListDirectoryUsingScanpack(string pathName)
         {
-            uint sdh = 0;
+            uint syncDomainHandle = 0;
             List<string> fileNames = new List<string>();
-            string laserName1 = LaserInfo.IdWithDotLocalDotExtension;
+            string laserName = LaserInfo.IdWithDotLocalDotExtension;
 
-            var result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_get_sync_domain(laserName1, ref sdh), scanPackRetriesMax, scanPackRetryDelayMs);
+            var result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_get_sync_domain(laserName, ref syncDomainHandle), scanPackRetriesMax, scanPackRetryDelayMs);
             if (result != 0)
             {
                 return fileNames;
@@ -431,7 +431,7 @@ namespace ZenroFen.Model
 
             ScanPackLib.ScannerFileBag bagOfFiles = new ScanPackLib.ScannerFileBag();
             uint filesFound = 0;
-            result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_scanner_file_list_with_path(sdh, pathName, ref bagOfFiles, 256, ref filesFound), scanPackRetriesMax, scanPackRetryDelayMs);
+            result = ScanPackUtilities.RetryScanPack(() => ScanPackLib.spk_scanner_file_list_with_path(syncDomainHandle, pathName, ref bagOfFiles, 256, ref filesFound), scanPackRetriesMax, scanPackRetryDelayMs);
             if (result != 0)
             {
                 return fileNames;
@@ -452,7 +452,7 @@ namespace ZenroFen.Model
 
             try
             {
-                var list = sftpc != null ? sftpc.ListDirectory(directoryName).Select(x => x.FullName).ToList()
+                var list = sftpClient != null ? sftpClient.ListDirectory(directoryName).Select(x => x.FullName).ToList()
                                          : new List<string>();
 
                 foreach (var name in list)
@@ -463,12 +463,12 @@ namespace ZenroFen.Model
                     }
                 }
 
-                var mechanism = sftpc != null ? "SFTP" : "None - ScanPack not used.";
+                var mechanism = sftpClient != null ? "SFTP" : "None - ScanPack not used.";
                 logger.Info(PrependHostInfo($"{mechanism} {RSAKeyIndicator} {rsaKeyInUse} found {nameList.Count} xml/vdf/csv files ({list?.Count ?? 0} files total) in directory {directoryName}."));
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                logger.Error(PrependHostInfo($"{directoryName} {ex1}"));
+                logger.Error(PrependHostInfo($"{directoryName} {ex}"));
             }
 
             return nameList;
