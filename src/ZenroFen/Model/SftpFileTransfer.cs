@@ -120,16 +120,12 @@ namespace ZenroFen.Model
         {
             try
             {
-                var host = e.FingerPrint;
-                var host2 = e.HostKey;
-                var host3 = e.HostKeyName;
-                var host4 = e.KeyLength;
-                var host5 = e.CanTrust;
+                var fingerPrint = e.FingerPrint;
                 string hostKey = Convert.ToBase64String(e.HostKey);
                 e.CanTrust = knownHostKeys.GetOrAdd(LaserInfo.Id, hostKey) == hostKey;
                 if (!e.CanTrust)
                 {
-                    logger.Error(PrependHostInfo($"SftpTransfer host key {host3} differs from the one this device presented before; connection refused."));
+                    logger.Error(PrependHostInfo($"SftpTransfer host key {e.HostKeyName} differs from the one this device presented before; connection refused."));
                 }
             }
             catch (System.Exception ex)
