@@ -15,8 +15,8 @@ namespace ZenroFen.Model
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
-        private const string IPGOS_TCP_lOCAL = "_ipgos._tcp.local.";
-        private const string IPGLASER_TCP_lOCAL = "_ipglaser._tcp.local.";
+        private const string IPGOS_TCP_LOCAL = "_ipgos._tcp.local.";
+        private const string IPGLASER_TCP_LOCAL = "_ipglaser._tcp.local.";
 
         public string ControllerId { get; set; } = "P002";
 
@@ -62,7 +62,7 @@ namespace ZenroFen.Model
 
             // OS results seed the device list; every resolved host is added, with or without
             // properties.
-            ProcessResults(evrariaOsResults, IPGOS_TCP_lOCAL,
+            ProcessResults(evrariaOsResults, IPGOS_TCP_LOCAL,
                 new Func<IZeroconfHost, NetworkInterface, ZeroConfDeviceInfo>(
                     (izh, netAdapter) => new ZeroConfDeviceInfo(izh.DisplayName, izh.IPAddress, netAdapter)),
                 new Action<IReadOnlyDictionary<string, string>, ZeroConfDeviceInfo>(
@@ -81,7 +81,7 @@ namespace ZenroFen.Model
             // Runs after the OS pass because the laser merge looks up matches in the
             // ZeroConfDevices list that pass produced; laser hosts with no OS entry on the same
             // adapter are dropped.
-            ProcessResults(evrariaLaserResults, IPGLASER_TCP_lOCAL,
+            ProcessResults(evrariaLaserResults, IPGLASER_TCP_LOCAL,
                 new Func<IZeroconfHost, NetworkInterface, ZeroConfDeviceInfo>(
                     (izh, netAdapter) => { return new ZeroConfDeviceInfo(izh.DisplayName, izh.IPAddress, izh.IPAddress, netAdapter); }),
                 new Action<IReadOnlyDictionary<string, string>, ZeroConfDeviceInfo>(
@@ -171,13 +171,13 @@ namespace ZenroFen.Model
                 {
                     // Blocking on .Result runs the probes one after another; each adapter can take
                     // the whole 4 second scan per service.
-                    int evrariaOsResultsCount = ProbeForServiceInstances(netAdapter, IPGOS_TCP_lOCAL, evrariaOsResults).Result?.Count ?? 0;
+                    int evrariaOsResultsCount = ProbeForServiceInstances(netAdapter, IPGOS_TCP_LOCAL, evrariaOsResults).Result?.Count ?? 0;
 
                     // The laser service is only probed on adapters where the OS service answered,
                     // since laser entries are only kept when they merge with an OS entry.
                     if (evrariaOsResultsCount > 0)
                     {
-                        var probeResults = ProbeForServiceInstances(netAdapter, IPGLASER_TCP_lOCAL, evrariaLaserResults).Result;
+                        var probeResults = ProbeForServiceInstances(netAdapter, IPGLASER_TCP_LOCAL, evrariaLaserResults).Result;
                     }
                 }
             }
