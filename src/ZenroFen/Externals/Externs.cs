@@ -9,9 +9,9 @@ namespace ZenroFen.Externals
     {
         internal static bool Holds(this List<FilePair> filePairs, string fileName)
         {
-            foreach (FilePair afp in filePairs)
+            foreach (FilePair filePair in filePairs)
             {
-                if (Contains(afp.ArchiveFileName, fileName, StringComparison.OrdinalIgnoreCase))
+                if (Contains(filePair.ArchiveFileName, fileName, StringComparison.OrdinalIgnoreCase))
                     return true;
             }
 

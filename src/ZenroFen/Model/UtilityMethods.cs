@@ -43,20 +43,20 @@ namespace ZenroFen.Model
             if (first != null && second == null)
                 return false;
 
-            bool Result = false;
+            bool result = false;
             if (first.Length == second.Length)
             {
-                Result = true;
+                result = true;
                 for (int index = 0; index < first.Length; index++)
                 {
                     if (first[index].CompareTo(second[index]) != 0)
                     {
-                        Result = false;
+                        result = false;
                         break;
                     }
                 }
             }
-            return Result;
+            return result;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace ZenroFen.Model
             // properties.
             ProcessResults(evrariaOsResults, IPGOS_TCP_LOCAL,
                 new Func<IZeroconfHost, NetworkInterface, ZeroConfDeviceInfo>(
-                    (izh, netAdapter) => new ZeroConfDeviceInfo(izh.DisplayName, izh.IPAddress, netAdapter)),
+                    (host, netAdapter) => new ZeroConfDeviceInfo(host.DisplayName, host.IPAddress, netAdapter)),
                 new Action<IReadOnlyDictionary<string, string>, ZeroConfDeviceInfo>(
                     (dict, dev) =>
                     {
@@ -83,7 +83,7 @@ namespace ZenroFen.Model
             // adapter are dropped.
             ProcessResults(evrariaLaserResults, IPGLASER_TCP_LOCAL,
                 new Func<IZeroconfHost, NetworkInterface, ZeroConfDeviceInfo>(
-                    (izh, netAdapter) => { return new ZeroConfDeviceInfo(izh.DisplayName, izh.IPAddress, izh.IPAddress, netAdapter); }),
+                    (host, netAdapter) => { return new ZeroConfDeviceInfo(host.DisplayName, host.IPAddress, host.IPAddress, netAdapter); }),
                 new Action<IReadOnlyDictionary<string, string>, ZeroConfDeviceInfo>(
                     (dict, dev) =>
                     {

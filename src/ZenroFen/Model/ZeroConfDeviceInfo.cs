@@ -112,15 +112,15 @@ namespace ZenroFen.Model
         public string RsaKey { get; set; }
         public string RsaKeyLaser { get; set; }
 
-        public bool Equals(ZeroConfDeviceInfo zcdi)
+        public bool Equals(ZeroConfDeviceInfo other)
         {
             bool result = false;
 
-            if (this.IpAddressString == zcdi.IpAddressString && this.IpPortString == zcdi.IpPortString
-                 && this.Id == zcdi.Id && this.SupportsBonjour == zcdi.SupportsBonjour && this.RsaKey == zcdi.RsaKey && this.MessageIpAddress == zcdi.MessageIpAddress && this.MessageIpPort == zcdi.MessageIpPort
-                 && this.UserName == zcdi.UserName && this.ConfigurationPath == zcdi.ConfigurationPath
-                 && this.RsaKeyLaser == zcdi.RsaKeyLaser && this.CommandIpAddress == zcdi.CommandIpAddress && this.CommandIpPort == zcdi.CommandIpPort && this.IsLocked == zcdi.IsLocked
-                 && this.OutgoingInterfaceIPv4Address.Equals(zcdi.OutgoingInterfaceIPv4Address) && this.OutgoingInterfaceIndex == zcdi.OutgoingInterfaceIndex)
+            if (this.IpAddressString == other.IpAddressString && this.IpPortString == other.IpPortString
+                 && this.Id == other.Id && this.SupportsBonjour == other.SupportsBonjour && this.RsaKey == other.RsaKey && this.MessageIpAddress == other.MessageIpAddress && this.MessageIpPort == other.MessageIpPort
+                 && this.UserName == other.UserName && this.ConfigurationPath == other.ConfigurationPath
+                 && this.RsaKeyLaser == other.RsaKeyLaser && this.CommandIpAddress == other.CommandIpAddress && this.CommandIpPort == other.CommandIpPort && this.IsLocked == other.IsLocked
+                 && this.OutgoingInterfaceIPv4Address.Equals(other.OutgoingInterfaceIPv4Address) && this.OutgoingInterfaceIndex == other.OutgoingInterfaceIndex)
             {
                 result = true;
             }
