@@ -254,8 +254,7 @@ namespace ZenroFen.Model
             if (entryLength > 0)
             {
                 string lastChar = dictEntry.Substring(entryLength - 1);
-                char lastOne = lastChar[0];
-                if ('\n' != lastOne)
+                if ('\n' != lastChar[0])
                 {
                     entryWithLF += "\n";
                 }
