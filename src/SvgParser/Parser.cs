@@ -98,10 +98,7 @@ namespace SvgParser
                 VectorList svg_extent = new VectorList(new ExtentProperties(root.shape.Vectors, 2));
                 // Moves the centre of the extent to the origin: a centre of (30, -40) gives
                 // Shift(-30, 40), one of (-30, 40) gives Shift(30, -40).
-                float shift_w = svg_extent.Center.X;
-                float shift_h = svg_extent.Center.Y;
-
-                root.shape.Vectors.Shift(-shift_w, -shift_h);
+                root.shape.Vectors.Shift(-svg_extent.Center.X, -svg_extent.Center.Y);
 
                 return root.shape.Vectors;
             }
