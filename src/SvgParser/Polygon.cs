@@ -57,42 +57,42 @@ namespace SvgParser
             try
             {
                 Vectors = new VectorList();
-                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
-                List<float> l = new List<float>(4);
-                // l holds one pending segment as x1, y1, x2, y2 in SVG orientation. y is negated
+                MatchCollection numbers = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
+                List<float> segment = new List<float>(4);
+                // segment holds x1, y1, x2, y2 of the pending segment in SVG orientation. y is negated
                 // only when a Vector is built.
-                foreach (var v in chars)
+                foreach (var match in numbers)
                 {
-                    string stringValue = v.ToString();
+                    string stringValue = match.ToString();
                     if (!string.IsNullOrEmpty(stringValue))
                     {
                         // Dividing by 3.7795 turns px into mm (96 px per 25.4 mm), so 37.795
                         // becomes 10.
                         float value = Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture) / 3.7795F;
-                        if (l.Count < 4) l.Add(value);
+                        if (segment.Count < 4) segment.Add(value);
                         else
                         {
                             // A fifth value completes the segment. The next segment starts at this
                             // one's end, and the new value becomes its x1.
-                            Vector vector = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                            Vector vector = new Vector(segment.ElementAt(0), -segment.ElementAt(1), segment.ElementAt(2), -segment.ElementAt(3));
                             Vectors.Append(vector);
-                            l = new List<float>(4);
-                            l.Add(vector.End.X);
+                            segment = new List<float>(4);
+                            segment.Add(vector.End.X);
                             // End.Y is negated back because the Vector stores flipped y.
-                            l.Add(-vector.End.Y);
-                            l.Add(value);
+                            segment.Add(-vector.End.Y);
+                            segment.Add(value);
                         }
                     }
                 }
 
                 // The last four values form the final edge. Fewer than two points, or an odd
                 // number of values, makes ElementAt throw, and the caller gets SvgException.
-                Vector e = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                Vector lastEdge = new Vector(segment.ElementAt(0), -segment.ElementAt(1), segment.ElementAt(2), -segment.ElementAt(3));
                 // Closing edge. "0,0 37.795,0 37.795,37.795" gives (0,0)-(10,0), (10,0)-(10,-10),
                 // then (10,-10)-(0,0).
-                Vector s = new Vector(e.End, Vectors.Count > 0 ? Vectors.Element(0).Start : e.Start);
-                Vectors.Append(e);
-                Vectors.Append(s);
+                Vector closingEdge = new Vector(lastEdge.End, Vectors.Count > 0 ? Vectors.Element(0).Start : lastEdge.Start);
+                Vectors.Append(lastEdge);
+                Vectors.Append(closingEdge);
 
                 // The transform runs last, on millimetre coordinates.
                 if (attributes.ContainsKey("transform"))

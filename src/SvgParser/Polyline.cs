@@ -56,37 +56,37 @@ namespace SvgParser
             try
             {
                 Vectors = new VectorList();
-                MatchCollection chars = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
+                MatchCollection numbers = Regex.Matches(attributes["points"], "[-+]?(\\d*\\.\\d+|\\d+)([eE][-+]?\\d+)?");
                 // Pending segment as x1, y1, x2, y2 in SVG orientation. y is negated when the
                 // Vector is made.
-                List<float> l = new List<float>(4);
-                foreach (var v in chars)
+                List<float> segment = new List<float>(4);
+                foreach (var match in numbers)
                 {
-                    string stringValue = v.ToString();
+                    string stringValue = match.ToString();
                     if (!string.IsNullOrEmpty(stringValue))
                     {
                         // px to mm: 37.795 becomes 10.
                         float value = Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture) / 3.7795F;
-                        if (l.Count < 4) l.Add(value);
+                        if (segment.Count < 4) segment.Add(value);
                         else
                         {
                             // On the fifth value the segment is emitted, and the next one starts
                             // from its end point.
-                            Vector vector = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
+                            Vector vector = new Vector(segment.ElementAt(0), -segment.ElementAt(1), segment.ElementAt(2), -segment.ElementAt(3));
                             Vectors.Append(vector);
-                            l = new List<float>(4);
-                            l.Add(vector.End.X);
-                            // Undo the Vector's y flip so l stays in SVG orientation.
-                            l.Add(-vector.End.Y);
-                            l.Add(value);
+                            segment = new List<float>(4);
+                            segment.Add(vector.End.X);
+                            // Undo the Vector's y flip so segment stays in SVG orientation.
+                            segment.Add(-vector.End.Y);
+                            segment.Add(value);
                         }
                     }
                 }
 
                 // The remaining four values form the last segment. A single point or an odd count
                 // of values makes ElementAt throw, which surfaces as SvgException.
-                Vector e = new Vector(l.ElementAt(0), -l.ElementAt(1), l.ElementAt(2), -l.ElementAt(3));
-                Vectors.Append(e);
+                Vector lastSegment = new Vector(segment.ElementAt(0), -segment.ElementAt(1), segment.ElementAt(2), -segment.ElementAt(3));
+                Vectors.Append(lastSegment);
 
                 // The transform applies after the mm conversion.
                 if (attributes.ContainsKey("transform"))
