@@ -90,71 +90,71 @@ namespace SvgParser
                     ry = (ry == 0 ? rx : ry);
                     // These RectangleF values act only as X/Y holders for edge end points, in SVG
                     // orientation; y is negated when each Vector and arc is made.
-                    RectangleF rect, midbot, midright, midtop, midleft;
+                    RectangleF rect, horizontalStart, verticalStart, horizontalEnd, verticalEnd;
                     rect = new RectangleF();
-                    midbot = new RectangleF();
-                    midright = new RectangleF();
-                    midtop = new RectangleF();
-                    midleft = new RectangleF();
+                    horizontalStart = new RectangleF();
+                    verticalStart = new RectangleF();
+                    horizontalEnd = new RectangleF();
+                    verticalEnd = new RectangleF();
                     // rx and ry become corner diameters, capped at the side length. With rx=3 and
                     // w=4, rx becomes 4, so each corner takes half the width.
                     rx = Math.Min(rx * 2, w);
                     ry = Math.Min(ry * 2, h);
-                    PointF tl = new PointF(x, y);
+                    PointF topLeft = new PointF(x, y);
                     // Each straight edge stops half a diameter short of its corners. Min/Max keep
                     // the ends from crossing the middle when the corners use a whole side. With
                     // x=0, w=20, rx=6 the edge runs from 3 to 17.
-                    midbot.X = Math.Min(tl.X + rx / 2, tl.X + w * 0.5F);
-                    midbot.Y = tl.Y;
-                    midtop.X = Math.Max((tl.X + w) - rx / 2, tl.X + w * 0.5F);
-                    midtop.Y = midbot.Y;
+                    horizontalStart.X = Math.Min(topLeft.X + rx / 2, topLeft.X + w * 0.5F);
+                    horizontalStart.Y = topLeft.Y;
+                    horizontalEnd.X = Math.Max((topLeft.X + w) - rx / 2, topLeft.X + w * 0.5F);
+                    horizontalEnd.Y = horizontalStart.Y;
                     // All four straight edges are appended before any arc. The corner arcs follow
                     // them in the list instead of sitting between them.
-                    Vectors.Append(new Vector(midbot.X, -midbot.Y, midtop.X, -midtop.Y));
-                    midright.X = (tl.X + w);
-                    midright.Y = Math.Min(tl.Y + ry / 2, tl.Y + h * 0.5F);
-                    midleft.X = midright.X;
-                    midleft.Y = Math.Max((tl.Y + h) - ry / 2, tl.Y + h * 0.5F);
-                    Vectors.Append(new Vector(midright.X, -midright.Y, midleft.X, -midleft.Y));
-                    midbot.X = Math.Max((tl.X + w) - rx / 2, tl.X + w * 0.5F);
-                    midbot.Y = tl.Y + h;
-                    midtop.X = Math.Min(tl.X + rx / 2, tl.X + w * 0.5F);
-                    midtop.Y = midbot.Y;
-                    Vectors.Append(new Vector(midbot.X, -midbot.Y, midtop.X, -midtop.Y));
-                    midright.X = tl.X;
-                    midright.Y = Math.Max(tl.Y + h - ry / 2, tl.Y + h * 0.5F);
-                    midleft.X = midright.X;
-                    midleft.Y = Math.Min(tl.Y + ry / 2, tl.Y + h * 0.5F);
-                    Vectors.Append(new Vector(midright.X, -midright.Y, midleft.X, -midleft.Y));
+                    Vectors.Append(new Vector(horizontalStart.X, -horizontalStart.Y, horizontalEnd.X, -horizontalEnd.Y));
+                    verticalStart.X = (topLeft.X + w);
+                    verticalStart.Y = Math.Min(topLeft.Y + ry / 2, topLeft.Y + h * 0.5F);
+                    verticalEnd.X = verticalStart.X;
+                    verticalEnd.Y = Math.Max((topLeft.Y + h) - ry / 2, topLeft.Y + h * 0.5F);
+                    Vectors.Append(new Vector(verticalStart.X, -verticalStart.Y, verticalEnd.X, -verticalEnd.Y));
+                    horizontalStart.X = Math.Max((topLeft.X + w) - rx / 2, topLeft.X + w * 0.5F);
+                    horizontalStart.Y = topLeft.Y + h;
+                    horizontalEnd.X = Math.Min(topLeft.X + rx / 2, topLeft.X + w * 0.5F);
+                    horizontalEnd.Y = horizontalStart.Y;
+                    Vectors.Append(new Vector(horizontalStart.X, -horizontalStart.Y, horizontalEnd.X, -horizontalEnd.Y));
+                    verticalStart.X = topLeft.X;
+                    verticalStart.Y = Math.Max(topLeft.Y + h - ry / 2, topLeft.Y + h * 0.5F);
+                    verticalEnd.X = verticalStart.X;
+                    verticalEnd.Y = Math.Min(topLeft.Y + ry / 2, topLeft.Y + h * 0.5F);
+                    Vectors.Append(new Vector(verticalStart.X, -verticalStart.Y, verticalEnd.X, -verticalEnd.Y));
 
-                    PointF center = tl;
+                    PointF corner = topLeft;
                     rect.Width = rx;
                     rect.Height = ry;
                     // Each corner arc has radii rx/2 and ry/2 and joins the end of one edge to the
                     // start of the next. Global.segments is passed through unchanged.
-                    SvgArcSegment arc = new SvgArcSegment(new PointF(center.X, -center.Y - ry / 2), rx / 2, ry / 2, 0,
+                    SvgArcSegment arc = new SvgArcSegment(new PointF(corner.X, -corner.Y - ry / 2), rx / 2, ry / 2, 0,
                                                           SvgArcSize.Small, SvgArcSweep.Negative,
-                                                          new PointF(center.X + rx / 2, -center.Y), Global.segments);
+                                                          new PointF(corner.X + rx / 2, -corner.Y), Global.segments);
 
                     Vectors.Append(arc.Vector_List);
-                    // center is the corner of the arc's rx by ry bounding box, not the arc's
-                    // centre.
-                    center = new PointF(tl.X + w - rx, tl.Y);
-                    arc = new SvgArcSegment(new PointF(center.X + rx / 2, -center.Y), rx / 2, ry / 2, 0,
+                    // corner is the top-left corner of the arc's rx by ry bounding box in SVG
+                    // orientation, not the arc's centre.
+                    corner = new PointF(topLeft.X + w - rx, topLeft.Y);
+                    arc = new SvgArcSegment(new PointF(corner.X + rx / 2, -corner.Y), rx / 2, ry / 2, 0,
                                                           SvgArcSize.Small, SvgArcSweep.Negative,
-                                                          new PointF(center.X + rx, -center.Y - ry / 2), Global.segments);
+                                                          new PointF(corner.X + rx, -corner.Y - ry / 2), Global.segments);
 
                     Vectors.Append(arc.Vector_List);
-                    center = new PointF(tl.X + w - rx, tl.Y + h - ry);
-                    arc = new SvgArcSegment(new PointF(center.X + rx, -center.Y - ry / 2), rx / 2, ry / 2, 0,
+                    corner = new PointF(topLeft.X + w - rx, topLeft.Y + h - ry);
+                    arc = new SvgArcSegment(new PointF(corner.X + rx, -corner.Y - ry / 2), rx / 2, ry / 2, 0,
                                                           SvgArcSize.Small, SvgArcSweep.Negative,
-                                                          new PointF(center.X + rx / 2, -center.Y - ry), Global.segments);
+                                                          new PointF(corner.X + rx / 2, -corner.Y - ry), Global.segments);
 
                     Vectors.Append(arc.Vector_List);
-                    center = new PointF(tl.X, tl.Y + h - ry);
-                    arc = new SvgArcSegment(new PointF(center.X + rx / 2, -center.Y - ry), rx / 2, ry / 2, 0,
+                    corner = new PointF(topLeft.X, topLeft.Y + h - ry);
+                    arc = new SvgArcSegment(new PointF(corner.X + rx / 2, -corner.Y - ry), rx / 2, ry / 2, 0,
                                                           SvgArcSize.Small, SvgArcSweep.Negative,
-                                                          new PointF(center.X, -center.Y - ry / 2), Global.segments);
+                                                          new PointF(corner.X, -corner.Y - ry / 2), Global.segments);
 
                     Vectors.Append(arc.Vector_List);
                 }
