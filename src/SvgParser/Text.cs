@@ -31,13 +31,13 @@ namespace SvgParser
         {
             try
             {
-                if (!attributes.TryGetValue("font-family", out string ff))
-                    ff = "Times New Roman";
+                if (!attributes.TryGetValue("font-family", out string fontFamily))
+                    fontFamily = "Times New Roman";
                 attributes.TryGetValue("x", out string sx);
                 attributes.TryGetValue("y", out string sy);
                 attributes.TryGetValue("dx", out string sdx);
                 attributes.TryGetValue("dy", out string sdy);
-                attributes.TryGetValue("font-size", out string sfs);
+                attributes.TryGetValue("font-size", out string sFontSize);
                 attributes.TryGetValue("textLength", out string slength);
                 attributes.TryGetValue("rotate", out string srotate);
                 // Missing values become 0. A textLength of 0 means the measured width is used.
@@ -45,22 +45,22 @@ namespace SvgParser
                 getUnits(sy, out float y);
                 getUnits(sdx, out float dx);
                 getUnits(sdy, out float dy);
-                getUnits(sfs, out float fs);
+                getUnits(sFontSize, out float fontSize);
                 getUnits(slength, out float length);
                 // rotate is taken in degrees. A list of angles does not parse and gives 0.
                 getUnits(srotate, out float rotate);
 
-                VectorList text = new VectorList(new TextProperties(this.text, ff, fs, length));
-                float[] dim = getDim(text);
+                VectorList textVectors = new VectorList(new TextProperties(this.text, fontFamily, fontSize, length));
+                float[] dim = getDim(textVectors);
                 length = (length == 0 ? dim[0] : length);
                 // Rotation comes before the shifts. Moving it after them would turn the text about
                 // a different point.
-                text.Rotate(rotate * Math.PI / 180);
+                textVectors.Rotate(rotate * Math.PI / 180);
                 // The horizontal shift is x + length/2: x=10 with a measured width of 30 gives 25.
-                text.Shift((x + length / 2), -y + dim[3] + fs / 2);
+                textVectors.Shift((x + length / 2), -y + dim[3] + fontSize / 2);
                 // dx and dy are added after placement, with dy negated like y.
-                text.Shift(dx, -dy);
-                Vectors = text;
+                textVectors.Shift(dx, -dy);
+                Vectors = textVectors;
 
                 if (attributes.ContainsKey("transform"))
                     Vectors = Transform.ApplyTransforms(Vectors, attributes["transform"]);
@@ -129,17 +129,17 @@ namespace SvgParser
         /// Returns {width, height, centre x, centre y} of the extent. Parse depends on this order
         /// through dim[0] and dim[3].
         /// </summary>
-        private float[] getDim(VectorList v)
+        private float[] getDim(VectorList vectors)
         {
             try
             {
-                VectorList temp = new VectorList(new ExtentProperties(v, 2));
-                float cx = temp.Center.X;
-                float cy = temp.Center.Y;
+                VectorList extent = new VectorList(new ExtentProperties(vectors, 2));
+                float cx = extent.Center.X;
+                float cy = extent.Center.Y;
                 // Width and height are twice the distance from the centre to the first extent
                 // vertex. Centre (5,2) with first vertex (0,0) gives 10 by 4.
-                float w = Math.Abs((cx - temp.Element(0).Start.X)) * 2;
-                float h = Math.Abs((cy - temp.Element(0).Start.Y)) * 2;
+                float w = Math.Abs((cx - extent.Element(0).Start.X)) * 2;
+                float h = Math.Abs((cy - extent.Element(0).Start.Y)) * 2;
                 return new float[] {w, h, cx, cy};
             }
             catch (Exception ex)
