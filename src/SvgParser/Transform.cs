@@ -13,31 +13,31 @@ namespace SvgParser
         {
             try
             {
-                List<KeyValuePair<string, List<float>>> transformDict = parse(transforms);
+                List<KeyValuePair<string, List<float>>> transformList = parse(transforms);
                 // Entries are applied from last to first, so the rightmost transform in the
                 // attribute acts on the points first, as in nested transforms. Order matters: a
                 // translate then a rotate does not equal a rotate then a translate.
-                for (int i = transformDict.Count - 1; i >= 0; i--)
+                for (int i = transformList.Count - 1; i >= 0; i--)
                 {
-                    switch (transformDict.ElementAt(i).Key)
+                    switch (transformList.ElementAt(i).Key)
                     {
                         case "matrix":
-                            vectors = Matrix(vectors, transformDict.ElementAt(i).Value);
+                            vectors = Matrix(vectors, transformList.ElementAt(i).Value);
                             break;
                         case "translate":
-                            vectors = Translate(vectors, transformDict.ElementAt(i).Value);
+                            vectors = Translate(vectors, transformList.ElementAt(i).Value);
                             break;
                         case "scale":
-                            vectors = Scale(vectors, transformDict.ElementAt(i).Value);
+                            vectors = Scale(vectors, transformList.ElementAt(i).Value);
                             break;
                         case "rotate":
-                            vectors = Rotate(vectors, transformDict.ElementAt(i).Value);
+                            vectors = Rotate(vectors, transformList.ElementAt(i).Value);
                             break;
                         case "skewX":
-                            vectors = SkewX(vectors, transformDict.ElementAt(i).Value);
+                            vectors = SkewX(vectors, transformList.ElementAt(i).Value);
                             break;
                         case "skewY":
-                            vectors = SkewY(vectors, transformDict.ElementAt(i).Value);
+                            vectors = SkewY(vectors, transformList.ElementAt(i).Value);
                             break;
                     }
                 }
@@ -60,13 +60,13 @@ namespace SvgParser
                     // because the drawn Y axis points the opposite way to the file's. The
                     // translation terms are divided by 3.7795 to turn pixels into millimetres, so
                     // "matrix(1 0 0 1 37.795 0)" moves a line 10 mm.
-                    float v1 = values.ElementAt(0) * vectors.Element(i).Start.X + values.ElementAt(2) * -vectors.Element(i).Start.Y + (values.ElementAt(4) / 3.7795f);
-                    float v2 = values.ElementAt(1) * vectors.Element(i).Start.X + values.ElementAt(3) * -vectors.Element(i).Start.Y + (values.ElementAt(5) / 3.7795f);
-                    float x = values.ElementAt(0) * vectors.Element(i).End.X + values.ElementAt(2) * -vectors.Element(i).End.Y + (values.ElementAt(4) / 3.7795f);
-                    float y = values.ElementAt(1) * vectors.Element(i).End.X + values.ElementAt(3) * -vectors.Element(i).End.Y + (values.ElementAt(5) / 3.7795f);
+                    float x1 = values.ElementAt(0) * vectors.Element(i).Start.X + values.ElementAt(2) * -vectors.Element(i).Start.Y + (values.ElementAt(4) / 3.7795f);
+                    float y1 = values.ElementAt(1) * vectors.Element(i).Start.X + values.ElementAt(3) * -vectors.Element(i).Start.Y + (values.ElementAt(5) / 3.7795f);
+                    float x2 = values.ElementAt(0) * vectors.Element(i).End.X + values.ElementAt(2) * -vectors.Element(i).End.Y + (values.ElementAt(4) / 3.7795f);
+                    float y2 = values.ElementAt(1) * vectors.Element(i).End.X + values.ElementAt(3) * -vectors.Element(i).End.Y + (values.ElementAt(5) / 3.7795f);
                     // A new list is built rather than changing the input in place, unlike
                     // Translate, Scale and Rotate.
-                    ret.Append(new Vector(v1, -v2, x, -y));
+                    ret.Append(new Vector(x1, -y1, x2, -y2));
                 }
             }
             catch (Exception e)
@@ -187,7 +187,7 @@ namespace SvgParser
             {
                 // A list, not a dictionary, so a name may come more than once, as in
                 // "translate(1) rotate(30) translate(-1)", and the order is kept.
-                List<KeyValuePair<string, List<float>>> transformDict = new List<KeyValuePair<string, List<float>>>();
+                List<KeyValuePair<string, List<float>>> transformList = new List<KeyValuePair<string, List<float>>>();
                 // Each pass takes the text before "(" as the name and the text up to the next ")"
                 // as the arguments; the loop stops when no further "(" is found.
                 for (int start = 0, i = transforms.IndexOf("("); start >= 0 && i >= 0; start = i + 1, i = transforms.IndexOf("(", start))
@@ -204,9 +204,9 @@ namespace SvgParser
                             matchKey += match.ToString();
                     }
                     List<float> vals = getValues(transforms.Substring(start, i - start));
-                    transformDict.Add(new KeyValuePair<string, List<float>>(matchKey, vals));
+                    transformList.Add(new KeyValuePair<string, List<float>>(matchKey, vals));
                 }
-                return transformDict;
+                return transformList;
             }
             catch (Exception e)
             {
