@@ -92,8 +92,8 @@ namespace SvgParser
         /// The invariant culture keeps '.' as the decimal separator on every machine locale, as SVG
         /// number syntax requires.
         /// </summary>
-        public static string ToSvgString(this PointF p) =>
-            p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + " "
-            + p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        public static string ToSvgString(this PointF point) =>
+            point.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + " "
+            + point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }

@@ -95,10 +95,10 @@ namespace SvgParser
             {
                 List<float> values = new List<float>();
 
-                MatchCollection chars = Regex.Matches(vals, "[+-]?(\\d*\\.\\d+|\\d+)([eE][+-]?\\d+)?");
-                foreach (var v in chars)
+                MatchCollection numbers = Regex.Matches(vals, "[+-]?(\\d*\\.\\d+|\\d+)([eE][+-]?\\d+)?");
+                foreach (var match in numbers)
                 {
-                    string stringValue = v.ToString();
+                    string stringValue = match.ToString();
                     if (!string.IsNullOrEmpty(stringValue))
                         values.Add(Convert.ToSingle(stringValue, System.Globalization.CultureInfo.InvariantCulture));
                 }

@@ -38,12 +38,12 @@ namespace SvgParser
                 getUnits(sy, out float y);
                 // The registry entry is copied so the shared original keeps its own parent and
                 // children.
-                SvgNode svg = PointerDict.get(href).Copy();
-                svg.Parent = node;
+                SvgNode referenced = PointerDict.get(href).Copy();
+                referenced.Parent = node;
                 // The copy is the only child just for the getVectors call. Children goes back to
                 // null right after.
                 node.Children = new LinkedList<SvgNode>();
-                node.Children.AddFirst(svg);
+                node.Children.AddFirst(referenced);
                 Parser.getVectors(node);
                 node.Children = null;
                 // Offset first, transform second. Swapping them changes the result when the
