@@ -21,66 +21,66 @@ namespace SvgParser
 
         /// <summary>
         /// Converts a length string to mm and returns the unit found. For a null string it returns
-        /// null and sets n to init. Suffixes are tested by substring in the order in, cm, pt, mm,
-        /// pc. Anything else is treated as px. Numbers use '.' as the decimal point whatever the
-        /// machine's locale. An unparsable number gives 0.
+        /// null and sets millimetres to defaultValue. Suffixes are tested by substring in the order
+        /// in, cm, pt, mm, pc. Anything else is treated as px. Numbers use '.' as the decimal point
+        /// whatever the machine's locale. An unparsable number gives 0.
         /// </summary>
-        internal static string getUnits(string s, out float n, float init = 0)
+        internal static string getUnits(string length, out float millimetres, float defaultValue = 0)
         {
-            if (s != null)
+            if (length != null)
             {
-                float temp = 0;
-                if (s.Contains("in"))
+                float value = 0;
+                if (length.Contains("in"))
                 {
-                    s = s.Replace("in", string.Empty);
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
+                    length = length.Replace("in", string.Empty);
+                    float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
                     // 1 in = 96 px = 25.4 mm.
-                    n = temp * 96 / 3.7795F;
+                    millimetres = value * 96 / 3.7795F;
                     return "in";
                 }
 
-                if (s.Contains("cm"))
+                if (length.Contains("cm"))
                 {
-                    s = s.Replace("cm", string.Empty);
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
-                    n = temp * 10;
+                    length = length.Replace("cm", string.Empty);
+                    float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
+                    millimetres = value * 10;
                     return "cm";
                 }
 
-                if (s.Contains("pt"))
+                if (length.Contains("pt"))
                 {
-                    s = s.Replace("pt", string.Empty);
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
+                    length = length.Replace("pt", string.Empty);
+                    float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
                     // 1 pt = 1.333 px, about 0.3528 mm.
-                    n = temp * 1.333333333F / 3.7795F;
+                    millimetres = value * 1.333333333F / 3.7795F;
                     return "pt";
                 }
 
-                if (s.Contains("mm"))
+                if (length.Contains("mm"))
                 {
-                    s = s.Replace("mm", string.Empty);
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
-                    n = temp;
+                    length = length.Replace("mm", string.Empty);
+                    float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
+                    millimetres = value;
                     return "mm";
                 }
 
-                if (s.Contains("pc"))
+                if (length.Contains("pc"))
                 {
-                    s = s.Replace("pc", string.Empty);
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
+                    length = length.Replace("pc", string.Empty);
+                    float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
                     // 1 pc = 16 px, about 4.233 mm.
-                    n = temp * 16 / 3.7795F;
+                    millimetres = value * 16 / 3.7795F;
                     return "pc";
                 }
 
-                s = s.Replace("px", string.Empty);
-                float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp);
+                length = length.Replace("px", string.Empty);
+                float.TryParse(length, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
                 // Plain numbers count as px: 37.795 gives 10 mm.
-                n = temp / 3.7795F;
+                millimetres = value / 3.7795F;
                 return "px";
             }
 
-            n = init;
+            millimetres = defaultValue;
             return null;
         }
     }
