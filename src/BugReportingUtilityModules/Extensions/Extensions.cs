@@ -4,11 +4,11 @@ namespace BugReportingUtilityModules.Extensions
 {
     public static class Extensions
     {
-        public static Stream GenerateStreamFromString(this string s)
+        public static Stream GenerateStreamFromString(this string text)
         {
             MemoryStream stream = new MemoryStream();
             StreamWriter writer = new StreamWriter(stream);
-            writer.Write(s);
+            writer.Write(text);
             writer.Flush();
             stream.Position = 0;
              return stream;

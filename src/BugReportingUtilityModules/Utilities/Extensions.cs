@@ -4,17 +4,17 @@ namespace BugReportingUtilityModules.Utilities
 {
     public static class Extensions
     {
-        public static string TruncateToTwoFiftyFive(this string soi)
+        public static string TruncateToTwoFiftyFive(this string text)
         {
-            int trLen = Math.Min(soi?.Length ?? 0, 255);
+            int truncatedLength = Math.Min(text?.Length ?? 0, 255);
 
-            if (string.IsNullOrEmpty(soi))
+            if (string.IsNullOrEmpty(text))
             {
                 return string.Empty;
             }
             else
             {
-                return soi.Substring(0, trLen);
+                return text.Substring(0, truncatedLength);
             }
         }
     }
