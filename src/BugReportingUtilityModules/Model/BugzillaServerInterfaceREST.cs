@@ -35,7 +35,7 @@ namespace BugReportingUtilityModules.Model
         }
 
         enum HttpRequestType { Get, Post };
-        private T PerformBugzillaOperation<T, R>(HttpRequestType httpRequestType, int serverResponseTimeoutmilliSeconds, string commandText, string commandDescription, R requestPayload) where T : class where R : class
+        private T PerformBugzillaOperation<T, R>(HttpRequestType httpRequestType, int serverResponseTimeoutMilliseconds, string commandText, string commandDescription, R requestPayload) where T : class where R : class
         {
 
             DateTime started = DateTime.Now;
@@ -69,16 +69,16 @@ namespace BugReportingUtilityModules.Model
             }
             logger.Info($"Start of Bugzilla {commandDescription}.");
             Exception exception;
-            var postResult =
+            var responseTask =
             httpRequestType switch
             {
                 HttpRequestType.Get => (parent.HttpClient.GetAsync(uri)),
                 HttpRequestType.Post => (parent.HttpClient.SendAsync(httpRequestMessage)),
                 _ => throw new Exception($"Unknown HTTP request type: {httpRequestType}")
             };
-            if (postResult?.Wait(serverResponseTimeoutmilliSeconds) == true)
+            if (responseTask?.Wait(serverResponseTimeoutMilliseconds) == true)
             {
-                var response = postResult.Result;
+                var response = responseTask.Result;
                 if (response.IsSuccessStatusCode)
                 {
                     LogDuration(logMessage, started);
@@ -165,9 +165,9 @@ namespace BugReportingUtilityModules.Model
 
         private void LogDuration(string logMessage, DateTime callStart, Exception exception = null)
         {
-            if (exception is AggregateException agExcep)
+            if (exception is AggregateException aggregateException)
             {
-                agExcep.Handle((ex) =>
+                aggregateException.Handle((ex) =>
                 {
                     LogDuration(logMessage, callStart, ex);
                     return true;
