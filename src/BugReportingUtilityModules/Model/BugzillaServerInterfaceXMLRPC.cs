@@ -120,10 +120,10 @@ namespace BugReportingUtilityModules.Model
             string logMessage = "Bugzilla Add comment took";
             try
             {
-                AddCommentResponse openResponse;
+                AddCommentResponse addCommentResponse;
                 logger.Info("Start of Bugzilla BugAddComment");
 
-                openResponse = proxy.BugAddComment(addCommentRequest);
+                addCommentResponse = proxy.BugAddComment(addCommentRequest);
                 LogDuration(logMessage, started);
             }
             catch (Exception ex)
