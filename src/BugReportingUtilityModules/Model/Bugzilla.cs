@@ -277,17 +277,17 @@ namespace BugReportingUtilityModules.Model
             AddAttachment(report.ReportFileName, defectId, summaryText, mimeType, associatedComment);
         }
 
-        private byte[] GetFileBytes(string fileName)
+        private byte[] GetFileBytes(string filePath)
         {
-            byte[] array;
-            using (FileStream inStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            byte[] fileBytes;
+            using (FileStream inStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (BinaryReader binReader = new BinaryReader(inStream))
                 {
-                    array = binReader.ReadBytes(Convert.ToInt32(inStream.Length));
+                    fileBytes = binReader.ReadBytes(Convert.ToInt32(inStream.Length));
                 }
             }
-            return array;
+            return fileBytes;
         }
 
         public static Bugzilla Instance { get { if (instance == null) { instance = new Bugzilla(); } return instance; } }
