@@ -273,8 +273,7 @@ namespace BugReportingUtilityModules.Model
 
         public void AddZippedAttachment(Report report, int defectId, string summaryText, string associatedComment)
         {
-            string mimeType = "application/zip";
-            AddAttachment(report.ReportFileName, defectId, summaryText, mimeType, associatedComment);
+            AddAttachment(report.ReportFileName, defectId, summaryText, "application/zip", associatedComment);
         }
 
         private byte[] GetFileBytes(string filePath)

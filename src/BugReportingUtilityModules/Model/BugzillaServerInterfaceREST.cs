@@ -28,8 +28,7 @@ namespace BugReportingUtilityModules.Model
         {
             using (Stream stream = result.GenerateStreamFromString())
             {
-                Type t = typeof(T);
-                DataContractJsonSerializer serializer = new DataContractJsonSerializer(t);
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
                 return serializer.ReadObject(stream) as T;
             }
         }
