@@ -462,7 +462,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             exposureTime = 0; 
                         }
 
-                        // Iteration 1: dryrun disable adds measurable time to the
+                        // Dryrun disable adds measurable time to the
                         // move/strobe window. Accumulate the cost so it shows up
                         // in FindTime without double-counting WaitDowntimeUs.
                         if (Dryrun)
@@ -475,7 +475,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         if (Dryrun & isHardwareTriggered)
                         {
                             ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
-                            // Iteration 1: enable-side dryrun cost is added after the
+                            // The enable-side dryrun cost is added after the
                             // WaitForFIFOToBeEmpty call.
                             newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
                         }
@@ -489,7 +489,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             // want to wait for image capture (when a software trigger call is used) so the trigger position returned from the ScanPack call is accurate
                             // this is particularly important when the host computer is under heavy processing load
                             ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
-                            // Iteration 1: software-trigger path adds Dryrun cost after the wait.
+                            // The software-trigger path adds Dryrun cost after the wait.
                             if (Dryrun)
                             {
                                 newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
