@@ -185,7 +185,7 @@ public class SensorCamera : SensorComponent, System.Runtime.Serialization.IDeser
 		// Find position of where the image will be captured.
 		this.adjustedCameraLocation = ImageHelper.PictureLocation(Location3d.EffectivePoint);
 
-		var cctItem = new CameraCaptureTriggerItem
+		var captureTrigger = new CameraCaptureTriggerItem
 		{
 			TriggerLocation = this.adjustedCameraLocation,
 			Owner = this,
@@ -196,20 +196,20 @@ public class SensorCamera : SensorComponent, System.Runtime.Serialization.IDeser
 		this.imageProcessing = true;
 
 		// Put the camera into a frame receptive state
-		Singleton<DataCaptureController>.Instance.QueueSensorTrigger(cctItem);
+		Singleton<DataCaptureController>.Instance.QueueSensorTrigger(captureTrigger);
 	}
 
-	internal void ImageCaptureFailed(uint scanPackStartFrame, uint scanPackEndTime, string errorMessage)
+	internal void ImageCaptureFailed(uint scanPackStartFrame, uint scanPackEndFrame, string errorMessage)
 	{
 		this.errorMessage = errorMessage;
-		this.ImageCaptured(SensorComponent.InvalidBitmapInfo, scanPackStartFrame, scanPackEndTime);
+		this.ImageCaptured(SensorComponent.InvalidBitmapInfo, scanPackStartFrame, scanPackEndFrame);
 	}
 
-	internal void ImageCaptured(BitmapInfo bitmapInfo, uint scanPackStartFrame, uint scanPackEndTime, long excludedDowntimeUs = 0)
+	internal void ImageCaptured(BitmapInfo bitmapInfo, uint scanPackStartFrame, uint scanPackEndFrame, long excludedDowntimeUs = 0)
 	{
 		// Record scanner positions regardless of vision ECR so Stop&Go statistics stay consistent.
 		this.ScannerStartFrame = scanPackStartFrame;
-		this.ScannerEndFrame = scanPackEndTime;
+		this.ScannerEndFrame = scanPackEndFrame;
 
 		// A zero or negative value leaves any pending downtime already recorded unchanged.
 		if(excludedDowntimeUs > 0)
