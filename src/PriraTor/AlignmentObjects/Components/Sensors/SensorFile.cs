@@ -127,10 +127,10 @@ public class SensorFile : SensorComponent
 			// A missing file or an empty path still yields an image sized to the camera, all zero
 			// bytes, so later steps get a usable image together with the loading error code.
 			ecr = VISION_ECR.VISION_ERROR_LOADING_IMAGE;
-			var w = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Width;
-			var h = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Height;
+			var width = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Width;
+			var height = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Height;
 			// For example, a 2448 x 2048 camera gives a zeroed buffer of 5,013,504 bytes.
-			bitmapInfo = new BitmapInfo(new byte[w * h], w, h, BindableTransform.IDENTITY_TRANSFORM);
+			bitmapInfo = new BitmapInfo(new byte[width * height], width, height, BindableTransform.IDENTITY_TRANSFORM);
 		}
 		else
 		{
@@ -174,11 +174,11 @@ public class SensorFile : SensorComponent
 	{
 		// Reading all bytes first means the file is not locked while the bitmap exists, and the
 		// file can be replaced between runs.
-		using var ms = new MemoryStream(File.ReadAllBytes(filePath));
-		using var bmp = new Bitmap(ms);
-		var width = bmp.Width;
-		var height = bmp.Height;
-		var grayscaleBytes = ConvertBitmapToGrayscaleBytes(bmp);
+		using var stream = new MemoryStream(File.ReadAllBytes(filePath));
+		using var bitmap = new Bitmap(stream);
+		var width = bitmap.Width;
+		var height = bitmap.Height;
+		var grayscaleBytes = ConvertBitmapToGrayscaleBytes(bitmap);
 
 		// The returned image has no row padding and is one byte per pixel, whatever the file's
 		// format.
@@ -223,14 +223,14 @@ public class SensorFile : SensorComponent
 		try
 		{
 			var stride = Math.Abs(bitmapData.Stride);
-			// A negative stride means Scan0 is the top row in memory at a lower address than the
-			// following rows; the copy start is moved so the whole block is read in one pass.
-			var isBottomUp = bitmapData.Stride > 0;
+			// A negative stride means the rows after Scan0, the top row, lie at lower addresses; the
+			// copy then starts at the bottom row, so the whole block is read in one pass.
+			var isTopDown = bitmapData.Stride > 0;
 
 			// Copy the entire image buffer to managed memory.
 			var rawBytes = new byte[stride * height];
 			Marshal.Copy(
-				isBottomUp ? bitmapData.Scan0 : bitmapData.Scan0 + (height - 1) * bitmapData.Stride,
+				isTopDown ? bitmapData.Scan0 : bitmapData.Scan0 + (height - 1) * bitmapData.Stride,
 				rawBytes, 0, rawBytes.Length);
 
 			// Build a grayscale output buffer with rows in top-down order and no row padding.
@@ -242,7 +242,7 @@ public class SensorFile : SensorComponent
 				{
 					// With Format8bppIndexed in .NET Framework, the converter can return a top-down bitmap,
 					// so the first buffer row may already be the first image row.
-					var sourceY = isBottomUp ? y : (height - 1 - y);
+					var sourceY = isTopDown ? y : (height - 1 - y);
 					// Source row offset accounting for stride (which may include padding).
 					var sourceOffset = sourceY * stride;
 					var destinationOffset = y * width;
@@ -261,7 +261,7 @@ public class SensorFile : SensorComponent
 				{
 					// With Format24bppRgb/Format32bppRgb in .NET Framework, callers may pass a top-down `Bitmap`
 					// where the first buffer row is already the first image row.
-					var sourceY = isBottomUp ? y : (height - 1 - y);
+					var sourceY = isTopDown ? y : (height - 1 - y);
 					// Source row offset accounting for stride (which may include padding).
 					var sourceOffset = sourceY * stride;
 					var destinationOffset = y * width;
@@ -270,9 +270,9 @@ public class SensorFile : SensorComponent
 					{
 						// For example, at x = 5 in 24 bpp the byte at row offset 15 is taken; in
 						// ARGB it is the byte at 21.
-						var src = sourceOffset + x * bytesPerPixel + channelOffset;
+						var sourceIndex = sourceOffset + x * bytesPerPixel + channelOffset;
 
-						output[destinationOffset + x] = rawBytes[src];
+						output[destinationOffset + x] = rawBytes[sourceIndex];
 					}
 				}
 			}
