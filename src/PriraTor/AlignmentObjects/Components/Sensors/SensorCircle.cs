@@ -78,8 +78,8 @@ public class SensorCircle : SensorComponent
 	{
 		// A generator usually has no input; a missing or invalid input image leads to a null bitmap
 		// with an OK code.
-		var inputComponent = InputComponents.FirstOrDefault()?.ComponentResults as ProcessingComponentResults2D;
-		var bitmapInfo = inputComponent?.BitmapInfo?.IsValid == true ? inputComponent?.BitmapInfo : null;
+		var inputComponentResults = InputComponents.FirstOrDefault()?.ComponentResults as ProcessingComponentResults2D;
+		var bitmapInfo = inputComponentResults?.BitmapInfo?.IsValid == true ? inputComponentResults?.BitmapInfo : null;
 		bitmapInfo?.SetCameraTransform(bitmapInfo.Width, bitmapInfo.Height, new HelperClasses.Point.Point3d(0, 0, 0));
 
 		// set transform for this image...
