@@ -273,9 +273,8 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             get
             {
                 ThrowIfDisposed();
-                // The toolset is cast to the driver base class. When the toolset is null, this
-                // returns an empty string rather than null.
-                return ((AbstractCognexDriver)_cogToolset)?.DeserializationError ?? string.Empty;
+                // When the toolset is null, this returns an empty string rather than null.
+                return _cogToolset?.DeserializationError ?? string.Empty;
             }
         }
 
@@ -287,7 +286,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             get
             {
                 ThrowIfDisposed();
-                return ((AbstractCognexDriver)_cogToolset)?.IsValid ?? false;
+                return _cogToolset?.IsValid ?? false;
             }
         }
         #endregion
@@ -474,7 +473,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 {
                     return default(TCogResult);
                 }
-                return ((ICognexDetectorDriver<TCogResult>)_cogToolset.CogDriver).GetBestResult();
+                return _cogToolset.CogDriver.GetBestResult();
             }
             finally
             {
@@ -514,7 +513,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
         /// </summary>
         protected void UpdateExpectedLocationSerialization()
         {
-            var cogDriver = ((CognexFixturedToolset<TDriver>)_cogToolset)?.CogDriver;
+            var cogDriver = _cogToolset?.CogDriver;
             if (cogDriver != null)
             {
                 // When the driver has no expected location, the previously cached serialized value
@@ -862,7 +861,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 _cogToolset = CognexToolsetFactory.Create<TToolset>();
                 deserializationSucceeded = _cogToolset.TryDeserialize(_cognexDriverSerialization);
             }
-            if (deserializationSucceeded && ((CognexFixturedToolset<TDriver>)_cogToolset)?.CogDriver != null)
+            if (deserializationSucceeded && _cogToolset?.CogDriver != null)
             {
                 // The transform needs at least one non-zero field to prove the driver serialization produced a usable value.
                 if (_cognexExpectedLocationSerialized.Dx != 0 || _cognexExpectedLocationSerialized.Dy != 0 ||

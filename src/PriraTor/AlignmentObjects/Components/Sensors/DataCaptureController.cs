@@ -439,7 +439,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         TimeSpan timeoutInterval = CalculateCaptureTimeout(sensorCamera);
 
                         // add the owner to the queue
-                        PendingCameraOwner newOwner = new PendingCameraOwner(cameraTrigger.Owner as SensorCamera, timeoutInterval);
+                        PendingCameraOwner newOwner = new PendingCameraOwner(sensorCamera, timeoutInterval);
                         // A cancellation seen before enqueueing is reported at once with frames 0
                         // and 0, and the scanner is never moved.
                         if (newOwner.Owner.CancellationRequested)

@@ -282,7 +282,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 
 			// format is MAJOR.MINOR.PATCH.REVISION(.BUILD)
 			IString version = (this.device.NodeMap.GetNode("DeviceFirmwareVersion") as IString);
-			if (version == null || !((IBase)version).IsReadable)
+			if (version == null || !version.IsReadable)
 			{
 				return UnknownCameraFirmwareVersion;
 			}

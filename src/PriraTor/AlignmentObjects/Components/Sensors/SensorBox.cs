@@ -89,7 +89,7 @@ public class SensorBox : SensorComponent
 		var height = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Height;
 		// The buffer is sized to the full camera pixel count with no binning, unlike the circle
 		// sensor.
-		var byteArray = new byte[(int)(width * height)];
+		var byteArray = new byte[width * height];
 
 		var bitmapInfo = new BitmapInfo(byteArray, width, height, BindableTransform.IDENTITY_TRANSFORM);
 

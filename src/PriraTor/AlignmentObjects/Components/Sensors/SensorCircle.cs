@@ -118,7 +118,7 @@ public class SensorCircle : SensorComponent
 		// Binning divides the camera size with integer division; for example, 2448 / 3 gives 816.
 		var width = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Width / binningSize;
 		var height = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Height / binningSize;
-		var byteArray = new byte[(int)(width * height)];
+		var byteArray = new byte[width * height];
 
 		var bitmapInfo = new BitmapInfo(byteArray, width, height, BindableTransform.IDENTITY_TRANSFORM);
 
