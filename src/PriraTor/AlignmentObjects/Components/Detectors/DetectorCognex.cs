@@ -400,15 +400,15 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 // With no master image there is no result to take a location from. The search
                 // region center is used instead, relative to the camera's effective point when the
                 // sensor is a camera, or to the origin otherwise.
-                var pt = new Point3d();
+                var effectivePoint = new Point3d();
                 if (inputSensor is SensorCamera cameraSensor)
                 {
-                    pt = cameraSensor.Location3d.EffectivePoint;
+                    effectivePoint = cameraSensor.Location3d.EffectivePoint;
                 }
                 // PatternDetectorCognexAbstract handled the running of the search region, but it
                 // doesn't know about the sensor (no nice place to inject the master image), so
                 // we run it from our own component
-                var searchCenter = _cogToolset.CogDriver.GetSearchRegionCenter(pt);
+                var searchCenter = _cogToolset.CogDriver.GetSearchRegionCenter(effectivePoint);
                 _cogToolset.CogDriver.SetExpectedLocation(searchCenter, true);
                 UpdateExpectedLocationSerialization();
             }
@@ -596,12 +596,12 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             TCogResult bestResult = default(TCogResult);
             Pose offsetResult = null;
             CogTransform2DLinear expectedLocation = null;
-            Cognex.VisionPro.ICogImage pResultImage = null;
+            Cognex.VisionPro.ICogImage inputImage = null;
 
             // bestScore starts as NaN and stays NaN when the toolset is invalid. Any comparison
             // with NaN is false, so such a result could never pass anyway.
             double bestScore = double.NaN;
-            bool fBestRes = false;
+            bool foundBestResult = false;
             if (IsValid)
             {
                 AlignmentComponentResultsBase inputResult = null;
@@ -609,13 +609,13 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 {
                     inputResult = inputResults[0];
                 }
-                fBestRes = GetResultInformation(
+                foundBestResult = GetResultInformation(
                     inputResult,
                     out bestResult,
                     out bestScore,
                     out offsetResult,
                     out expectedLocation,
-                    out pResultImage);
+                    out inputImage);
                 if (offsetResult != null)
                 {
                     offsetResult = ApplyReferenceOffsetToResultPose(offsetResult);
@@ -636,7 +636,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             DetectorResultEnum detectorResult = DetectorResultEnum.Fail;
             // A pass requires a best result and a score at or above the threshold. The checks that
             // follow can still downgrade a pass to Fail.
-            if (fBestRes && bestResult != null)
+            if (foundBestResult && bestResult != null)
             {
                 detectorResult = (bestScore >= MetricPassThreshold) ? DetectorResultEnum.Pass : DetectorResultEnum.Fail;
             }
@@ -679,7 +679,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 cogPatternTransformationDevDept,
                 resultWeight,
                 bestResult,
-                pResultImage,
+                inputImage,
                 pxToMmXform,
                 strError);
         }
