@@ -536,7 +536,6 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             IReadOnlyList<AlignmentComponentResultsBase> inputResults,
             CancellationToken cancellationToken)
         {
-            DetectorComponentResults deriv;
             if ((inputResults != null) && (inputResults.Count > 0))
             {
                 // If the license is missing, the toolset is invalid, or CanExecute is false, Run
@@ -585,8 +584,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 _cogToolset?.Run();
             }
 
-            deriv = BuildResultsObj(inputResults);
-            ComponentResults = deriv;
+            ComponentResults = BuildResultsObj(inputResults);
             return;
         }
 
@@ -647,9 +645,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             {
                 cogPatternTransformationDevDept = HelperMethods.Xform_3d_type_To_Transformation(BindableTransform.IDENTITY_TRANSFORM);
             }
-            Point_3d_type pdetPosWeighting = GetPositionWeight();
-            var rotWeighting = GetRotationWeight(bestResult);
-            ResultWeights resultWeight = new ResultWeights(pdetPosWeighting, rotWeighting);
+            ResultWeights resultWeight = new ResultWeights(GetPositionWeight(), GetRotationWeight(bestResult));
 
             string strError = null;
             // The error checks run in priority order: license first, then deserialization
@@ -806,8 +802,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 pxToMmXform,
                 errorMessage);
 
-            var deriv = CreateResultObject(resultParams);
-            return (DetectorComponentResults)deriv;
+            return CreateResultObject(resultParams);
         }
 
         protected virtual bool UpdateResultError(ref string errorMessage)
