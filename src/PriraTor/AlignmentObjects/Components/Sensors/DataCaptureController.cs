@@ -451,8 +451,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         // arriving early still finds its owner waiting in the queue.
                         pendingCameraOwners.Enqueue(newOwner);
 
-                        uint startFC = ScanPack.Instance.GetFrameNumber(scannerHandle);
-                        newOwner.SetScanPackStartFrame(startFC);
+                        newOwner.SetScanPackStartFrame(ScanPack.Instance.GetFrameNumber(scannerHandle));
                         bool isHardwareTriggered = Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.HardwareTrigger;
 
                         int exposureTime = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.ExposureTime;
@@ -480,8 +479,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
                         }
 
-                        var endFC = ScanPack.Instance.GetFrameNumber(scannerHandle);
-                        newOwner.SetScanPackEndFrame(endFC);
+                        newOwner.SetScanPackEndFrame(ScanPack.Instance.GetFrameNumber(scannerHandle));
 
                         // trigger the camera
                         if (!isHardwareTriggered)
