@@ -727,20 +727,20 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             return;
                         }
 
-                        uint ws = ScanPack.Instance.GetWaitStatus(scannerHandle);
+                        uint waitStatus = ScanPack.Instance.GetWaitStatus(scannerHandle);
 
                         // A nonzero WaitStatus means the scanner is inside a wait; the first and
                         // the latest times seen bound the interval later added to
                         // ExcludedDowntimeUs.
-                        if (ws != 0) // actively waiting
+                        if (waitStatus != 0) // actively waiting
                         {
-                            long t = TimeKeeper.GetMicroseconds();
+                            long nowUs = TimeKeeper.GetMicroseconds();
                             if (!observedWait)
                             {
                                 observedWait = true;
-                                owner.MarkWaitStart(t);
+                                owner.MarkWaitStart(nowUs);
                             }
-                            owner.MarkWaitLastActive(t);
+                            owner.MarkWaitLastActive(nowUs);
                             Thread.Sleep(10);
                         }
                         else
@@ -815,9 +815,9 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         // Downtime accounted separately from the wait intervals (e.g. dryrun
         // switching cost and flushed wait intervals).
         internal long ExcludedDowntimeUs { get; private set; }
-        public PendingCameraOwner(SensorCamera o, TimeSpan timeout)
+        public PendingCameraOwner(SensorCamera owner, TimeSpan timeout)
         {
-            Owner = o;
+            Owner = owner;
             Timeout = timeout;
             EnqueuedUtc = TimeUnset;
             DeadlineUtc = TimeUnset;
@@ -880,9 +880,9 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             ScanPackEndFrame = scanPackEndFrame;
         }
-        internal void AddExcludedDowntime(long us)
+        internal void AddExcludedDowntime(long downtimeUs)
         {
-            ExcludedDowntimeUs += us;
+            ExcludedDowntimeUs += downtimeUs;
         }
     }
 }
