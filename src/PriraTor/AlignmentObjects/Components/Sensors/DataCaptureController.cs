@@ -28,10 +28,10 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         private int isTriggerRunning = ReentrancyIdle;
         private int cameraCaptureProcesses = 0;
         private int cameraOwnerWatchdogArmed = 0;
-        private int cameraOwnerWatchdogRunning = 0;
+        private int cameraOwnerWatchdogRunning = ReentrancyIdle;
         private Timer cameraOwnerWatchdog;
         private readonly ConcurrentQueue<PendingCameraOwner> pendingCameraOwners = new ConcurrentQueue<PendingCameraOwner>();
-        private int waitStatusPollerRunning = 0;
+        private int waitStatusPollerRunning = ReentrancyIdle;
         private readonly object acquisitionProcessLock = new object();
         private readonly object cameraProcessLock = new object();
         private bool acceptingTriggers = true;
@@ -266,7 +266,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             if ((camera == null) || (IsCameraConnected() == false))
             {
-                return "Unknown";
+                return CameraBase.UnknownCameraFirmwareVersion;
             }
             else return camera.GetFirmwareVersion();
         }
@@ -708,7 +708,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             // Only one poller runs at a time; a call made while one is running is dropped, and the
             // capture callback restarts the poller for the next head.
-            if (Interlocked.Exchange(ref waitStatusPollerRunning, 1) == 1) return;
+            if (Interlocked.Exchange(ref waitStatusPollerRunning, ReentrancyBusy) == ReentrancyBusy) return;
 
             ThreadPool.QueueUserWorkItem(_ =>
             {
@@ -771,7 +771,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 }
                 finally
                 {
-                    Interlocked.Exchange(ref waitStatusPollerRunning, 0);
+                    Interlocked.Exchange(ref waitStatusPollerRunning, ReentrancyIdle);
                 }
             });
         }
