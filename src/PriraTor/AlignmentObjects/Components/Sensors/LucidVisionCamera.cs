@@ -310,13 +310,13 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 				cameraSystem.UpdateDevices(100);   // is there a non-blocking way to detect devices?
 				// The camera is matched by IP address, and only the first device with that address
 				// is used.
-				IDeviceInfo device = cameraSystem.Devices.FirstOrDefault(d => d.IpAddressStr == this.IPAddress);
+				IDeviceInfo deviceInfo = cameraSystem.Devices.FirstOrDefault(d => d.IpAddressStr == this.IPAddress);
 
-				if (device != null)
+				if (deviceInfo != null)
 				{
-					this.connectedModelName = device.ModelName;
+					this.connectedModelName = deviceInfo.ModelName;
 
-					this.device = cameraSystem.CreateDevice(device);
+					this.device = cameraSystem.CreateDevice(deviceInfo);
 					if (!this.device.IsConnected)
 					{
 						CloseAndDestroy();
