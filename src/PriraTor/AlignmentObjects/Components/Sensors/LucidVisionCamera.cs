@@ -97,8 +97,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 			// thread sets it even for a frame that arrives at once.
 			this.waitCompleteEvent.Reset();
 			this.captureFrameWaiting = true;
-			bool triggerResult = this.TriggerCapture();
-			if (!triggerResult)
+			if (!this.TriggerCapture())
 			{
 				this.captureFrameWaiting = false;
 				return null;
@@ -373,8 +372,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 			try
 			{
 				SetEnum(this.device.NodeMap, "TriggerSource", "Software");
-				INode node = this.device.NodeMap.GetNode("TriggerArmed");
-				IBoolean nodeIsTriggerArmed = (IBoolean)node;
+				IBoolean nodeIsTriggerArmed = (IBoolean)this.device.NodeMap.GetNode("TriggerArmed");
 
 				SpinWait retrySpin = new SpinWait();
 				while (!nodeIsTriggerArmed.Value)
@@ -382,8 +380,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 					retrySpin.SpinOnce();
 				}
 
-				INode triggerSoftwareNode = this.device.NodeMap.GetNode("TriggerSoftware");
-				ICommand nodeSoftwareTrigger = (ICommand)triggerSoftwareNode;
+				ICommand nodeSoftwareTrigger = (ICommand)this.device.NodeMap.GetNode("TriggerSoftware");
 				nodeSoftwareTrigger.Execute();
 
 				// The frame is returned to the stream without being used. If no frame arrives
@@ -956,8 +953,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 				IFloat node = (map.GetNode(name) as IFloat);
 
 				// Truncate to min/max
-				double newVal = Math.Max(node.Min, Math.Min(node.Max, val));
-				node.Value = newVal;
+				node.Value = Math.Max(node.Min, Math.Min(node.Max, val));
 
 				// Get updated const exposure, to tell calling function what is the new exposure time
 				updated = node.Value;
@@ -983,8 +979,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 				IInteger node = (map.GetNode(name) as IInteger);
 
 				// Truncate to min/max
-				long newVal = Math.Max(node.Min, Math.Min(node.Max, val));
-				node.Value = newVal;
+				node.Value = Math.Max(node.Min, Math.Min(node.Max, val));
 			}
 			catch (ArenaNET.TimeoutException)
 			{
