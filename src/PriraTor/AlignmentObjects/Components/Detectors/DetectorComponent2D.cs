@@ -85,11 +85,11 @@ public abstract class DetectorComponent2D : DetectorComponent, IAoiComponent
 		var pose = new Pose();
 		if (found.Error == null)
 		{
-			var t = images[0].Transform;
+			var transform = images[0].Transform;
 			pose = new Pose(
-				t.Xx * found.X + t.Yx * found.Y + t.Dx,
-				t.Xy * found.X + t.Yy * found.Y + t.Dy,
-				t.Xz * found.X + t.Yz * found.Y + t.Dz,
+				transform.Xx * found.X + transform.Yx * found.Y + transform.Dx,
+				transform.Xy * found.X + transform.Yy * found.Y + transform.Dy,
+				transform.Xz * found.X + transform.Yz * found.Y + transform.Dz,
 				0, 0, 0);
 		}
 		bool pass = found.Error == null && found.Metric >= MetricPassThreshold;

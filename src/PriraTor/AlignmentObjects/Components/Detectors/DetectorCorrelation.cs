@@ -81,27 +81,27 @@ public class DetectorCorrelation : DetectorComponent2D, IPatternMatcher
 	/// </summary>
 	private static (int X, int Y, double Score) Match(BitmapInfo image, BitmapInfo pattern, Rectangle area)
 	{
-		int pw = pattern.Width, ph = pattern.Height, n = pw * ph;
-		double sp = pattern.BitmapByteArray.Sum(v => (double)v);
-		double varP = pattern.BitmapByteArray.Sum(v => (double)v * v) - sp * sp / n;
+		int patternWidth = pattern.Width, patternHeight = pattern.Height, pixelCount = patternWidth * patternHeight;
+		double patternSum = pattern.BitmapByteArray.Sum(v => (double)v);
+		double patternVariance = pattern.BitmapByteArray.Sum(v => (double)v * v) - patternSum * patternSum / pixelCount;
 		var best = (X: 0, Y: 0, Score: double.NegativeInfinity);
-		for (int y = Math.Max(0, area.Top); y <= Math.Min(image.Height - ph, area.Bottom - 1L); y++)
+		for (int y = Math.Max(0, area.Top); y <= Math.Min(image.Height - patternHeight, area.Bottom - 1L); y++)
 		{
-			for (int x = Math.Max(0, area.Left); x <= Math.Min(image.Width - pw, area.Right - 1L); x++)
+			for (int x = Math.Max(0, area.Left); x <= Math.Min(image.Width - patternWidth, area.Right - 1L); x++)
 			{
-				double si = 0, sii = 0, sip = 0;
-				for (int j = 0; j < ph; j++)
+				double imageSum = 0, imageSquareSum = 0, productSum = 0;
+				for (int j = 0; j < patternHeight; j++)
 				{
-					for (int i = 0; i < pw; i++)
+					for (int i = 0; i < patternWidth; i++)
 					{
 						double v = image.BitmapByteArray[(y + j) * image.Width + x + i];
-						si += v;
-						sii += v * v;
-						sip += v * pattern.BitmapByteArray[j * pw + i];
+						imageSum += v;
+						imageSquareSum += v * v;
+						productSum += v * pattern.BitmapByteArray[j * patternWidth + i];
 					}
 				}
-				double varI = sii - si * si / n;
-				double score = varI > 0 && varP > 0 ? (sip - si * sp / n) / Math.Sqrt(varI * varP) : 0;
+				double imageVariance = imageSquareSum - imageSum * imageSum / pixelCount;
+				double score = imageVariance > 0 && patternVariance > 0 ? (productSum - imageSum * patternSum / pixelCount) / Math.Sqrt(imageVariance * patternVariance) : 0;
 				if (score > best.Score)
 				{
 					best = (x, y, score);
@@ -116,11 +116,11 @@ public class DetectorCorrelation : DetectorComponent2D, IPatternMatcher
 	/// </summary>
 	private static BitmapInfo Reduce(BitmapInfo image, int step)
 	{
-		int w = image.Width / step, h = image.Height / step;
-		var pixels = new byte[w * h];
-		for (int y = 0; y < h; y++)
+		int width = image.Width / step, height = image.Height / step;
+		var pixels = new byte[width * height];
+		for (int y = 0; y < height; y++)
 		{
-			for (int x = 0; x < w; x++)
+			for (int x = 0; x < width; x++)
 			{
 				int sum = 0;
 				for (int j = 0; j < step; j++)
@@ -130,10 +130,10 @@ public class DetectorCorrelation : DetectorComponent2D, IPatternMatcher
 						sum += image.BitmapByteArray[(y * step + j) * image.Width + x * step + i];
 					}
 				}
-				pixels[y * w + x] = (byte)(sum / (step * step));
+				pixels[y * width + x] = (byte)(sum / (step * step));
 			}
 		}
-		return new BitmapInfo(pixels, w, h, image.Transform);
+		return new BitmapInfo(pixels, width, height, image.Transform);
 	}
 
 	protected override void SetToolEnum() => Tool = AlignmentComponentTools.DetectorCorrelation;

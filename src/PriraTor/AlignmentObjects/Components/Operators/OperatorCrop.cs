@@ -35,17 +35,17 @@ public class OperatorCrop : OperatorComponent
 	/// </summary>
 	public static BitmapInfo Crop(BitmapInfo image, Rectangle region)
 	{
-		var t = image.Transform;
-		t.Dx += t.Xx * region.X + t.Yx * region.Y;
-		t.Dy += t.Xy * region.X + t.Yy * region.Y;
-		t.Dz += t.Xz * region.X + t.Yz * region.Y;
+		var transform = image.Transform;
+		transform.Dx += transform.Xx * region.X + transform.Yx * region.Y;
+		transform.Dy += transform.Xy * region.X + transform.Yy * region.Y;
+		transform.Dz += transform.Xz * region.X + transform.Yz * region.Y;
 		var pixels = new byte[region.Width * region.Height];
 		int left = Math.Max(0, region.X), right = Math.Min(image.Width, region.Right);
 		for (int y = Math.Max(0, region.Y); y < Math.Min(image.Height, region.Bottom) && left < right; y++)
 		{
 			Array.Copy(image.BitmapByteArray, y * image.Width + left, pixels, (y - region.Y) * region.Width + left - region.X, right - left);
 		}
-		return new BitmapInfo(pixels, region.Width, region.Height, t);
+		return new BitmapInfo(pixels, region.Width, region.Height, transform);
 	}
 
 	protected override void SetToolEnum() => Tool = AlignmentComponentTools.OperatorCrop;

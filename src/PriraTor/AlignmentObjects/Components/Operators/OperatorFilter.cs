@@ -27,23 +27,23 @@ public abstract class OperatorFilter : OperatorComponent
 
 	protected BitmapInfo BoxMean(BitmapInfo image)
 	{
-		int r = Math.Max(0, KernelSize / 2), w = image.Width, h = image.Height;
-		var pixels = new byte[w * h];
-		for (int y = 0; y < h; y++)
+		int radius = Math.Max(0, KernelSize / 2), width = image.Width, height = image.Height;
+		var pixels = new byte[width * height];
+		for (int y = 0; y < height; y++)
 		{
-			for (int x = 0; x < w; x++)
+			for (int x = 0; x < width; x++)
 			{
 				int sum = 0;
-				for (int dy = -r; dy <= r; dy++)
+				for (int dy = -radius; dy <= radius; dy++)
 				{
-					for (int dx = -r; dx <= r; dx++)
+					for (int dx = -radius; dx <= radius; dx++)
 					{
-						sum += image.BitmapByteArray[Math.Max(0, Math.Min(h - 1, y + dy)) * w + Math.Max(0, Math.Min(w - 1, x + dx))];
+						sum += image.BitmapByteArray[Math.Max(0, Math.Min(height - 1, y + dy)) * width + Math.Max(0, Math.Min(width - 1, x + dx))];
 					}
 				}
-				pixels[y * w + x] = (byte)Math.Round(sum / (double)((2 * r + 1) * (2 * r + 1)));
+				pixels[y * width + x] = (byte)Math.Round(sum / (double)((2 * radius + 1) * (2 * radius + 1)));
 			}
 		}
-		return new BitmapInfo(pixels, w, h, image.Transform);
+		return new BitmapInfo(pixels, width, height, image.Transform);
 	}
 }

@@ -43,10 +43,10 @@ public class OperatorMap : OperatorComponent
 
 	protected override BitmapInfo Process(IReadOnlyList<BitmapInfo> images) => Combine(images, v =>
 	{
-		double t = InputWhite == InputBlack
+		double fraction = InputWhite == InputBlack
 			? (v[0] >= InputWhite ? 1 : 0)
 			: Math.Max(0, Math.Min(1, (v[0] - InputBlack) / (double)(InputWhite - InputBlack)));
-		return OutputBlack + t * (OutputWhite - OutputBlack);
+		return OutputBlack + fraction * (OutputWhite - OutputBlack);
 	});
 
 	protected override void SetToolEnum() => Tool = AlignmentComponentTools.OperatorMap;

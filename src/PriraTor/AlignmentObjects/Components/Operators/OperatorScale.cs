@@ -29,11 +29,11 @@ public class OperatorScale : OperatorComponent
 	protected override BitmapInfo Process(IReadOnlyList<BitmapInfo> images)
 	{
 		var image = images[0];
-		var t = image.Transform;
-		float f = (float)Factor;
-		t.Xx /= f; t.Xy /= f; t.Xz /= f;
-		t.Yx /= f; t.Yy /= f; t.Yz /= f;
-		return Remap(image, Math.Max(1, (int)Math.Round(image.Width * Factor)), Math.Max(1, (int)Math.Round(image.Height * Factor)), t,
+		var transform = image.Transform;
+		float factor = (float)Factor;
+		transform.Xx /= factor; transform.Xy /= factor; transform.Xz /= factor;
+		transform.Yx /= factor; transform.Yy /= factor; transform.Yz /= factor;
+		return Remap(image, Math.Max(1, (int)Math.Round(image.Width * Factor)), Math.Max(1, (int)Math.Round(image.Height * Factor)), transform,
 			(x, y) => ((int)Math.Floor(x / Factor), (int)Math.Floor(y / Factor)));
 	}
 
