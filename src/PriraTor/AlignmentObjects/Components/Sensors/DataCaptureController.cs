@@ -806,7 +806,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
     internal class PendingCameraOwner
     {
         internal SensorCamera Owner { get; private set; }
-        internal DateTime EnqueuedUtc { get; private set; }
+        internal DateTime TimeoutStartUtc { get; private set; }
         internal DateTime DeadlineUtc { get; private set; }
         internal TimeSpan Timeout { get; private set; }
         internal bool TimeoutSet { get; private set; }
@@ -819,7 +819,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             Owner = owner;
             Timeout = timeout;
-            EnqueuedUtc = TimeUnset;
+            TimeoutStartUtc = TimeUnset;
             DeadlineUtc = TimeUnset;
             TimeoutSet = false;
             ScanPackStartFrame = 0;
@@ -866,10 +866,10 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 
         internal void SetTimeNow()
         {
-            EnqueuedUtc = DateTime.UtcNow;
+            TimeoutStartUtc = DateTime.UtcNow;
             // The deadline is the moment the timeout is set plus Timeout, not the moment of
             // enqueueing.
-            DeadlineUtc = EnqueuedUtc + Timeout;
+            DeadlineUtc = TimeoutStartUtc + Timeout;
             TimeoutSet = true;
         }
         internal void SetScanPackStartFrame(uint scanPackStartFrame)
