@@ -273,9 +273,8 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             get
             {
                 ThrowIfDisposed();
-                // The toolset is cast to the driver base class. When the toolset is null, this
-                // returns an empty string rather than null.
-                return ((AbstractCognexDriver)_cogToolset)?.DeserializationError ?? string.Empty;
+                // When the toolset is null, this returns an empty string rather than null.
+                return _cogToolset?.DeserializationError ?? string.Empty;
             }
         }
 
@@ -287,7 +286,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             get
             {
                 ThrowIfDisposed();
-                return ((AbstractCognexDriver)_cogToolset)?.IsValid ?? false;
+                return _cogToolset?.IsValid ?? false;
             }
         }
         #endregion
@@ -401,15 +400,15 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 // With no master image there is no result to take a location from. The search
                 // region center is used instead, relative to the camera's effective point when the
                 // sensor is a camera, or to the origin otherwise.
-                var pt = new Point3d();
+                var effectivePoint = new Point3d();
                 if (inputSensor is SensorCamera cameraSensor)
                 {
-                    pt = cameraSensor.Location3d.EffectivePoint;
+                    effectivePoint = cameraSensor.Location3d.EffectivePoint;
                 }
                 // PatternDetectorCognexAbstract handled the running of the search region, but it
                 // doesn't know about the sensor (no nice place to inject the master image), so
                 // we run it from our own component
-                var searchCenter = _cogToolset.CogDriver.GetSearchRegionCenter(pt);
+                var searchCenter = _cogToolset.CogDriver.GetSearchRegionCenter(effectivePoint);
                 _cogToolset.CogDriver.SetExpectedLocation(searchCenter, true);
                 UpdateExpectedLocationSerialization();
             }
@@ -474,7 +473,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 {
                     return default(TCogResult);
                 }
-                return ((ICognexDetectorDriver<TCogResult>)_cogToolset.CogDriver).GetBestResult();
+                return _cogToolset.CogDriver.GetBestResult();
             }
             finally
             {
@@ -514,7 +513,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
         /// </summary>
         protected void UpdateExpectedLocationSerialization()
         {
-            var cogDriver = ((CognexFixturedToolset<TDriver>)_cogToolset)?.CogDriver;
+            var cogDriver = _cogToolset?.CogDriver;
             if (cogDriver != null)
             {
                 // When the driver has no expected location, the previously cached serialized value
@@ -537,7 +536,6 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             IReadOnlyList<AlignmentComponentResultsBase> inputResults,
             CancellationToken cancellationToken)
         {
-            DetectorComponentResults deriv;
             if ((inputResults != null) && (inputResults.Count > 0))
             {
                 // If the license is missing, the toolset is invalid, or CanExecute is false, Run
@@ -586,8 +584,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 _cogToolset?.Run();
             }
 
-            deriv = BuildResultsObj(inputResults);
-            ComponentResults = deriv;
+            ComponentResults = BuildResultsObj(inputResults);
             return;
         }
 
@@ -597,12 +594,12 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             TCogResult bestResult = default(TCogResult);
             Pose offsetResult = null;
             CogTransform2DLinear expectedLocation = null;
-            Cognex.VisionPro.ICogImage pResultImage = null;
+            Cognex.VisionPro.ICogImage inputImage = null;
 
             // bestScore starts as NaN and stays NaN when the toolset is invalid. Any comparison
             // with NaN is false, so such a result could never pass anyway.
             double bestScore = double.NaN;
-            bool fBestRes = false;
+            bool foundBestResult = false;
             if (IsValid)
             {
                 AlignmentComponentResultsBase inputResult = null;
@@ -610,13 +607,13 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 {
                     inputResult = inputResults[0];
                 }
-                fBestRes = GetResultInformation(
+                foundBestResult = GetResultInformation(
                     inputResult,
                     out bestResult,
                     out bestScore,
                     out offsetResult,
                     out expectedLocation,
-                    out pResultImage);
+                    out inputImage);
                 if (offsetResult != null)
                 {
                     offsetResult = ApplyReferenceOffsetToResultPose(offsetResult);
@@ -637,7 +634,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             DetectorResultEnum detectorResult = DetectorResultEnum.Fail;
             // A pass requires a best result and a score at or above the threshold. The checks that
             // follow can still downgrade a pass to Fail.
-            if (fBestRes && bestResult != null)
+            if (foundBestResult && bestResult != null)
             {
                 detectorResult = (bestScore >= MetricPassThreshold) ? DetectorResultEnum.Pass : DetectorResultEnum.Fail;
             }
@@ -648,9 +645,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
             {
                 cogPatternTransformationDevDept = HelperMethods.Xform_3d_type_To_Transformation(BindableTransform.IDENTITY_TRANSFORM);
             }
-            Point_3d_type pdetPosWeighting = GetPositionWeight();
-            var rotWeighting = GetRotationWeight(bestResult);
-            ResultWeights resultWeight = new ResultWeights(pdetPosWeighting, rotWeighting);
+            ResultWeights resultWeight = new ResultWeights(GetPositionWeight(), GetRotationWeight(bestResult));
 
             string strError = null;
             // The error checks run in priority order: license first, then deserialization
@@ -680,7 +675,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 cogPatternTransformationDevDept,
                 resultWeight,
                 bestResult,
-                pResultImage,
+                inputImage,
                 pxToMmXform,
                 strError);
         }
@@ -807,8 +802,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 pxToMmXform,
                 errorMessage);
 
-            var deriv = CreateResultObject(resultParams);
-            return (DetectorComponentResults)deriv;
+            return CreateResultObject(resultParams);
         }
 
         protected virtual bool UpdateResultError(ref string errorMessage)
@@ -862,7 +856,7 @@ namespace PriraTor.AlignmentObjects.Components.Detectors
                 _cogToolset = CognexToolsetFactory.Create<TToolset>();
                 deserializationSucceeded = _cogToolset.TryDeserialize(_cognexDriverSerialization);
             }
-            if (deserializationSucceeded && ((CognexFixturedToolset<TDriver>)_cogToolset)?.CogDriver != null)
+            if (deserializationSucceeded && _cogToolset?.CogDriver != null)
             {
                 // The transform needs at least one non-zero field to prove the driver serialization produced a usable value.
                 if (_cognexExpectedLocationSerialized.Dx != 0 || _cognexExpectedLocationSerialized.Dy != 0 ||

@@ -28,10 +28,10 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         private int isTriggerRunning = ReentrancyIdle;
         private int cameraCaptureProcesses = 0;
         private int cameraOwnerWatchdogArmed = 0;
-        private int cameraOwnerWatchdogRunning = 0;
+        private int cameraOwnerWatchdogRunning = ReentrancyIdle;
         private Timer cameraOwnerWatchdog;
         private readonly ConcurrentQueue<PendingCameraOwner> pendingCameraOwners = new ConcurrentQueue<PendingCameraOwner>();
-        private int waitStatusPollerRunning = 0;
+        private int waitStatusPollerRunning = ReentrancyIdle;
         private readonly object acquisitionProcessLock = new object();
         private readonly object cameraProcessLock = new object();
         private bool acceptingTriggers = true;
@@ -266,7 +266,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             if ((camera == null) || (IsCameraConnected() == false))
             {
-                return "Unknown";
+                return CameraBase.UnknownCameraFirmwareVersion;
             }
             else return camera.GetFirmwareVersion();
         }
@@ -439,7 +439,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         TimeSpan timeoutInterval = CalculateCaptureTimeout(sensorCamera);
 
                         // add the owner to the queue
-                        PendingCameraOwner newOwner = new PendingCameraOwner(cameraTrigger.Owner as SensorCamera, timeoutInterval);
+                        PendingCameraOwner newOwner = new PendingCameraOwner(sensorCamera, timeoutInterval);
                         // A cancellation seen before enqueueing is reported at once with frames 0
                         // and 0, and the scanner is never moved.
                         if (newOwner.Owner.CancellationRequested)
@@ -451,8 +451,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         // arriving early still finds its owner waiting in the queue.
                         pendingCameraOwners.Enqueue(newOwner);
 
-                        uint startFC = ScanPack.Instance.GetFrameNumber(scannerHandle);
-                        newOwner.SetScanPackStartFrame(startFC);
+                        newOwner.SetScanPackStartFrame(ScanPack.Instance.GetFrameNumber(scannerHandle));
                         bool isHardwareTriggered = Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.HardwareTrigger;
 
                         int exposureTime = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.ExposureTime;
@@ -462,7 +461,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             exposureTime = 0; 
                         }
 
-                        // Iteration 1: dryrun disable adds measurable time to the
+                        // Dryrun disable adds measurable time to the
                         // move/strobe window. Accumulate the cost so it shows up
                         // in FindTime without double-counting WaitDowntimeUs.
                         if (Dryrun)
@@ -475,13 +474,12 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                         if (Dryrun & isHardwareTriggered)
                         {
                             ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
-                            // Iteration 1: enable-side dryrun cost is added after the
+                            // The enable-side dryrun cost is added after the
                             // WaitForFIFOToBeEmpty call.
                             newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
                         }
 
-                        var endFC = ScanPack.Instance.GetFrameNumber(scannerHandle);
-                        newOwner.SetScanPackEndFrame(endFC);
+                        newOwner.SetScanPackEndFrame(ScanPack.Instance.GetFrameNumber(scannerHandle));
 
                         // trigger the camera
                         if (!isHardwareTriggered)
@@ -489,7 +487,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             // want to wait for image capture (when a software trigger call is used) so the trigger position returned from the ScanPack call is accurate
                             // this is particularly important when the host computer is under heavy processing load
                             ScanPack.Instance.WaitForFIFOToBeEmpty(scannerHandle);
-                            // Iteration 1: software-trigger path adds Dryrun cost after the wait.
+                            // The software-trigger path adds Dryrun cost after the wait.
                             if (Dryrun)
                             {
                                 newOwner.AddExcludedDowntime(ExecuteDryrunAndMeasureUs(enable: true));
@@ -710,7 +708,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             // Only one poller runs at a time; a call made while one is running is dropped, and the
             // capture callback restarts the poller for the next head.
-            if (Interlocked.Exchange(ref waitStatusPollerRunning, 1) == 1) return;
+            if (Interlocked.Exchange(ref waitStatusPollerRunning, ReentrancyBusy) == ReentrancyBusy) return;
 
             ThreadPool.QueueUserWorkItem(_ =>
             {
@@ -729,20 +727,20 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                             return;
                         }
 
-                        uint ws = ScanPack.Instance.GetWaitStatus(scannerHandle);
+                        uint waitStatus = ScanPack.Instance.GetWaitStatus(scannerHandle);
 
                         // A nonzero WaitStatus means the scanner is inside a wait; the first and
                         // the latest times seen bound the interval later added to
                         // ExcludedDowntimeUs.
-                        if (ws != 0) // actively waiting
+                        if (waitStatus != 0) // actively waiting
                         {
-                            long t = TimeKeeper.GetMicroseconds();
+                            long nowUs = TimeKeeper.GetMicroseconds();
                             if (!observedWait)
                             {
                                 observedWait = true;
-                                owner.MarkWaitStart(t);
+                                owner.MarkWaitStart(nowUs);
                             }
-                            owner.MarkWaitLastActive(t);
+                            owner.MarkWaitLastActive(nowUs);
                             Thread.Sleep(10);
                         }
                         else
@@ -773,7 +771,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
                 }
                 finally
                 {
-                    Interlocked.Exchange(ref waitStatusPollerRunning, 0);
+                    Interlocked.Exchange(ref waitStatusPollerRunning, ReentrancyIdle);
                 }
             });
         }
@@ -808,7 +806,7 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
     internal class PendingCameraOwner
     {
         internal SensorCamera Owner { get; private set; }
-        internal DateTime EnqueuedUtc { get; private set; }
+        internal DateTime TimeoutStartUtc { get; private set; }
         internal DateTime DeadlineUtc { get; private set; }
         internal TimeSpan Timeout { get; private set; }
         internal bool TimeoutSet { get; private set; }
@@ -817,11 +815,11 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         // Downtime accounted separately from the wait intervals (e.g. dryrun
         // switching cost and flushed wait intervals).
         internal long ExcludedDowntimeUs { get; private set; }
-        public PendingCameraOwner(SensorCamera o, TimeSpan timeout)
+        public PendingCameraOwner(SensorCamera owner, TimeSpan timeout)
         {
-            Owner = o;
+            Owner = owner;
             Timeout = timeout;
-            EnqueuedUtc = TimeUnset;
+            TimeoutStartUtc = TimeUnset;
             DeadlineUtc = TimeUnset;
             TimeoutSet = false;
             ScanPackStartFrame = 0;
@@ -868,10 +866,10 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
 
         internal void SetTimeNow()
         {
-            EnqueuedUtc = DateTime.UtcNow;
+            TimeoutStartUtc = DateTime.UtcNow;
             // The deadline is the moment the timeout is set plus Timeout, not the moment of
             // enqueueing.
-            DeadlineUtc = EnqueuedUtc + Timeout;
+            DeadlineUtc = TimeoutStartUtc + Timeout;
             TimeoutSet = true;
         }
         internal void SetScanPackStartFrame(uint scanPackStartFrame)
@@ -882,9 +880,9 @@ namespace PriraTor.AlignmentObjects.Components.Sensors
         {
             ScanPackEndFrame = scanPackEndFrame;
         }
-        internal void AddExcludedDowntime(long us)
+        internal void AddExcludedDowntime(long downtimeUs)
         {
-            ExcludedDowntimeUs += us;
+            ExcludedDowntimeUs += downtimeUs;
         }
     }
 }

@@ -78,8 +78,8 @@ public class SensorCircle : SensorComponent
 	{
 		// A generator usually has no input; a missing or invalid input image leads to a null bitmap
 		// with an OK code.
-		var inputComponent = InputComponents.FirstOrDefault()?.ComponentResults as ProcessingComponentResults2D;
-		var bitmapInfo = inputComponent?.BitmapInfo?.IsValid == true ? inputComponent?.BitmapInfo : null;
+		var inputComponentResults = InputComponents.FirstOrDefault()?.ComponentResults as ProcessingComponentResults2D;
+		var bitmapInfo = inputComponentResults?.BitmapInfo?.IsValid == true ? inputComponentResults?.BitmapInfo : null;
 		bitmapInfo?.SetCameraTransform(bitmapInfo.Width, bitmapInfo.Height, new HelperClasses.Point.Point3d(0, 0, 0));
 
 		// set transform for this image...
@@ -118,7 +118,7 @@ public class SensorCircle : SensorComponent
 		// Binning divides the camera size with integer division; for example, 2448 / 3 gives 816.
 		var width = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Width / binningSize;
 		var height = (int)Singleton<DataInterface.DataInterface>.Instance.Configuration.CameraProperties.Pixels.Height / binningSize;
-		var byteArray = new byte[(int)(width * height)];
+		var byteArray = new byte[width * height];
 
 		var bitmapInfo = new BitmapInfo(byteArray, width, height, BindableTransform.IDENTITY_TRANSFORM);
 
