@@ -273,10 +273,10 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
 
         /// <summary>
-        /// columnIndex is a column name, that of the Guid column. The component is found by that
-        /// cell's Guid, so the cell must hold a Guid.
+        /// guidColumn is the name of the Guid column. The component is found by that cell's Guid,
+        /// so the cell must hold a Guid.
         /// </summary>
-        private void UpdateGridOnSelectionChanged<T>(DataGridView grid, IReadOnlyList<T> list, string columnIndex)
+        private void UpdateGridOnSelectionChanged<T>(DataGridView grid, IReadOnlyList<T> list, string guidColumn)
             where T : AlignmentComponent
         {
             if (grid.SelectedRows.Count > 0 && grid.SelectedRows[0] != null)
@@ -285,7 +285,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 // stay highlighted across the grids.
                 ClearSelection();
                 grid.CurrentRow.DefaultCellStyle.SelectionBackColor = selectionColor;
-                AlignmentComponent selectedComponent = list.Where(s => (s != null) && (s.Guid == grid.CurrentRow.Cells[columnIndex].Value as Guid?)).FirstOrDefault();
+                AlignmentComponent selectedComponent = list.Where(s => (s != null) && (s.Guid == grid.CurrentRow.Cells[guidColumn].Value as Guid?)).FirstOrDefault();
                 if (selectedComponent != null)
                 {
                     HighlightDependentRows(selectedComponent);
@@ -354,17 +354,17 @@ namespace PriraTor.AlignmentObjects.UIControls
         {
             if (ac.OutputUsers != null)
             {
-                foreach (AlignmentComponent input in ac.OutputUsers)
+                foreach (AlignmentComponent user in ac.OutputUsers)
                 {
-                    if (input is OperatorComponent)
+                    if (user is OperatorComponent)
                     {
-                        HighlightRows(operatorsGrid, input, operatorGuid, true);
+                        HighlightRows(operatorsGrid, user, operatorGuid, true);
                     }
-                    else if (input is DetectorComponent)
+                    else if (user is DetectorComponent)
                     {
-                        HighlightRows(detectorsGrid, input, detectorGuid, true);
+                        HighlightRows(detectorsGrid, user, detectorGuid, true);
                     }
-                    HighlightOutputRows(input);
+                    HighlightOutputRows(user);
                 }
             }
         }
@@ -373,14 +373,14 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// Rows are matched on the Guid cell, and rows with an empty Guid cell are skipped. Right
         /// arrows mark inputs and left arrows mark users.
         /// </summary>
-        private void HighlightRows(DataGridView grid, AlignmentComponent ac, string guid, bool output = false)
+        private void HighlightRows(DataGridView grid, AlignmentComponent ac, string guidColumn, bool output = false)
         {
             foreach (DataGridViewRow row in grid.Rows)
             {
-                if (row.Cells[guid].Value != null && (Guid)row.Cells[guid].Value == ac.Guid)
+                if (row.Cells[guidColumn].Value != null && (Guid)row.Cells[guidColumn].Value == ac.Guid)
                 {
-                    grid.Rows[row.Index].DefaultCellStyle.SelectionBackColor = output ? outputstColor : inputsColor;
-                    grid.Rows[row.Index].DefaultCellStyle.BackColor = output ? outputstColor : inputsColor;
+                    grid.Rows[row.Index].DefaultCellStyle.SelectionBackColor = output ? outputsColor : inputsColor;
+                    grid.Rows[row.Index].DefaultCellStyle.BackColor = output ? outputsColor : inputsColor;
                     // Only visible grids scroll, so collapsed grids keep their position. When
                     // there are several matches, the last one scrolled to stays in view.
                     if (grid.Visible)

@@ -1165,7 +1165,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.Text = "Alignment Object Editor";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.AlignmentObjectEditor_FormClosing);
             this.Load += new System.EventHandler(this.AlignmentObjectEditor_Load);
-            this.Resize += new System.EventHandler(this.Form1_Resize);
+            this.Resize += new System.EventHandler(this.AlignmentObjectEditor_Resize);
             ((System.ComponentModel.ISupportInitialize)(this.resultsGrid)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.metricsGrid)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.sensorsGrid)).EndInit();

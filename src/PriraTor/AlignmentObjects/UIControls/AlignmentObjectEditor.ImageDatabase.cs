@@ -56,21 +56,21 @@ namespace PriraTor.AlignmentObjects.UIControls
                 ClientSize = new Size(1000, 750),
             };
 
-            PictureBox pb = new PictureBox
+            PictureBox pictureBox = new PictureBox
             {
                 Image = composite,
                 Dock = DockStyle.Fill,
                 SizeMode = PictureBoxSizeMode.Zoom,
                 BackColor = Color.White,
             };
-            viewer.Controls.Add(pb);
+            viewer.Controls.Add(pictureBox);
 
             // A form shown with ShowDialog is not disposed when it closes. The viewer owns the
             // composite bitmap, so the bitmap, the picture box and the form are all released here.
             viewer.FormClosed += (_, _) =>
             {
-                pb.Image?.Dispose();
-                pb.Dispose();
+                pictureBox.Image?.Dispose();
+                pictureBox.Dispose();
                 viewer.Dispose();
             };
 
@@ -654,19 +654,19 @@ namespace PriraTor.AlignmentObjects.UIControls
             DialogResult answer = MessageBox.Show(Resources.SaveMasterImages, "Override Master Images", MessageBoxButtons.YesNo);
             if (answer == DialogResult.Yes)
             {
-                List<BitmapInfo> temp = new();
+                List<BitmapInfo> masterImages = new();
                 foreach (SensorComponent sc in AlignmentObject.Sensors)
                 {
                     // Only sensors that have 2D results with a bitmap take a new master image.
                     if (sc.ComponentResults is ProcessingComponentResults2D results2D && results2D.BitmapInfo != null)
                     {
                         sc.MasterImage = results2D.BitmapInfo;
-                        temp.Add(sc.MasterImage);
+                        masterImages.Add(sc.MasterImage);
                     }
                 }
                 // The array is replaced completely. Sensors skipped above drop out of it, and if
                 // none qualify it becomes empty.
-                AlignmentObject.MasterImages = temp.ToArray();
+                AlignmentObject.MasterImages = masterImages.ToArray();
                 imageDatabaseStripControl.MasterImages = AlignmentObject.MasterImages;
                 imageDatabaseStripControl.Rebind();
             }

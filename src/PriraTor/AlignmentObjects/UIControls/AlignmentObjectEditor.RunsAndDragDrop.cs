@@ -303,11 +303,11 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
         public void RecordNewRun()
         {
-            BindableTransform relativeToColor = this.AlignmentObject.DestinationTransform < 0 ? null : Singleton<DataInterface.DataInterface>.Instance.Configuration.Transforms[this.AlignmentObject.DestinationTransform];
+            BindableTransform destinationTransform = this.AlignmentObject.DestinationTransform < 0 ? null : Singleton<DataInterface.DataInterface>.Instance.Configuration.Transforms[this.AlignmentObject.DestinationTransform];
             // No run is recorded without a destination transform.
-            if (relativeToColor != null)
+            if (destinationTransform != null)
             {
-                Pose currentPose = HelperClasses.HelperMethods.CalculatePose(relativeToColor.Value);
+                Pose currentPose = HelperClasses.HelperMethods.CalculatePose(destinationTransform.Value);
                 // Displacement is the planar distance in X and Y only, with Z ignored. Example: X
                 // = 3, Y = 4 gives 5. ExecutionTime is stored as text with three decimals, e.g.
                 // 12.3456 ms becomes "12.346".
@@ -542,14 +542,14 @@ namespace PriraTor.AlignmentObjects.UIControls
             Point clientPoint = grid.PointToClient(new Point(e.X, e.Y));
 
             // Determine scroll direction and intensity
-            int scrollSpeed = 20; // Adjust this value for faster/slower scrolling
+            int scrollZoneHeight = 20; // Height of the band at each edge that scrolls the grid
             // Within 20 pixels of the top or bottom edge the grid auto-scrolls while dragging. The
             // effect is set to Move on every pass so the drop stays allowed.
-            if (clientPoint.Y < scrollSpeed) // Near top
+            if (clientPoint.Y < scrollZoneHeight) // Near top
             {
                 scrollManager.StartScrolling(grid, -1);
             }
-            else if (clientPoint.Y > grid.Height - scrollSpeed) // Near bottom
+            else if (clientPoint.Y > grid.Height - scrollZoneHeight) // Near bottom
             {
                 scrollManager.StartScrolling(grid, 1);
             }
@@ -620,7 +620,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 cutSourceGrid = null;
             }
         }
-        private void AlignmentObject_ExecutionCompleted(AlignmentObject t)
+        private void AlignmentObject_ExecutionCompleted(AlignmentObject executedObject)
         {
             // ExecutionCompleted can be raised off the UI thread. The state is checked here and
             // again inside the queued action, because the form may start closing between
@@ -676,7 +676,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 _subscribedDb.DatabasePathChanged -= AODatabase_DatabasePathChanged;
             EventHelper.AsyncFire(DataInterface.DataInterface.alignmentObjectEdited, alignmentObject.Name);
         }
-        private void Form1_Resize(object sender, EventArgs e)
+        private void AlignmentObjectEditor_Resize(object sender, EventArgs e)
         {
             // Give each panel a third of the available space
             SetEqualSplitterDistances();
@@ -770,9 +770,9 @@ namespace PriraTor.AlignmentObjects.UIControls
                 HookDatabaseEvents();
 
                 var cfg = alignmentObject.ImageDatabaseConfig;
-                var dbOnly = cfg.OnDatabaseLoaded(alignmentObject.aODatabase, alignmentObject.ClearAllDBOverrides);
+                var loadOutcome = cfg.OnDatabaseLoaded(alignmentObject.aODatabase, alignmentObject.ClearAllDBOverrides);
 
-                if (!dbOnly.Success)
+                if (!loadOutcome.Success)
                 {
                     MessageBox.Show(Resources.FailedToLoadDatabase);
                     return;

@@ -26,7 +26,7 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         Color selectionColor = Color.LightBlue;
         Color inputsColor = Color.DarkGray;
-        Color outputstColor = Color.LightGray;
+        Color outputsColor = Color.LightGray;
         private DataGridView[] allGrids;
         bool isOperatorMinimized = true;
         int buffer = 30;
@@ -356,7 +356,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             return grid != null && !grid.IsDisposed && grid.Columns.Count > 0;
         }
 
-        private void UpdateResultsTable(bool intialLoad = false)
+        private void UpdateResultsTable(bool initialLoad = false)
         {
             if (this.alignmentObject == null || !HasUsableColumns(this.resultsGrid))
             {
@@ -398,7 +398,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.resultsGrid.Rows.Clear();
             // On the initial load the time reads "0.000" instead of the object's stored execution
             // time.
-            string aoExeTime = intialLoad ? "0.000" : alignmentObject.ExecutionTimeMs.ToString("F3");
+            string aoExeTime = initialLoad ? "0.000" : alignmentObject.ExecutionTimeMs.ToString("F3");
 
             this.resultsGrid.Rows.Add(new object[]
             {
