@@ -186,7 +186,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         "A",
                         (duplicate.ComponentResults as DetectorComponentResults)?.ResultPoseToString(),
                         duplicate.ComponentResults?.ComponentExecutionTimeMs,
-                        (((DetectorComponent)duplicate).ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###"));
+                        (duplicate.ComponentResults as DetectorComponentResults)?.CalculatedMetric.ToString("0.###"));
                 }
                 ReloadAllGrids();
             }

@@ -103,8 +103,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // the current entries.
             SyncStripSelectionToDb();
 
-            string newPath = alignmentObject.aODatabase?.DbFilePath ?? string.Empty;
-            SetCurrentDbLabel(newPath);
+            SetCurrentDbLabel(alignmentObject.aODatabase?.DbFilePath ?? string.Empty);
 
         }
 
@@ -114,21 +113,20 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// </summary>
         private void EnsureDatabaseForEditor()
         {
-            AlignmentObject obj = alignmentObject;
-            if (obj == null) return;
+            if (alignmentObject == null) return;
 
             // Already open — just keep the in-memory path in sync and bail.
-            if (obj.aODatabase != null)
+            if (alignmentObject.aODatabase != null)
             {
                 // The stored path is filled in only when it is blank, so a path that is already
                 // set is never overwritten.
-                if (string.IsNullOrWhiteSpace(obj.ImageDatabasePath))
-                    obj.ImageDatabasePath = obj.aODatabase.DbFilePath;
+                if (string.IsNullOrWhiteSpace(alignmentObject.ImageDatabasePath))
+                    alignmentObject.ImageDatabasePath = alignmentObject.aODatabase.DbFilePath;
                 return;
             }
 
             // Open whatever is in ImageDatabasePath (or auto-name if empty).
-            obj.EnsureDatabase();
+            alignmentObject.EnsureDatabase();
         }
 
         private void InitializeImageStrip()

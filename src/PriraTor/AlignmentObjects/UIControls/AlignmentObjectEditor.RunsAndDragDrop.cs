@@ -34,18 +34,18 @@ namespace PriraTor.AlignmentObjects.UIControls
             // Adjust maximized/minimized splitters based on availability
             else if (this.isSensorMinimized)
             {
-                this.splitContainer1.SplitterDistance = this.sensorPanel.Height + 30;
+                this.splitContainer1.SplitterDistance = this.sensorPanel.Height + this.buffer;
 
                 // Check operators and detectors
                 if (this.isOperatorMinimized && !this.isDetectorMinimized)
                 {
                     // Operators are minimized, detectors are maximized
-                    this.splitContainer2.SplitterDistance = this.operatorPanel.Height + 30;
+                    this.splitContainer2.SplitterDistance = this.operatorPanel.Height + this.buffer;
                 }
                 else if (!this.isOperatorMinimized && this.isDetectorMinimized)
                 {
                     // Operators are maximized, detectors are minimized
-                    this.splitContainer2.SplitterDistance = this.splitContainer2.Height - this.detectorPanel.Height - 30;
+                    this.splitContainer2.SplitterDistance = this.splitContainer2.Height - this.detectorPanel.Height - this.buffer;
                 }
                 else if (!this.isOperatorMinimized && !this.isDetectorMinimized)
                 {
@@ -55,8 +55,8 @@ namespace PriraTor.AlignmentObjects.UIControls
                 else
                 {
                     // Both operators and detectors are minimized
-                    this.splitContainer1.SplitterDistance = this.sensorPanel.Height + 30;
-                    this.splitContainer2.SplitterDistance = this.operatorPanel.Height + 30;
+                    this.splitContainer1.SplitterDistance = this.sensorPanel.Height + this.buffer;
+                    this.splitContainer2.SplitterDistance = this.operatorPanel.Height + this.buffer;
                 }
             }
             else
@@ -127,8 +127,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                     && !hasGroups
                     && !useMaster)
                 {
-                    var sensors = alignmentObject.Sensors;
-                    foreach (var s in sensors)
+                    foreach (var s in alignmentObject.Sensors)
                     {
                         if (s == null)
                             continue;
@@ -803,12 +802,11 @@ namespace PriraTor.AlignmentObjects.UIControls
 
                 try
                 {
-                    var cfgNow = alignmentObject.ImageDatabaseConfig;
                     var db = alignmentObject.aODatabase;
 
                     if (db != null && db.ImageGroupsByTime != null &&
                         db.ImageGroupsByTime.Count > 0 &&
-                        cfgNow.Source == AcquisitionSource.ImageDatabase)
+                        alignmentObject.ImageDatabaseConfig.Source == AcquisitionSource.ImageDatabase)
                     {
                         var first = db.GetEntryByIndex(0);
                         // The first entry is made current and selected in the strip before the
