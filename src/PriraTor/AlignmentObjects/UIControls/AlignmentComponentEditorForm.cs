@@ -46,11 +46,11 @@ namespace PriraTor.AlignmentObjects.UIControls
         private const string OverrideFileNamesFieldName = "OverrideFileNames";
 
         [NonSerialized]
-        private AlignmentObjectEditor _parentForm;
+        private AlignmentObjectEditor _parentEditor;
         [Browsable(false)]
-        internal AlignmentObjectEditor ParentForm {
-            get => _parentForm;
-            set => _parentForm = value;
+        internal AlignmentObjectEditor ParentEditor {
+            get => _parentEditor;
+            set => _parentEditor = value;
         }
 
         private AlignmentComponent alignmentComponent;
@@ -70,12 +70,12 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// inputs and can still produce a result image. Any other component without inputs shows
         /// nothing until it runs.
         /// </summary>
-        public AlignmentComponentEditorForm(AlignmentComponent acomponent, AlignmentObject ao, AlignmentObjectEditor parentForm)
+        public AlignmentComponentEditorForm(AlignmentComponent component, AlignmentObject alignmentObject, AlignmentObjectEditor parentEditor)
         {
             InitializeComponent();
 
-            AlignmentComponent = acomponent;
-            ParentForm = parentForm;
+            AlignmentComponent = component;
+            ParentEditor = parentEditor;
             InitializeVisualization();
             if (alignmentComponent.InputComponents.Count > 0) {
                 LoadInputImages();
@@ -96,7 +96,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// handle, the rebuild is deferred to HandleCreated; the flag keeps that handler from being
         /// subscribed twice. With a handle, the rebuild is marshalled onto the UI thread.
         /// </summary>
-        private void AlignmentComponent_ComponentStarted(AlignmentComponent t)
+        private void AlignmentComponent_ComponentStarted(AlignmentComponent component)
         {
             if (IsHandleCreated == false) {
                 if (handleCreatedSubscribed == false) {
@@ -128,7 +128,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 handleCreatedSubscribed = false;
             }
         }
-        private void AlignmentComponent_ComponentCompleted(AlignmentComponent t)
+        private void AlignmentComponent_ComponentCompleted(AlignmentComponent component)
         {
             // Completion comes on the component's worker thread; the views are made on the UI
             // thread, as for ComponentStarted.
@@ -143,11 +143,11 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// Forwards overlay graphics from the component to the result image control only. Input and
         /// training controls never receive them.
         /// </summary>
-        private void AlignmentComponent_ComponentAddGraphics(GraphicsPath t, int u, Color v)
+        private void AlignmentComponent_ComponentAddGraphics(GraphicsPath path, int width, Color color)
         {
             if (imageVisualizationsControl != null) {
-                GraphicsCollectionItem g = GraphicsCollectionItem.Create(t, u, v);
-                imageVisualizationsControl.AddGraphics(g);
+                GraphicsCollectionItem item = GraphicsCollectionItem.Create(path, width, color);
+                imageVisualizationsControl.AddGraphics(item);
             }
         }
         private void AlignmentComponent_ComponentClearGraphics()
@@ -161,7 +161,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// handlers a second time. ReplaceAlignmentComponent unsubscribes the old instance first,
         /// for this reason.
         /// </summary>
-        private void UpdateAlignmentObject()
+        private void BindAlignmentComponent()
         {
             propertyGridSetup.SelectedObject =
                 new BasePropertiesWrapper(alignmentComponent);
@@ -325,10 +325,10 @@ namespace PriraTor.AlignmentObjects.UIControls
             if (AlignmentComponent is OperatorComponent) {
                 //Load inputs for the component operator.
                 for (int i = 0; i < AlignmentComponent.InputComponents.Count; i++) {
-                    AlignmentComponent childComponent =
+                    AlignmentComponent inputComponent =
                         AlignmentComponent.InputComponents[i];
                     TabPage tabPage = tabControlVisualization.TabPages[i];
-                    if (childComponent.ComponentResults is
+                    if (inputComponent.ComponentResults is
                             AlignmentComponentResults.ProcessingComponentResults2D
                             processingComponentResult) {
                         AlignmentComponentResults.BitmapInfo bmp =
@@ -513,7 +513,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// event handlers, only when the page is empty.
         /// </summary>
         private void LoadResultImage(
-            bool fromInitalization = false)
+            bool fromInitialization = false)
         {
             // Recreate the control if it was disposed
             if (imageVisualizationsControl == null) {
@@ -614,10 +614,10 @@ namespace PriraTor.AlignmentObjects.UIControls
                     }
                 } else {
                     //Load the result image if the component failed to pass.
-                    foreach (var t in
+                    foreach (var parentResult in
                              detectorCognexComponentResults.ParentResults) {
-                        if (t.IsInFailureCondition == false) {
-                            if (t is ProcessingComponentResults2D
+                        if (parentResult.IsInFailureCondition == false) {
+                            if (parentResult is ProcessingComponentResults2D
                                     parentProcessingComponentResult) {
                                 AlignmentComponentResults.BitmapInfo bmp =
                                     parentProcessingComponentResult
@@ -709,9 +709,9 @@ namespace PriraTor.AlignmentObjects.UIControls
         }
 
         private void
-            ImageVisualizationsControl_ExpandVisualization(bool t)
+            ImageVisualizationsControl_ExpandVisualization(bool expand)
         {
-            if (t == false) {
+            if (expand == false) {
                 fourWaySplitter1.MakePanelsEqualSize();
                 return;
             }
@@ -728,7 +728,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             object sender,
             EventArgs e)
         {
-            UpdateAlignmentObject();
+            BindAlignmentComponent();
 
             // Add this block to ensure visualization is initialized
             if (pendingVisualizationInitialization) {
@@ -743,12 +743,12 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
             } else if (AlignmentComponent is SensorComponent ||
                        AlignmentComponent.InputComponents.Count > 0) {
-                var isCameraWhereApplicable = AlignmentComponent is
+                var isCamera = AlignmentComponent is
                     SensorCamera;
                 var isInitialized = Singleton<DataCaptureController>.Instance
                     .CameraInitialized;
-                if (isCameraWhereApplicable == false ||
-                    (isCameraWhereApplicable && isInitialized)) {
+                if (isCamera == false ||
+                    (isCamera && isInitialized)) {
                     RunComponentOnChange();
                 }
             }
@@ -808,7 +808,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// The tool type is read back from e.OldValue, which assumes the grid shows
         /// AlignmentComponentTools values under this label.
         /// </summary>
-        private void propertyGridSetup_PropertyValueChanged(object s,
+        private void propertyGridSetup_PropertyValueChanged(object sender,
             PropertyValueChangedEventArgs e)
         {
             if (e.ChangedItem.Label ==
@@ -856,7 +856,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// Editing an input link forces a full upstream run, because the new input has not produced
         /// results yet. Any other edit reruns only this component.
         /// </summary>
-        private void PropertyGridSecondary_PropertyValueChanged(object s,
+        private void PropertyGridSecondary_PropertyValueChanged(object sender,
             PropertyValueChangedEventArgs e)
         {
             if (e.ChangedItem.Label == Resources.Input ||
@@ -956,7 +956,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // Clear existing visualizations
             ClearTabs();
 
-            UpdateAlignmentObject();
+            BindAlignmentComponent();
             InitializeVisualization();
         }
 
@@ -967,7 +967,7 @@ namespace PriraTor.AlignmentObjects.UIControls
         private void buttonOK_Click(object sender, EventArgs e)
         {
             // Drops the reference to the owning editor before closing.
-            ParentForm = null;
+            ParentEditor = null;
             Close();
         }
 
