@@ -67,12 +67,12 @@ namespace PriraTor.AlignmentObjects
         internal string ToString(string enumValue)
         {
             // A missing string falls back to the raw enum member name.
-            string str = EVRARIACommon.Localization.ResourceLib.GetStringResource(m_ResourceClassType, enumValue);
-            if (str == null)
+            string localized = EVRARIACommon.Localization.ResourceLib.GetStringResource(m_ResourceClassType, enumValue);
+            if (localized == null)
             {
                 return enumValue;
             }
-            return str;
+            return localized;
         }
     }
 }

@@ -152,15 +152,15 @@ namespace PriraTor.AlignmentObjects.UIControls
                 int x = i * TileWidth + AutoScrollPosition.X;
                 if (x + TileWidth < 0 || x > ClientSize.Width) continue;
                 var key = keys[i];
-                var image = new Rectangle(x + 6, 6, TileWidth - 12, ClientSize.Height - 14 - textHeight);
-                var thumbnail = Thumbnail(key, image.Size);
-                if (thumbnail != null) g.DrawImage(thumbnail, image);
-                else g.FillRectangle(Brushes.Gray, image);
+                var imageBounds = new Rectangle(x + 6, 6, TileWidth - 12, ClientSize.Height - 14 - textHeight);
+                var thumbnail = Thumbnail(key, imageBounds.Size);
+                if (thumbnail != null) g.DrawImage(thumbnail, imageBounds);
+                else g.FillRectangle(Brushes.Gray, imageBounds);
 
                 if (statuses.TryGetValue(key, out var status))
                 {
                     var colour = status == GroupRunStatus.Pass ? Color.LimeGreen : status == GroupRunStatus.Fail ? Color.Red : Color.Orange;
-                    using (var pen = new Pen(colour, 4)) g.DrawRectangle(pen, image);
+                    using (var pen = new Pen(colour, 4)) g.DrawRectangle(pen, imageBounds);
                 }
                 bool selected = key == MasterKey ? selectedIsMaster : !selectedIsMaster && selectedTimestamp == key;
                 if (selected)
@@ -169,7 +169,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
                 string text = key == MasterKey ? "Master" : ShowTimestamps ? key.ToString("yyyy-MM-dd HH:mm:ss") : null;
                 if (text != null)
-                    TextRenderer.DrawText(g, text, Font, new Rectangle(x, image.Bottom + 2, TileWidth, textHeight), Color.Black, TextFormatFlags.HorizontalCenter | TextFormatFlags.EndEllipsis);
+                    TextRenderer.DrawText(g, text, Font, new Rectangle(x, imageBounds.Bottom + 2, TileWidth, textHeight), Color.Black, TextFormatFlags.HorizontalCenter | TextFormatFlags.EndEllipsis);
             }
         }
 

@@ -142,17 +142,17 @@ namespace PriraTor.AlignmentObjects.UIControls
         {
             if (analysisTable.CurrentCell != null)
             {
-                var currrentRow = analysisTable.Rows[analysisTable.CurrentCell.RowIndex];
+                var currentRow = analysisTable.Rows[analysisTable.CurrentCell.RowIndex];
                 // The key is the column header plus the row label, so a Min cell on the "X [mm]"
                 // row gives "Min(X [mm])". This has to match the keys that UpdateAnalysisTable
                 // builds from the axis label, or the cell will not be highlighted again when the
                 // table reloads.
-                var metricKey = $"{analysisTable.Columns[analysisTable.CurrentCell.ColumnIndex].HeaderText}({currrentRow.Cells[0].Value})";
+                var metricKey = $"{analysisTable.Columns[analysisTable.CurrentCell.ColumnIndex].HeaderText}({currentRow.Cells[0].Value})";
                 if (!AlignmentObject.FavoriteMetrics.Keys.Contains(metricKey))
                 {
                     // The stored value is the cell text at the moment the metric is marked, so it
                     // keeps the old figure after later runs change the statistic.
-                    AlignmentObject.FavoriteMetrics.Add(metricKey, currrentRow.Cells[analysisTable.CurrentCell.ColumnIndex].Value.ToString());
+                    AlignmentObject.FavoriteMetrics.Add(metricKey, currentRow.Cells[analysisTable.CurrentCell.ColumnIndex].Value.ToString());
                     analysisTable.CurrentCell.Style.BackColor = Color.Gray;
                     // The selection colour is set as well, because the cell is current while the
                     // context menu is open and the grey would otherwise not show until the focus
@@ -166,8 +166,8 @@ namespace PriraTor.AlignmentObjects.UIControls
         {
             if (analysisTable.CurrentCell != null)
             {
-                var currrentRow = analysisTable.Rows[analysisTable.CurrentCell.RowIndex];
-                var metricKey = $"{analysisTable.Columns[analysisTable.CurrentCell.ColumnIndex].HeaderText}({currrentRow.Cells[0].Value})";
+                var currentRow = analysisTable.Rows[analysisTable.CurrentCell.RowIndex];
+                var metricKey = $"{analysisTable.Columns[analysisTable.CurrentCell.ColumnIndex].HeaderText}({currentRow.Cells[0].Value})";
                 if (AlignmentObject.FavoriteMetrics.Keys.Contains(metricKey))
                 {
                     AlignmentObject.FavoriteMetrics.Remove(metricKey);

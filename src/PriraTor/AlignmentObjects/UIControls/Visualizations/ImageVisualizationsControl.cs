@@ -143,8 +143,8 @@ namespace PriraTor.AlignmentObjects.UIControls.Visualizations
         {
             if (!isPixel)
             {
-                var x = Work2PixXform;
-                center = new PointF(x.Xx * center.X + x.Yx * center.Y + x.Dx - OffsetX, x.Xy * center.X + x.Yy * center.Y + x.Dy - OffsetY);
+                var toPixel = Work2PixXform;
+                center = new PointF(toPixel.Xx * center.X + toPixel.Yx * center.Y + toPixel.Dx - OffsetX, toPixel.Xy * center.X + toPixel.Yy * center.Y + toPixel.Dy - OffsetY);
             }
             AOICenter = center;
             Invalidate();
@@ -156,8 +156,8 @@ namespace PriraTor.AlignmentObjects.UIControls.Visualizations
         /// </summary>
         public void SetSize(float width, float height)
         {
-            var x = Work2PixXform;
-            float pixelsPerUnit = (float)Math.Sqrt(x.Xx * x.Xx + x.Xy * x.Xy);
+            var toPixel = Work2PixXform;
+            float pixelsPerUnit = (float)Math.Sqrt(toPixel.Xx * toPixel.Xx + toPixel.Xy * toPixel.Xy);
             AOIWidth = width * pixelsPerUnit;
             AOIHeight = height * pixelsPerUnit;
             Invalidate();
@@ -229,8 +229,8 @@ namespace PriraTor.AlignmentObjects.UIControls.Visualizations
         {
             float zoom = Zoom(out PointF origin);
             var p = new PointF((screen.X - origin.X) / zoom, (screen.Y - origin.Y) / zoom);
-            double a = aoiRotation * Math.PI / 180, dx = p.X - AOICenter.X, dy = p.Y - AOICenter.Y;
-            local = new PointF((float)(dx * Math.Cos(a) + dy * Math.Sin(a)), (float)(-dx * Math.Sin(a) + dy * Math.Cos(a)));
+            double angle = aoiRotation * Math.PI / 180, dx = p.X - AOICenter.X, dy = p.Y - AOICenter.Y;
+            local = new PointF((float)(dx * Math.Cos(angle) + dy * Math.Sin(angle)), (float)(-dx * Math.Sin(angle) + dy * Math.Cos(angle)));
             return p;
         }
 
