@@ -164,13 +164,12 @@ namespace PriraTor.AlignmentObjects.UITypeEditors
         {
             if (provider != null)
             {
-                var service = provider.GetService(typeof(IWindowsFormsEditorService));
-                var edSvc = (IWindowsFormsEditorService)service;
-                if (edSvc != null)
+                var editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+                if (editorService != null)
                 {
-                    if (edSvc is Control edControl)
+                    if (editorService is Control editorControl)
                     {
-                        return edControl.FindForm();
+                        return editorControl.FindForm();
                     }
                 }
             }
@@ -193,9 +192,9 @@ namespace PriraTor.AlignmentObjects.UITypeEditors
 
             // Create fixture image, HW fixture, and camera id; and ensure the Cognex tool's image is updated
             if (!(instance is DetectorComponent detectorComponent)) throw new InvalidCastException("Expected instance of type DetectorComponent");
-            if (instance is ICognexDetector hack)
+            if (instance is ICognexDetector detector)
             {
-                cognexDetector = instance as ICognexDetector;
+                cognexDetector = detector;
             }
             else
             {
