@@ -19,8 +19,7 @@ namespace PriraTor.AlignmentObjects.UITypeEditors
         public override void PaintValue(PaintValueEventArgs e)
         {
             Color color;
-            object value = e.Value;
-            if (value is DetectorResultEnum detectorResultEnum)
+            if (e.Value is DetectorResultEnum detectorResultEnum)
             {
                 switch (detectorResultEnum)
                 {
