@@ -653,13 +653,13 @@ namespace PriraTor.AlignmentObjects.UIControls
             if (answer == DialogResult.Yes)
             {
                 List<BitmapInfo> masterImages = new();
-                foreach (SensorComponent sc in AlignmentObject.Sensors)
+                foreach (SensorComponent sensor in AlignmentObject.Sensors)
                 {
                     // Only sensors that have 2D results with a bitmap take a new master image.
-                    if (sc.ComponentResults is ProcessingComponentResults2D results2D && results2D.BitmapInfo != null)
+                    if (sensor.ComponentResults is ProcessingComponentResults2D results2D && results2D.BitmapInfo != null)
                     {
-                        sc.MasterImage = results2D.BitmapInfo;
-                        masterImages.Add(sc.MasterImage);
+                        sensor.MasterImage = results2D.BitmapInfo;
+                        masterImages.Add(sensor.MasterImage);
                     }
                 }
                 // The array is replaced completely. Sensors skipped above drop out of it, and if

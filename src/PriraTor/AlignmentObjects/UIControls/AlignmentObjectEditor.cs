@@ -499,9 +499,9 @@ namespace PriraTor.AlignmentObjects.UIControls
                 return;
             }
 
-            foreach (var fm in this.alignmentObject.FavoriteMetrics)
+            foreach (var favorite in this.alignmentObject.FavoriteMetrics)
             {
-                var key = fm.Key;
+                var key = favorite.Key;
                 if (!this.metricsGrid.Columns.Contains(key))
                 {
                     var col = new DataGridViewTextBoxColumn
@@ -516,7 +516,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
                 // The value is written even when the column already exists, so the cell always
                 // shows the dictionary's current text.
-                this.metricsGrid.Rows[0].Cells[key].Value = fm.Value;
+                this.metricsGrid.Rows[0].Cells[key].Value = favorite.Value;
             }
         }
 
