@@ -26,7 +26,7 @@ namespace PriraTor.AlignmentObjects.UIControls
 
         Color selectionColor = Color.LightBlue;
         Color inputsColor = Color.DarkGray;
-        Color outputstColor = Color.LightGray;
+        Color outputsColor = Color.LightGray;
         private DataGridView[] allGrids;
         bool isOperatorMinimized = true;
         int buffer = 30;
@@ -356,7 +356,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             return grid != null && !grid.IsDisposed && grid.Columns.Count > 0;
         }
 
-        private void UpdateResultsTable(bool intialLoad = false)
+        private void UpdateResultsTable(bool initialLoad = false)
         {
             if (this.alignmentObject == null || !HasUsableColumns(this.resultsGrid))
             {
@@ -398,7 +398,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             this.resultsGrid.Rows.Clear();
             // On the initial load the time reads "0.000" instead of the object's stored execution
             // time.
-            string aoExeTime = intialLoad ? "0.000" : alignmentObject.ExecutionTimeMs.ToString("F3");
+            string aoExeTime = initialLoad ? "0.000" : alignmentObject.ExecutionTimeMs.ToString("F3");
 
             this.resultsGrid.Rows.Add(new object[]
             {
@@ -499,9 +499,9 @@ namespace PriraTor.AlignmentObjects.UIControls
                 return;
             }
 
-            foreach (var fm in this.alignmentObject.FavoriteMetrics)
+            foreach (var favorite in this.alignmentObject.FavoriteMetrics)
             {
-                var key = fm.Key;
+                var key = favorite.Key;
                 if (!this.metricsGrid.Columns.Contains(key))
                 {
                     var col = new DataGridViewTextBoxColumn
@@ -516,7 +516,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                 }
                 // The value is written even when the column already exists, so the cell always
                 // shows the dictionary's current text.
-                this.metricsGrid.Rows[0].Cells[key].Value = fm.Value;
+                this.metricsGrid.Rows[0].Cells[key].Value = favorite.Value;
             }
         }
 

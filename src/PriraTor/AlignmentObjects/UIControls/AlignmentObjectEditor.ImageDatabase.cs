@@ -56,21 +56,21 @@ namespace PriraTor.AlignmentObjects.UIControls
                 ClientSize = new Size(1000, 750),
             };
 
-            PictureBox pb = new PictureBox
+            PictureBox pictureBox = new PictureBox
             {
                 Image = composite,
                 Dock = DockStyle.Fill,
                 SizeMode = PictureBoxSizeMode.Zoom,
                 BackColor = Color.White,
             };
-            viewer.Controls.Add(pb);
+            viewer.Controls.Add(pictureBox);
 
             // A form shown with ShowDialog is not disposed when it closes. The viewer owns the
             // composite bitmap, so the bitmap, the picture box and the form are all released here.
             viewer.FormClosed += (_, _) =>
             {
-                pb.Image?.Dispose();
-                pb.Dispose();
+                pictureBox.Image?.Dispose();
+                pictureBox.Dispose();
                 viewer.Dispose();
             };
 
@@ -103,8 +103,7 @@ namespace PriraTor.AlignmentObjects.UIControls
             // the current entries.
             SyncStripSelectionToDb();
 
-            string newPath = alignmentObject.aODatabase?.DbFilePath ?? string.Empty;
-            SetCurrentDbLabel(newPath);
+            SetCurrentDbLabel(alignmentObject.aODatabase?.DbFilePath ?? string.Empty);
 
         }
 
@@ -114,21 +113,20 @@ namespace PriraTor.AlignmentObjects.UIControls
         /// </summary>
         private void EnsureDatabaseForEditor()
         {
-            AlignmentObject obj = alignmentObject;
-            if (obj == null) return;
+            if (alignmentObject == null) return;
 
             // Already open — just keep the in-memory path in sync and bail.
-            if (obj.aODatabase != null)
+            if (alignmentObject.aODatabase != null)
             {
                 // The stored path is filled in only when it is blank, so a path that is already
                 // set is never overwritten.
-                if (string.IsNullOrWhiteSpace(obj.ImageDatabasePath))
-                    obj.ImageDatabasePath = obj.aODatabase.DbFilePath;
+                if (string.IsNullOrWhiteSpace(alignmentObject.ImageDatabasePath))
+                    alignmentObject.ImageDatabasePath = alignmentObject.aODatabase.DbFilePath;
                 return;
             }
 
             // Open whatever is in ImageDatabasePath (or auto-name if empty).
-            obj.EnsureDatabase();
+            alignmentObject.EnsureDatabase();
         }
 
         private void InitializeImageStrip()
@@ -654,19 +652,19 @@ namespace PriraTor.AlignmentObjects.UIControls
             DialogResult answer = MessageBox.Show(Resources.SaveMasterImages, "Override Master Images", MessageBoxButtons.YesNo);
             if (answer == DialogResult.Yes)
             {
-                List<BitmapInfo> temp = new();
-                foreach (SensorComponent sc in AlignmentObject.Sensors)
+                List<BitmapInfo> masterImages = new();
+                foreach (SensorComponent sensor in AlignmentObject.Sensors)
                 {
                     // Only sensors that have 2D results with a bitmap take a new master image.
-                    if (sc.ComponentResults is ProcessingComponentResults2D results2D && results2D.BitmapInfo != null)
+                    if (sensor.ComponentResults is ProcessingComponentResults2D results2D && results2D.BitmapInfo != null)
                     {
-                        sc.MasterImage = results2D.BitmapInfo;
-                        temp.Add(sc.MasterImage);
+                        sensor.MasterImage = results2D.BitmapInfo;
+                        masterImages.Add(sensor.MasterImage);
                     }
                 }
                 // The array is replaced completely. Sensors skipped above drop out of it, and if
                 // none qualify it becomes empty.
-                AlignmentObject.MasterImages = temp.ToArray();
+                AlignmentObject.MasterImages = masterImages.ToArray();
                 imageDatabaseStripControl.MasterImages = AlignmentObject.MasterImages;
                 imageDatabaseStripControl.Rebind();
             }
