@@ -16,13 +16,13 @@ namespace FirmwareUpdate.Views
         {
             try
             {
-                ViewModelDisableButtonCell bt = value as ViewModelDisableButtonCell;
+                ViewModelDisableButtonCell buttonCell = value as ViewModelDisableButtonCell;
 
                 // When the value is not a ViewModelDisableButtonCell, only the background and
                 // border are painted and no text is drawn.
-                if(bt != null)
+                if(buttonCell != null)
                 {
-                    if (!bt.IsEnabled)
+                    if (!buttonCell.IsEnabled)
                     {
                         cellStyle.BackColor = Color.LightGray;
                     }
@@ -34,7 +34,7 @@ namespace FirmwareUpdate.Views
 
                     // Text sits at a fixed 2-pixel inset from the top-left corner, not centred as
                     // the default button text would be.
-                    g.DrawString(bt.IsEnabled == true ? bt.ButtonText : bt.ButtonTextDisabled, cellStyle.Font, textBrush, cellBounds.X + 2, cellBounds.Y + 2);
+                    g.DrawString(buttonCell.IsEnabled == true ? buttonCell.ButtonText : buttonCell.ButtonTextDisabled, cellStyle.Font, textBrush, cellBounds.X + 2, cellBounds.Y + 2);
                     textBrush.Dispose();
                 }
                 else
@@ -69,21 +69,21 @@ namespace FirmwareUpdate.Views
         protected override void Paint(Graphics g, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates cellState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
         {
             ;
-            DataGridView gmv = OwningColumn?.DataGridView;
+            DataGridView dataGridView = OwningColumn?.DataGridView;
 
             // A row past Rows.Count, or one not bound to a ViewModelFirmwareRecord, yields null,
             // and a null record counts as disabled.
-            ViewModelFirmwareRecord fv = gmv.Rows != null && rowIndex < gmv.Rows.Count ? gmv.Rows[rowIndex]?.DataBoundItem as ViewModelFirmwareRecord : null;
+            ViewModelFirmwareRecord record = dataGridView.Rows != null && rowIndex < dataGridView.Rows.Count ? dataGridView.Rows[rowIndex]?.DataBoundItem as ViewModelFirmwareRecord : null;
             int colIndex = OwningColumn.Index;
 
 
-            bool isEnabled = fv != null ? fv.IsAvailableVersionsComboBoxEnabled && !fv.IsRowDisabled && !fv.IsScannerEmulator : false;
+            bool isEnabled = record != null ? record.IsAvailableVersionsComboBoxEnabled && !record.IsRowDisabled && !record.IsScannerEmulator : false;
 
             // The lock is applied while painting, so ReadOnly follows the record's state as of the
             // last repaint of this cell.
             if (rowIndex >= 0 && colIndex >= 0)
             {
-                gmv.Rows[rowIndex].Cells[this.ColumnIndex].ReadOnly = !isEnabled;
+                dataGridView.Rows[rowIndex].Cells[this.ColumnIndex].ReadOnly = !isEnabled;
             }
 
             if (!isEnabled)
@@ -162,20 +162,20 @@ namespace FirmwareUpdate.Views
         protected override void Paint(Graphics g, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates cellState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
         {
             ;
-            DataGridView gmv = OwningColumn?.DataGridView;
+            DataGridView dataGridView = OwningColumn?.DataGridView;
 
-            ViewModelFirmwareRecord fv = gmv.Rows != null && rowIndex < gmv.Rows.Count ? gmv.Rows[rowIndex]?.DataBoundItem as ViewModelFirmwareRecord : null;
+            ViewModelFirmwareRecord record = dataGridView.Rows != null && rowIndex < dataGridView.Rows.Count ? dataGridView.Rows[rowIndex]?.DataBoundItem as ViewModelFirmwareRecord : null;
             int colIndex = OwningColumn.Index;
 
 
-            bool isThisScannerEmulator = fv?.IsScannerEmulator ??  false;
+            bool isThisScannerEmulator = record?.IsScannerEmulator ??  false;
             // A null record passes the IsRowDisabled test, but both subclasses return false for
             // null, so it still ends up disabled.
-            bool isEnabled = IsThisColumnEnabled(fv)  && fv?.IsRowDisabled != true && !isThisScannerEmulator;
+            bool isEnabled = IsThisColumnEnabled(record)  && record?.IsRowDisabled != true && !isThisScannerEmulator;
 
             if (rowIndex >= 0 && colIndex >= 0)
             {
-                gmv.Rows[rowIndex].Cells[this.ColumnIndex].ReadOnly = !isEnabled;
+                dataGridView.Rows[rowIndex].Cells[this.ColumnIndex].ReadOnly = !isEnabled;
             }
 
             if (!isEnabled)

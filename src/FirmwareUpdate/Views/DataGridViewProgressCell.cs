@@ -45,14 +45,14 @@ namespace FirmwareUpdate.Views
         }
 
         /// <summary>
-        /// Clamps item to the range [llim, ulim].
+        /// Clamps item to the range [lowerLimit, upperLimit].
         /// </summary>
-        float limitCheck(float llim, float item, float ulim)
+        float limitCheck(float lowerLimit, float item, float upperLimit)
         {
-            if (item < llim)
-                item = llim;
-            else if (item > ulim)
-                item = ulim;
+            if (item < lowerLimit)
+                item = lowerLimit;
+            else if (item > upperLimit)
+                item = upperLimit;
             return item;
         }
 
@@ -67,21 +67,21 @@ namespace FirmwareUpdate.Views
 
 
 
-                ViewModelProgressCell bt = value as ViewModelProgressCell;
+                ViewModelProgressCell progressCell = value as ViewModelProgressCell;
                 
-                if(bt != null)
+                if(progressCell != null)
                 {
 
                     
 
                     // The label shows StartingPercentage, not EndingPercentage.
-                    int progress = bt.StartingPercentage;
+                    int progress = progressCell.StartingPercentage;
 
 
                     // Outside marquee mode the bar always starts at 0. In marquee mode, Start 30
                     // and End 60 give 0.3 to 0.6, a segment covering 30% of the width.
-                    float startPercentage = bt.IsMarqueeMode? bt.StartingPercentage/100f : 0;
-                    float endPercentage   = bt.EndingPercentage / 100f;
+                    float startPercentage = progressCell.IsMarqueeMode? progressCell.StartingPercentage/100f : 0;
+                    float endPercentage   = progressCell.EndingPercentage / 100f;
 
 
                     if (startPercentage > endPercentage)
@@ -99,7 +99,7 @@ namespace FirmwareUpdate.Views
 
                     // A non-empty FailedText turns the text red and replaces the percentage label
                     // when no bar is drawn.
-                    bool isFailedText = !string.IsNullOrEmpty(bt.FailedText);
+                    bool isFailedText = !string.IsNullOrEmpty(progressCell.FailedText);
                     // our text brushes
                     SolidBrush brushWithForeColor = !isFailedText? new SolidBrush(cellStyle.ForeColor) : new SolidBrush(Color.Red);
                     SolidBrush brushWithSelectedForeColor = new SolidBrush(cellStyle.SelectionForeColor);
@@ -120,12 +120,12 @@ namespace FirmwareUpdate.Views
                         float localProgress = (endPercentage - startPercentage) * w;
 
 
-                        var bar = new SolidBrush(bt.Color);
+                        var bar = new SolidBrush(progressCell.Color);
                         // Adding 0.5 rounds the width. Height - 1 leaves the bottom grid line
                         // visible.
                         g.FillRectangle(bar, Convert.ToInt32(startPercentage * w + x), cellBounds.Y, Convert.ToInt32(0.5 + localProgress), cellBounds.Height - 1);
                         bar.Dispose();
-                        if (bt.IsDrawText == true && bt.IsMarqueeMode == false)
+                        if (progressCell.IsDrawText == true && progressCell.IsMarqueeMode == false)
                         {
                             // Centre minus 5 px roughly centres short labels such as "45%".
                             g.DrawString(progress.ToString() + "%", cellStyle.Font,
@@ -138,9 +138,9 @@ namespace FirmwareUpdate.Views
                     {
                         // With no bar, the failure text or the percentage is drawn at a 6 px left
                         // inset.
-                        if(isFailedText || (bt.IsDrawText == true && bt.IsMarqueeMode == false) )
+                        if(isFailedText || (progressCell.IsDrawText == true && progressCell.IsMarqueeMode == false) )
                         {
-                            var textToDraw = isFailedText ? bt.FailedText : progress.ToString() + "%";
+                            var textToDraw = isFailedText ? progressCell.FailedText : progress.ToString() + "%";
                             // Only draw the text when there is no progress bar
                             g.DrawString(textToDraw, cellStyle.Font,
                             textBrush,

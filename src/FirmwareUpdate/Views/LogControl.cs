@@ -45,22 +45,22 @@ namespace FirmwareUpdate.Views
         /// <summary>
         /// Passing false detaches the handler; a null view model is ignored either way.
         /// </summary>
-        private void Subscribe(ViewModelLogControl dc, bool subscribe = true)
+        private void Subscribe(ViewModelLogControl dataContext, bool subscribe = true)
         {
-            if (dc != null)
+            if (dataContext != null)
             {
                 if (subscribe)
                 {
-                    dc.LogEntryAdded += Dc_LogEntryAdded;
+                    dataContext.LogEntryAdded += DataContext_LogEntryAdded;
                 }
                 else
                 {
-                    dc.LogEntryAdded -= Dc_LogEntryAdded;
+                    dataContext.LogEntryAdded -= DataContext_LogEntryAdded;
                 }
             }
         }
 
-        void Dc_LogEntryAdded(object sender, EventArgsLogEntryAdded e)
+        void DataContext_LogEntryAdded(object sender, EventArgsLogEntryAdded e)
         {
             AddListViewItem(e.LogEntry);
         }
@@ -89,16 +89,16 @@ namespace FirmwareUpdate.Views
         /// Batches all adds inside BeginUpdate/EndUpdate and scrolls only to the last item; an
         /// empty queue adds nothing and skips the scroll.
         /// </summary>
-        private void AddListViewItems(Queue<ViewModelLogEntry> enumerableQueue)
+        private void AddListViewItems(Queue<ViewModelLogEntry> logEntries)
         {
-            ListViewItem t = null;
+            ListViewItem lastItem = null;
 
             listViewLogs.BeginUpdate();
 
-            foreach (var item in enumerableQueue)
+            foreach (var item in logEntries)
             {
-                t = new LogControlListViewItem(item, DataContext?.LoggingWindowsConfigurationSet?.ConfigurationFirmwareStatusWindow);
-                listViewLogs.Items.Add(t);
+                lastItem = new LogControlListViewItem(item, DataContext?.LoggingWindowsConfigurationSet?.ConfigurationFirmwareStatusWindow);
+                listViewLogs.Items.Add(lastItem);
             }
 
             if (listViewLogs.Columns.Count > 0)
@@ -106,9 +106,9 @@ namespace FirmwareUpdate.Views
                 // A width of -1 sizes the single column to its longest item.
                 listViewLogs.Columns[0].Width = -1;
             }
-            if (t != null)
+            if (lastItem != null)
             {
-                t.EnsureVisible();
+                lastItem.EnsureVisible();
             }
 
             listViewLogs.EndUpdate();
