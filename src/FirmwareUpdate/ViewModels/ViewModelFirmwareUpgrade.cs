@@ -910,7 +910,7 @@ namespace FirmwareUpdate.ViewModels
             try
             {
                 SPK_RC rc;
-                SyncDomainNamesBag sdnb = new SyncDomainNamesBag();
+                SyncDomainNamesBag syncDomainNames = new SyncDomainNamesBag();
 
                 const uint max_controllers_managed_harness = 256;
                 uint n_controllers_found = 0;
@@ -919,7 +919,7 @@ namespace FirmwareUpdate.ViewModels
                 {
                     rc =
                         (SPK_RC)ScanPackLib.spk_get_sync_domain_names(
-                            ref sdnb,
+                            ref syncDomainNames,
                             max_controllers_managed_harness,
                             ref n_controllers_found);
 
@@ -947,16 +947,16 @@ namespace FirmwareUpdate.ViewModels
                     }
 
                     // A scanner has appeared.
-                    string scannerName = sdnb.sdn[i].name;
+                    string scannerName = syncDomainNames.sdn[i].name;
 
                     // New scanners are matched by exact, case-sensitive name against visible and
                     // filtered records, so a filtered-out scanner is not added a second time.
-                    ViewModelFirmwareRecord vmfr =
+                    ViewModelFirmwareRecord record =
                         ControllersAll.Where(
                             (x) => x.Name == scannerName)
                             .FirstOrDefault();
 
-                    if (vmfr == null)
+                    if (record == null)
                     {
                         // Invoke runs on the UI thread, because adding a record changes bound
                         // collections. sdh 0 means no sync domain is known yet, which skips the
@@ -970,7 +970,7 @@ namespace FirmwareUpdate.ViewModels
 
                 // Iterates over a snapshot via ToList, because the UI thread may move records
                 // between Controllers and ControllersFiltered while this loop runs.
-                foreach (ViewModelFirmwareRecord vmfr in ControllersAll.ToList<ViewModelFirmwareRecord>())
+                foreach (ViewModelFirmwareRecord record in ControllersAll.ToList<ViewModelFirmwareRecord>())
                 {
                     if (eventExitPollingThread.WaitOne(0))
                     {
@@ -983,10 +983,10 @@ namespace FirmwareUpdate.ViewModels
                     // library at the same time.
                     lock (ScanPackLock)
                     {
-                        ScanPackLib.CheckScanner(vmfr.Name, ref stat);
+                        ScanPackLib.CheckScanner(record.Name, ref stat);
                     }
 
-                    vmfr.StatScanner = stat;
+                    record.StatScanner = stat;
                     EvrariaLaserLANConnectionStatus decodedStatus = decode(stat);
 
                     // Bit 0 of the status word decides the branch. Only this branch refines
@@ -999,24 +999,24 @@ namespace FirmwareUpdate.ViewModels
 
                         lock (ScanPackLock)
                         {
-                            rc = (SPK_RC)ScanPackLib.spk_get_sync_domain(vmfr.Name, ref sdh);
+                            rc = (SPK_RC)ScanPackLib.spk_get_sync_domain(record.Name, ref sdh);
                         }
 
                         if (rc == SPK_RC.SPK_RC_OK)
                         {
                             syncDomainFound = true;
 
-                            List<ControllerVersionInfo> framework_and_master_version = parent.GetVersionInfo(vmfr, sdh, ScanPackLock, true);
+                            List<ControllerVersionInfo> framework_and_master_version = parent.GetVersionInfo(record, sdh, ScanPackLock, true);
                             if (framework_and_master_version == null)
                             {
-                                vmfr.SyncDomainFoundButVersionInfoNotFound = true;
+                                record.SyncDomainFoundButVersionInfoNotFound = true;
                             }
 
-                            SetVersionsAndAddToControllerCollection(vmfr, sdh, framework_and_master_version);
+                            SetVersionsAndAddToControllerCollection(record, sdh, framework_and_master_version);
                         }
                         else
                         {
-                            vmfr.SyncDomainNotFound = true;
+                            record.SyncDomainNotFound = true;
                         }
 
                         // Bit 3 set forces READY and skips the lock-owner query. The lock owner is
@@ -1053,30 +1053,30 @@ namespace FirmwareUpdate.ViewModels
 
                         lock (ScanPackLock)
                         {
-                            rc = (SPK_RC)ScanPackLib.spk_get_sync_domain(vmfr.Name, ref sdh);
+                            rc = (SPK_RC)ScanPackLib.spk_get_sync_domain(record.Name, ref sdh);
                         }
 
                         if (rc == SPK_RC.SPK_RC_OK)
                         {
-                            List<ControllerVersionInfo> framework_and_master_version = parent.GetVersionInfo(vmfr, sdh, ScanPackLock, true);
+                            List<ControllerVersionInfo> framework_and_master_version = parent.GetVersionInfo(record, sdh, ScanPackLock, true);
                             if (framework_and_master_version == null)
                             {
-                                vmfr.SyncDomainFoundButVersionInfoNotFound = true;
+                                record.SyncDomainFoundButVersionInfoNotFound = true;
                             }
 
-                            SetVersionsAndAddToControllerCollection(vmfr, sdh, framework_and_master_version);
+                            SetVersionsAndAddToControllerCollection(record, sdh, framework_and_master_version);
                         }
                         else
                         {
-                            vmfr.SyncDomainNotFound = true;
+                            record.SyncDomainNotFound = true;
                         }
                     }
 
                     // StatScanner is assigned again here, together with the final decoded status,
                     // so observers see the updated status once processing is done.
-                    vmfr.RecordProcessed = true;
-                    vmfr.StatScanner = stat;
-                    vmfr.DecodedStatsScanner = decodedStatus;
+                    record.RecordProcessed = true;
+                    record.StatScanner = stat;
+                    record.DecodedStatsScanner = decodedStatus;
                 }
             }
             catch (ObjectDisposedException)
@@ -1314,13 +1314,13 @@ namespace FirmwareUpdate.ViewModels
         /// from being always added to the Controllers collection.
         /// </summary>
         /// <returns></returns>
-        protected virtual bool GetDisplayColumnEngineeringVersionSelected(ViewModelFirmwareRecord dr)
+        protected virtual bool GetDisplayColumnEngineeringVersionSelected(ViewModelFirmwareRecord record)
         {
             return false;
         }
 
         protected void SetVersionsAndAddToControllerCollection(
-            ViewModelFirmwareRecord dr,
+            ViewModelFirmwareRecord record,
             uint sdh,
             List<ControllerVersionInfo> versionInfo)
         {
@@ -1328,17 +1328,17 @@ namespace FirmwareUpdate.ViewModels
             // set to 0.
             if (sdh != 0u)
             {
-                dr.OutgoingIPAddress = FetchOutgoingIPAddress(sdh);
+                record.OutgoingIPAddress = FetchOutgoingIPAddress(sdh);
             }
 
             // A null versionInfo leaves the record's previous version info as it was instead of
             // clearing it.
             if (versionInfo != null)
             {
-                dr.ControllerVersionInfo = versionInfo;
+                record.ControllerVersionInfo = versionInfo;
             }
 
-            dr.Sdh = sdh;
+            record.Sdh = sdh;
 
             if (sdh != 0u)
             {
@@ -1358,33 +1358,33 @@ namespace FirmwareUpdate.ViewModels
 
                 if (SPK_RC.SPK_RC_OK == rc)
                 {
-                    dr.ScannerInfo = scannerInfo;
+                    record.ScannerInfo = scannerInfo;
                 }
             }
 
             // A record is placed in the visible or filtered list according to the current filter,
             // and is subscribed to only once, guarded by IsInControllersCollection. Setting the
             // flag inside Invoke keeps it in step with the collection change.
-            if (!dr.IsInControllersCollection)
+            if (!record.IsInControllersCollection)
             {
                 Invoke(() =>
                 {
-                    if (dr.SetVisibility(FilterByNameText, ResourceSharedControls.Culture))
+                    if (record.SetVisibility(FilterByNameText, ResourceSharedControls.Culture))
                     {
-                        Controllers.Add(dr);
+                        Controllers.Add(record);
                     }
                     else
                     {
-                        ControllersFiltered.Add(dr);
+                        ControllersFiltered.Add(record);
                     }
 
-                    dr.IsInControllersCollection = true;
-                    dr.PropertyChanged += Dr_PropertyChanged;
-                    FireControllerRecordAdded(dr);
+                    record.IsInControllersCollection = true;
+                    record.PropertyChanged += Record_PropertyChanged;
+                    FireControllerRecordAdded(record);
                 });
             }
 
-            if (dr.IsInControllersCollection)
+            if (record.IsInControllersCollection)
             {
                 // Scanner emulators are always moved out of the visible list into the filtered
                 // list, adding each name only if no case-insensitive match is there yet.
@@ -1411,7 +1411,7 @@ namespace FirmwareUpdate.ViewModels
             }
         }
 
-        private void Dr_PropertyChanged(
+        private void Record_PropertyChanged(
             object sender,
             PropertyChangedEventArgs e)
         {
@@ -1537,11 +1537,11 @@ namespace FirmwareUpdate.ViewModels
             }
         }
 
-        protected void FireControllerRecordAdded(ViewModelFirmwareRecord dr)
+        protected void FireControllerRecordAdded(ViewModelFirmwareRecord record)
         {
             ControllerRecordAdded?.Invoke(
                 this,
-                new EventArgsControllerRecordAdded(dr));
+                new EventArgsControllerRecordAdded(record));
         }
 
         public string GetEmbeddedResourcePath()
@@ -1552,45 +1552,45 @@ namespace FirmwareUpdate.ViewModels
         // Image handling methods
         protected virtual byte[] ImageToByteArray(
             string key,
-            ImageFormat _format)
+            ImageFormat format)
         {
-            byte[] ba = null;
+            byte[] imageBytes = null;
 
             try
             {
                 string imageName = GetEmbeddedResourcePath() + key;
 
-                if (_format.Equals(ImageFormat.Icon))
+                if (format.Equals(ImageFormat.Icon))
                 {
                     string resourcePath = this.GetEmbeddedResourcePath();
                     // Resource names are the namespace prefix plus the file key; a missing
                     // resource gives a null stream, and that error is caught to give a null
                     // result.
                     using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName))
-                    using (Icon _icon = new Icon(stream))
+                    using (Icon icon = new Icon(stream))
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        _icon.Save(ms);
-                        ba = ms.ToArray();
+                        icon.Save(ms);
+                        imageBytes = ms.ToArray();
                     }
                 }
                 else
                 {
                     using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(imageName))
-                    using (Image _icon = Image.FromStream(stream))
+                    using (Image image = Image.FromStream(stream))
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        _icon.Save(ms, _format);
-                        ba = ms.ToArray();
+                        image.Save(ms, format);
+                        imageBytes = ms.ToArray();
                     }
                 }
 
             }
             catch
             {
-                ba = null;
+                imageBytes = null;
             }
-            return ba;
+            return imageBytes;
         }
 
         ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus decode(UInt32 stat)
@@ -1629,8 +1629,8 @@ namespace FirmwareUpdate.ViewModels
 
             Action<object> bindingAction = new Action<object>((obj) =>
             {
-                var webrequestProp = obj.GetType().GetField("webRequest", BindingFlags.NonPublic | BindingFlags.Instance);
-                var webRequest = webrequestProp.GetValue(obj) as HttpWebRequest;
+                var webRequestField = obj.GetType().GetField("webRequest", BindingFlags.NonPublic | BindingFlags.Instance);
+                var webRequest = webRequestField.GetValue(obj) as HttpWebRequest;
                 webRequest.ServicePoint.BindIPEndPointDelegate = bindIPEndpointCallback;
                 // The original start action must still run after the bind callback is set, or the
                 // request never starts.
@@ -1647,7 +1647,7 @@ namespace FirmwareUpdate.ViewModels
             uint result = 0u;
             UInt32 outgoingIPAddress = 0u;
 
-            SPK_RC rc2 =
+            SPK_RC rc =
                 ScanPackUtilities.RetryScanPack(
                     () =>
                     {
@@ -1663,7 +1663,7 @@ namespace FirmwareUpdate.ViewModels
 
             // On failure the result stays 0, which FetchHttpClient treats as the default
             // interface.
-            if (SPK_RC.SPK_RC_OK == rc2)
+            if (SPK_RC.SPK_RC_OK == rc)
             {
                 result = outgoingIPAddress;
 
@@ -1711,11 +1711,11 @@ namespace FirmwareUpdate.ViewModels
 
             // First try and find an HttpClient corresponding to candOutIPAddress.
             // If not found, use the HttpClient of the default outgoing interface.
-            uint[] testIntList = { candOutIPAddress, 0u };
+            uint[] candidateAddresses = { candOutIPAddress, 0u };
 
-            foreach (uint testInt in testIntList)
+            foreach (uint address in candidateAddresses)
             {
-                if (clientDictionary.TryGetValue(testInt, out result))
+                if (clientDictionary.TryGetValue(address, out result))
                 {
                     break;
                 }
