@@ -26,51 +26,51 @@ namespace FirmwareUpdate.ViewModels
             // this when it takes the first key as the maximum upgradable version.
             mapVersionsFiles = new SortedDictionary<ControllerVersionInfo, ViewModelFilesToProcess>(new ControllerVersionInfoComparerDescending());
 
-            DirectoryInfo dirInfoRPlus = new DirectoryInfo(InitialDirectoryControllerUpgrades);
+            DirectoryInfo controllerUpgradesDirectory = new DirectoryInfo(InitialDirectoryControllerUpgrades);
             bool isEngineeringPresent = false;
-            foreach (DirectoryInfo di in dirInfoRPlus.EnumerateDirectories())
+            foreach (DirectoryInfo versionDirectory in controllerUpgradesDirectory.EnumerateDirectories())
             {
                 try
                 {
                     // Each subfolder name is parsed as a version. Folders whose names do not parse
                     // give a null Version and are skipped.
-                    ControllerVersionInfoDirectoryNameAdapter cviRPlusAdapter = new ControllerVersionInfoDirectoryNameAdapter(di.Name);
-                    if (cviRPlusAdapter.Version != null)
+                    ControllerVersionInfoDirectoryNameAdapter directoryNameAdapter = new ControllerVersionInfoDirectoryNameAdapter(versionDirectory.Name);
+                    if (directoryNameAdapter.Version != null)
                     {
-                        ViewModelFilesToProcess vm_ftp = null;
-                        bool isDirToMapVersionsFiles = false;
+                        ViewModelFilesToProcess filesToProcess = null;
+                        bool isNewVersion = false;
                         // When two folder names parse to the same version, their files are merged
                         // into the first folder's entry and no second entry is added.
-                        if (!mapVersionsFiles.TryGetValue(cviRPlusAdapter.Version, out vm_ftp))
+                        if (!mapVersionsFiles.TryGetValue(directoryNameAdapter.Version, out filesToProcess))
                         {
-                            vm_ftp = new ViewModelFilesToProcess(this.LoggingWindow, di.FullName, false);
-                            isDirToMapVersionsFiles = true;
+                            filesToProcess = new ViewModelFilesToProcess(this.LoggingWindow, versionDirectory.FullName, false);
+                            isNewVersion = true;
                         }
-                        foreach (FileInfo fi in di.EnumerateFiles("*.EVRARIA", SearchOption.TopDirectoryOnly))
+                        foreach (FileInfo file in versionDirectory.EnumerateFiles("*.EVRARIA", SearchOption.TopDirectoryOnly))
                         {
                             try
                             {
-                                ViewModelFileDescriptor vmfdRPlus = new ViewModelFileDescriptor(LoggingWindow, fi.FullName, false);
+                                ViewModelFileDescriptor fileDescriptor = new ViewModelFileDescriptor(LoggingWindow, file.FullName, false);
                                 // Any single engineering EVRARIA file marks the whole scan as
                                 // engineering-present.
-                                isEngineeringPresent |= vmfdRPlus.IsEngineering;
-                                vm_ftp.AddFilePath(vmfdRPlus);
+                                isEngineeringPresent |= fileDescriptor.IsEngineering;
+                                filesToProcess.AddFilePath(fileDescriptor);
                             }
                             catch (ArgumentException) { }
                         }
-                        foreach (FileInfo fi in di.EnumerateFiles("*.RPM", SearchOption.TopDirectoryOnly))
+                        foreach (FileInfo file in versionDirectory.EnumerateFiles("*.RPM", SearchOption.TopDirectoryOnly))
                         {
                             try
                             {
-                                vm_ftp.AddFilePath(new ViewModelFileDescriptor(LoggingWindow, fi.FullName, true));
+                                filesToProcess.AddFilePath(new ViewModelFileDescriptor(LoggingWindow, file.FullName, true));
                             }
                             catch (ArgumentException) { }
                         }
                         // A new folder enters the map only when it contains at least one accepted
                         // EVRARIA or RPM file.
-                        if ((vm_ftp.Count > 0) & isDirToMapVersionsFiles)
+                        if ((filesToProcess.Count > 0) & isNewVersion)
                         {
-                            mapVersionsFiles.Add(cviRPlusAdapter.Version, vm_ftp);
+                            mapVersionsFiles.Add(directoryNameAdapter.Version, filesToProcess);
                         }
                     }
                 }
@@ -84,17 +84,17 @@ namespace FirmwareUpdate.ViewModels
                 }
             }
 
-            foreach (ControllerVersionInfo cvi in mapVersionsFiles.Keys)
+            foreach (ControllerVersionInfo versionInfo in mapVersionsFiles.Keys)
             {
                 // Only the first key, which is the highest version because of the descending
                 // order, sets the maximum. The backing fields are assigned directly, so no
                 // property-changed events fire here.
                 if (string.IsNullOrEmpty(maximumUpgradableVersion))
                 {
-                    maximumUpgradableVersionNumberCanonical = cvi.VersionNumberCanonical;
-                    maximumUpgradableVersion = cvi.VersionCanonical;
+                    maximumUpgradableVersionNumberCanonical = versionInfo.VersionNumberCanonical;
+                    maximumUpgradableVersion = versionInfo.VersionCanonical;
                 }
-                VersionsAvailable.Add(cvi.VersionCanonical);
+                VersionsAvailable.Add(versionInfo.VersionCanonical);
             }
 
             if (startPollingThread)
@@ -102,9 +102,9 @@ namespace FirmwareUpdate.ViewModels
                 this.StartPollingThread();
             } else { // ScanPackMode
 
-                ViewModelFirmwareRecord dr =  this.InstantiateRecord(this, scannerName);
-                List<ControllerVersionInfo> versions = parent.GetVersionInfo(dr, sdh, this.ScanPackLock, true);
-                this.SetVersionsAndAddToControllerCollection(dr, sdh, versions);
+                ViewModelFirmwareRecord record =  this.InstantiateRecord(this, scannerName);
+                List<ControllerVersionInfo> versions = parent.GetVersionInfo(record, sdh, this.ScanPackLock, true);
+                this.SetVersionsAndAddToControllerCollection(record, sdh, versions);
 
             }
         }
@@ -135,33 +135,33 @@ namespace FirmwareUpdate.ViewModels
         /// version holds engineering files. Disabled records, or records without versions, always
         /// get false.
         /// </summary>
-        protected override bool GetDisplayColumnEngineeringVersionSelected(ViewModelFirmwareRecord dr)
+        protected override bool GetDisplayColumnEngineeringVersionSelected(ViewModelFirmwareRecord record)
         {
-            bool isEngSelected = false;
+            bool isEngineeringPresent = false;
 
-            if (!dr.IsDisabledByVersion && !dr.IsDisabledByUnavailability)
+            if (!record.IsDisabledByVersion && !record.IsDisabledByUnavailability)
             {
                 SortedDictionary<ControllerVersionInfo, ViewModelFilesToProcess> mapVersionsFiles = GetMapVersionsFiles();
                 if (mapVersionsFiles != null)
                 {
-                    int i = dr.AvailableVersions.Count - 1;
+                    int i = record.AvailableVersions.Count - 1;
                     if (i >= 0)
                     {
-                        string versionCanonical = dr.AvailableVersions[i];
+                        string versionCanonical = record.AvailableVersions[i];
 
                         try
                         {
 
                             // The last entry of AvailableVersions is used as the threshold. A
                             // version string that does not parse leaves the result false.
-                            ControllerVersionInfo cviKeyboard = new ControllerVersionInfo(string.Empty, string.Empty, versionCanonical, false);
+                            ControllerVersionInfo lastAvailableVersion = new ControllerVersionInfo(string.Empty, string.Empty, versionCanonical, false);
 
 
                             foreach(var kvp in mapVersionsFiles)
                             {
-                                if ((kvp.Key >= cviKeyboard) && (kvp.Value.IsEngineeringPresent))
+                                if ((kvp.Key >= lastAvailableVersion) && (kvp.Value.IsEngineeringPresent))
                                 {
-                                    isEngSelected = true;
+                                    isEngineeringPresent = true;
                                     break;
                                 }    
                             }
@@ -171,7 +171,7 @@ namespace FirmwareUpdate.ViewModels
                 }
             }
 
-            return isEngSelected;
+            return isEngineeringPresent;
         }
 
         public string MaximumUpgradableVersion
