@@ -161,8 +161,8 @@ namespace FirmwareUpdate.ViewModels
         {
             get
             {
-                ILoggingWindowsConfigurationSet parent = loggingWindow as ILoggingWindowsConfigurationSet;
-                return parent?.LoggingWindowsConfigurationSet;
+                ILoggingWindowsConfigurationSet configurationSet = loggingWindow as ILoggingWindowsConfigurationSet;
+                return configurationSet?.LoggingWindowsConfigurationSet;
             }
         }
 
@@ -503,15 +503,15 @@ namespace FirmwareUpdate.ViewModels
         /// </summary>
         public void Restore()
         {
-            FirmwareUpdateUtilities.Interfaces.IScannerMaintenance scannerMaintenanceCast = this.iScanControllers as FirmwareUpdateUtilities.Interfaces.IScannerMaintenance;
+            FirmwareUpdateUtilities.Interfaces.IScannerMaintenance scannerMaintenance = this.iScanControllers as FirmwareUpdateUtilities.Interfaces.IScannerMaintenance;
             try
             {
                 LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.FormatRestoreStarting, Name));
                 lock (scanPackLock)
                 {
-                    if (scannerMaintenanceCast != null)
+                    if (scannerMaintenance != null)
                     {
-                        scannerMaintenanceCast.ScannerMaintenanceMessageEvent += IScannerMaintenenance_ScannerMaintenanceMessageEvent;
+                        scannerMaintenance.ScannerMaintenanceMessageEvent += ScannerMaintenance_ScannerMaintenanceMessageEvent;
                     }
                     // A false result means that the scanner couldn't be locked; it is turned into
                     // an exception so that it is logged as fatal and rethrown.
@@ -532,9 +532,9 @@ namespace FirmwareUpdate.ViewModels
             }
             finally
             {
-                if (scannerMaintenanceCast != null)
+                if (scannerMaintenance != null)
                 {
-                    scannerMaintenanceCast.ScannerMaintenanceMessageEvent -= IScannerMaintenenance_ScannerMaintenanceMessageEvent;
+                    scannerMaintenance.ScannerMaintenanceMessageEvent -= ScannerMaintenance_ScannerMaintenanceMessageEvent;
                 }
             }
         }
@@ -544,7 +544,7 @@ namespace FirmwareUpdate.ViewModels
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void IScannerMaintenenance_ScannerMaintenanceMessageEvent(object sender, ThreeDScanning.EventArgsScannerMaintenanceMessage e)
+        private void ScannerMaintenance_ScannerMaintenanceMessageEvent(object sender, ThreeDScanning.EventArgsScannerMaintenanceMessage e)
         {
             if (string.CompareOrdinal(e.ScannerName, Name) == 0)
             {
@@ -596,7 +596,7 @@ namespace FirmwareUpdate.ViewModels
             progressInformation.SetEnabled(false, setToFullWidth);
         }
 
-        void DebuggingMessage(string monosodiumglutimate)
+        void DebuggingMessage(string message)
         {
         }
         /// <summary>
@@ -669,9 +669,9 @@ namespace FirmwareUpdate.ViewModels
                     {
                         // DefaultConstructed on the key selects the message for an update applied
                         // by RPM instead of the full-upgrade message.
-                        bool isEngineeringVersion = capturedSelectedMapRecord.Key != null ? capturedSelectedMapRecord.Key.DefaultConstructed : false;
+                        bool isAppliedByRPM = capturedSelectedMapRecord.Key != null ? capturedSelectedMapRecord.Key.DefaultConstructed : false;
                         string selectedVersion = capturedSelectedMapRecord.Key != null ? capturedSelectedMapRecord.Key.VersionNumberCanonical.Truncated.ToString() : string.Empty;
-                        string fmt = isEngineeringVersion ? ResourceSharedControls.ControllerSuccessfullyUpgradedByApplyingRPM : ResourceSharedControls.ControllerSuccessfullyUpgraded;
+                        string fmt = isAppliedByRPM ? ResourceSharedControls.ControllerSuccessfullyUpgradedByApplyingRPM : ResourceSharedControls.ControllerSuccessfullyUpgraded;
                         LogMsg(new ViewModelLogEntryInfo(this, fmt, selectedVersion));
                         ProgressInformation.SetEnabled(false, true);
                     }
@@ -746,7 +746,7 @@ namespace FirmwareUpdate.ViewModels
                         this.sdh = sdh;
                         break;
                     }
-                    abortContext.Abort(WaitFileFileCheckIntervalAndCheckForTimeout(startTime, upgradeTime, SyncDomainFileCheckTimeSeconds), ResourceSharedControls.ReestablishSyncDomainHandleTimeout);
+                    abortContext.Abort(WaitFileCheckIntervalAndCheckForTimeout(startTime, upgradeTime, SyncDomainFileCheckTimeSeconds), ResourceSharedControls.ReestablishSyncDomainHandleTimeout);
 
                 }
             }
@@ -845,13 +845,13 @@ namespace FirmwareUpdate.ViewModels
                     ScanPackLib.ScannerFileBag scannerFiles = new ScanPackLib.ScannerFileBag();
                     UInt32 numEntriesRequested = 75;
                     UInt32 numEntriesReturned = 0;
-                    SPK_RC rc2;
+                    SPK_RC rc;
 
                     lock (scanPackLock)
                     {
-                        rc2 = (SPK_RC)ScanPackLib.spk_scanner_file_list_with_path(sdh, destinationPath, ref scannerFiles, numEntriesRequested, ref numEntriesReturned);
+                        rc = (SPK_RC)ScanPackLib.spk_scanner_file_list_with_path(sdh, destinationPath, ref scannerFiles, numEntriesRequested, ref numEntriesReturned);
                     }
-                    if (rc2 == SPK_RC.SPK_RC_OK) //  Check files loop.
+                    if (rc == SPK_RC.SPK_RC_OK) //  Check files loop.
                     {
                         int foundCount = 0;
                         for (int i = 0; i < numEntriesReturned; ++i)
@@ -878,16 +878,16 @@ namespace FirmwareUpdate.ViewModels
                             break; // Exit the polling loop
                         }
                     }
-                    else if (rc2 == SPK_RC.SPK_RC_INVALID_DIRECTION
-                          || rc2 == SPK_RC.SPK_RC_UNABLE_TO_REMOVE_LOCK
-                          || rc2 == SPK_RC.SPK_RC_LOCKED_ALREADY)       //  SPK_RC_LOCKED_ALREADY= 0x0073
+                    else if (rc == SPK_RC.SPK_RC_INVALID_DIRECTION
+                          || rc == SPK_RC.SPK_RC_UNABLE_TO_REMOVE_LOCK
+                          || rc == SPK_RC.SPK_RC_LOCKED_ALREADY)       //  SPK_RC_LOCKED_ALREADY= 0x0073
                     {
                         LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.ControllerRebootDetected));
                         break;
                     }
                     else
                     {
-                        loggingWindow.ScanPackFailedMessage(rc2);
+                        loggingWindow.ScanPackFailedMessage(rc);
                         LogMsg(new ViewModelLogEntryInfo(this, ResourceSharedControls.ControllerRebootDetectedDueToFileListFailure));
                     }
 
@@ -961,7 +961,7 @@ namespace FirmwareUpdate.ViewModels
                     // Abort is called on every pass that does not succeed; it receives true only
                     // once the overall upgrade time has elapsed, and otherwise this call has
                     // already slept for the check interval.
-                    abortContext.Abort(WaitFileFileCheckIntervalAndCheckForTimeout(overallUpgradeStartTime, upgradeTime, sleepTime), timeoutMessage);
+                    abortContext.Abort(WaitFileCheckIntervalAndCheckForTimeout(overallUpgradeStartTime, upgradeTime, sleepTime), timeoutMessage);
                 }
                 #endregion
 
@@ -1067,7 +1067,7 @@ namespace FirmwareUpdate.ViewModels
         /// <param name="upgradeTime"></param>
         /// <param name="sleepTimeSeconds"></param>
         /// <returns>True if the overall time has elapsed</returns>
-        private bool WaitFileFileCheckIntervalAndCheckForTimeout(DateTime startTime, TimeSpan upgradeTime, int sleepTimeSeconds)
+        private bool WaitFileCheckIntervalAndCheckForTimeout(DateTime startTime, TimeSpan upgradeTime, int sleepTimeSeconds)
         {
             // DateTime.Now is local time, so a clock change during an upgrade can shorten or
             // lengthen the timeout.
@@ -1521,13 +1521,13 @@ namespace FirmwareUpdate.ViewModels
 
         #endregion
 
-        public bool SetVisibility(string visibiltyFilterText, System.Globalization.CultureInfo culture)
+        public bool SetVisibility(string visibilityFilterText, System.Globalization.CultureInfo culture)
         {
 
             // An empty filter or a nameless record matches; the name is matched without regard to
             // case under the given culture.
-            bool test = (!string.IsNullOrEmpty(visibiltyFilterText)) && (!string.IsNullOrEmpty(name)) ? name.Contains(visibiltyFilterText, culture, System.Globalization.CompareOptions.IgnoreCase) : true;
-            IsVisible = test && !IsScannerEmulator;
+            bool isNameMatched = (!string.IsNullOrEmpty(visibilityFilterText)) && (!string.IsNullOrEmpty(name)) ? name.Contains(visibilityFilterText, culture, System.Globalization.CompareOptions.IgnoreCase) : true;
+            IsVisible = isNameMatched && !IsScannerEmulator;
             return IsVisible;
         }
 
@@ -1559,7 +1559,7 @@ namespace FirmwareUpdate.ViewModels
                 {
                     decodedStatsScanner = value;
                     OnPropertyChanged("DecodedStatsScanner");
-                    DecodedStatsImage = icon_get(value);
+                    DecodedStatsImage = GetStatusImage(value);
                     // UNAVAILABLE and BUSY controllers can't be selected; other states enable the
                     // row again through UpdateIsUpgradeCheckBoxEnabled.
                     IsDisabledByUnavailability = (decodedStatsScanner == ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.UNAVAILABLE) || (decodedStatsScanner == ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.BUSY);
@@ -1583,8 +1583,8 @@ namespace FirmwareUpdate.ViewModels
                     OnPropertyChanged(ControllerVersionInfoFieldName);
                     // If any version entry marks an emulator, the whole record is treated as an
                     // emulator and hidden from the grid.
-                    ControllerVersionInfo controllerVersionInfoCast = controllerVersionInfo?.Where(x => x.IsScannerEmulator == true).FirstOrDefault();
-                    this.IsScannerEmulator = controllerVersionInfoCast != null;
+                    ControllerVersionInfo emulatorVersionInfo = controllerVersionInfo?.Where(x => x.IsScannerEmulator == true).FirstOrDefault();
+                    this.IsScannerEmulator = emulatorVersionInfo != null;
                     if (IsScannerEmulator) { this.IsVisible = false; }
                     if (controllerVersionInfo != null)
                     {
@@ -1669,8 +1669,8 @@ namespace FirmwareUpdate.ViewModels
             {
                 if (!string.IsNullOrEmpty(version))
                 {
-                    ControllerVersionInfo cvi = new ControllerVersionInfo(string.Empty, string.Empty, version, false);
-                    AdjustAvailableVersions(cvi, setSelectedVersionToTopOfListOfAvailableVersions);
+                    ControllerVersionInfo versionInfo = new ControllerVersionInfo(string.Empty, string.Empty, version, false);
+                    AdjustAvailableVersions(versionInfo, setSelectedVersionToTopOfListOfAvailableVersions);
                 }
             }
             catch (Exception)
@@ -1702,19 +1702,19 @@ namespace FirmwareUpdate.ViewModels
                 
                 foreach (string strVersion in availableVersionsOriginal)
                 {
-                    ControllerVersionInfo cvi = new ControllerVersionInfo(string.Empty, string.Empty, strVersion, false);
+                    ControllerVersionInfo availableVersion = new ControllerVersionInfo(string.Empty, string.Empty, strVersion, false);
                     // The current version itself is never offered. Higher versions are always
                     // listed, and lower ones only when downgrading is allowed and they are at
                     // least 3.7.
-                    if (cvi.VersionNumberCanonical != currentControllerVersion.VersionNumberCanonical.Truncated) //  Added handling of the full canonical version format.
+                    if (availableVersion.VersionNumberCanonical != currentControllerVersion.VersionNumberCanonical.Truncated) //  Added handling of the full canonical version format.
                     {
-                        if (cvi > currentControllerVersion)
+                        if (availableVersion > currentControllerVersion)
                         {
-                            newAvailableVersions.Add(cvi.VersionCanonical);
+                            newAvailableVersions.Add(availableVersion.VersionCanonical);
                         }
-                        else if (cvi < currentControllerVersion && parent.AllowDowngrading && (cvi >= minimumVersion))
+                        else if (availableVersion < currentControllerVersion && parent.AllowDowngrading && (availableVersion >= minimumVersion))
                         {
-                            newAvailableVersions.Add(cvi.VersionCanonical);
+                            newAvailableVersions.Add(availableVersion.VersionCanonical);
                         }
                     }
                 }
@@ -1740,10 +1740,10 @@ namespace FirmwareUpdate.ViewModels
                         {
                             try
                             {
-                                CanonicalVersionNumber ctv = new CanonicalVersionNumber(false, currentValidSelectedVersion, 2);
+                                CanonicalVersionNumber selectedVersionNumber = new CanonicalVersionNumber(false, currentValidSelectedVersion, 2);
                                 if (!parent.AllowDowngrading)
                                 {
-                                    if (ctv.Truncated < currentControllerVersion.VersionNumberCanonical.Truncated)
+                                    if (selectedVersionNumber.Truncated < currentControllerVersion.VersionNumberCanonical.Truncated)
                                     {
                                         setSelectedVersionToTopOfListOfAvailableVersions = true;
                                     }
@@ -1847,9 +1847,9 @@ namespace FirmwareUpdate.ViewModels
         /// </summary>
         /// <param name="s"></param>
         /// <returns></returns>
-        private byte[] icon_get(ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus s)
+        private byte[] GetStatusImage(ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus status)
         {
-            switch (s)
+            switch (status)
             {
                 case ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.UNAVAILABLE: return this.parent.ImgUnAvail;
                 case ViewModelFirmwareUpgrade.EvrariaLaserLANConnectionStatus.AVAILABLE:   return this.parent.ImgAvail;
@@ -2225,8 +2225,8 @@ namespace FirmwareUpdate.ViewModels
                                     LogMsg(string.Format(ResourceSharedControls.FormatWebRequestWasSubsequentlyOnTime, iPAddressAsString), EventsMsgType.Warning);
                                 }
 
-                                var httpResposeCast = httpResponse.Result;
-                                if (httpResposeCast.IsSuccessStatusCode)
+                                var httpResponseMessage = httpResponse.Result;
+                                if (httpResponseMessage.IsSuccessStatusCode)
                                 {
 
                                     if (webResponseUnsuccessfulLastTime)
@@ -2235,7 +2235,7 @@ namespace FirmwareUpdate.ViewModels
                                         LogMsg(string.Format(ResourceSharedControls.FormatWebRequestWasSubsequentlySuccessful, iPAddressAsString), EventsMsgType.Warning);
                                     }
 
-                                    Stream webPageContent = httpResposeCast.Content.ReadAsStreamAsync().Result;
+                                    Stream webPageContent = httpResponseMessage.Content.ReadAsStreamAsync().Result;
 
                                     // installedRPMs is locked while it is cleared and refilled,
                                     // because the RPM checks read it under the same lock from the
@@ -2271,7 +2271,7 @@ namespace FirmwareUpdate.ViewModels
                                 else
                                 {
                                     webResponseUnsuccessfulLastTime = true;
-                                    LogMsg(string.Format(ResourceSharedControls.FormatWebRequestWasNotSuccessful, iPAddressAsString, httpResposeCast.ReasonPhrase), EventsMsgType.Warning);
+                                    LogMsg(string.Format(ResourceSharedControls.FormatWebRequestWasNotSuccessful, iPAddressAsString, httpResponseMessage.ReasonPhrase), EventsMsgType.Warning);
                                 }
                             }
                             else
@@ -2320,9 +2320,9 @@ namespace FirmwareUpdate.ViewModels
             }
         }
 
-        protected string FormatFetchInstalledRPMsExceptionMessage(string format, string iPAddressAsString, Exception x)
+        protected string FormatFetchInstalledRPMsExceptionMessage(string format, string iPAddressAsString, Exception exception)
         {
-            string result = string.Format(format, iPAddressAsString, x.Message);
+            string result = string.Format(format, iPAddressAsString, exception.Message);
             return result;
         }
 
@@ -2333,7 +2333,7 @@ namespace FirmwareUpdate.ViewModels
             var ignoreAfterTime = new TimeSpan(0, 0, 30);
             // Waits up to 30 s, checking once per second, for a current version that was worked
             // out from fetched RPMs.
-            while (!WaitFileFileCheckIntervalAndCheckForTimeout(startTime, ignoreAfterTime, 1))
+            while (!WaitFileCheckIntervalAndCheckForTimeout(startTime, ignoreAfterTime, 1))
             {
                 if (this.IsScannerEmulator) { break; }
                 if (currentVersionSetUsingFetchedRPMs)
@@ -2429,7 +2429,7 @@ namespace FirmwareUpdate.ViewModels
         #endregion
 
         public const string IsVersionSelectionComboBoxEnabledFieldName = "IsVersionSelectionComboBoxEnabled";
-        public const string ProgressInformationIsInProgressIsInProgressFieldName = "ProgressInformationIsInProgress";
+        public const string ProgressInformationIsInProgressFieldName = "ProgressInformationIsInProgress";
         public const string ControllerVersionInfoFieldName = "ControllerVersionInfo";
         public const string ScannerInfoFieldName = "ScannerInfo";
     }
