@@ -44,25 +44,25 @@ namespace FirmwareUpdate.ViewModels
                 try
                 {
                     IList<ControllerVersionInfo> controllerVersionInfo = this.ControllerVersionInfo;
-                    ControllerVersionInfo cviRplus = this.ControllerVersionInfo.Where(x => x.IsLinuxSystemInfrastructure).FirstOrDefault();
+                    ControllerVersionInfo reportedVersion = this.ControllerVersionInfo.Where(x => x.IsLinuxSystemInfrastructure).FirstOrDefault();
 
-                    ViewModelFilesToProcess vm_ftp_hinge = null;
+                    ViewModelFilesToProcess hingeFiles = null;
                     // Hinge rule: a controller below the hinge and targeting a version above it is
                     // upgraded through the hinge first. Example: at 3.2 with 3.6 selected, both
                     // 3.4 and 3.6 are queued.
-                    if (cviRplus < hingeVersion)
+                    if (reportedVersion < hingeVersion)
                     {
                         if (SelectedMapRecord.Key > hingeVersion)
                         {
                             // When the hinge version has no files, the upgrade is not attempted at
                             // all: the exception passes the catch below to the job, which fails.
-                            if (!MapVersionsFiles.TryGetValue(hingeVersion, out vm_ftp_hinge))
+                            if (!MapVersionsFiles.TryGetValue(hingeVersion, out hingeFiles))
                             {
                                 throw new Exceptions.ExceptionHingeVersionNotPresent();
                             }
                             // The map entries are cloned, so any per-record changes to the file
                             // lists stay off the shared version-to-files map.
-                            mapVersionsFiles.Add(hingeVersion, vm_ftp_hinge.Clone());
+                            mapVersionsFiles.Add(hingeVersion, hingeFiles.Clone());
                         }
                     }
 
@@ -106,22 +106,22 @@ namespace FirmwareUpdate.ViewModels
         {
             // The current version is truncated to two components before comparing. A key such as
             // 3.4.1 compared with current 3.4.7 therefore counts as above 3.4, not below it.
-            bool isFullDowngrade = (new ControllerVersionInfo("", "", new CanonicalVersionNumber(false, CurrentVersion, 2).Truncated, false)) < version.Key;
+            bool isAboveCurrentVersion = (new ControllerVersionInfo("", "", new CanonicalVersionNumber(false, CurrentVersion, 2).Truncated, false)) < version.Key;
 
             isFullDowngradeSameEVRARIAFileVersion = false;
-            ViewModelFilesToProcess vmftp = version.Value;
+            ViewModelFilesToProcess filesToProcess = version.Value;
 
             // Set only for a version that is not above the current one, and only when its EVRARIA
             // version equals the scanner-reported one.
-            if (!isFullDowngrade && ((vmftp.EVRARIACanonicalVersionNumberTruncated == ScannerReportedVersionNumberCanonical)))
+            if (!isAboveCurrentVersion && ((filesToProcess.EVRARIACanonicalVersionNumberTruncated == ScannerReportedVersionNumberCanonical)))
             {
                 isFullDowngradeSameEVRARIAFileVersion = true;
             }
 
-            if (isFullDowngrade)
-                vmftp.DetermineSquelchEVRARIAFiles(ScannerReportedVersionNumberCanonical);
+            if (isAboveCurrentVersion)
+                filesToProcess.DetermineSquelchEVRARIAFiles(ScannerReportedVersionNumberCanonical);
 
-            return vmftp;
+            return filesToProcess;
         }
      
         public override bool IsAvailable
