@@ -29,41 +29,41 @@ namespace FirmwareUpdate.ViewModels
             Abort(string.Empty);
         }
 
-        public void Abort(string isAbortReason)
+        public void Abort(string abortReason)
         {
-            Abort(isAbort: true, isAbortReason: isAbortReason);
+            Abort(isAbort: true, abortReason: abortReason);
         }
 
         [SuppressMessage("Microsoft.Usage", "CA2201:DoNotRaiseReservedExceptionTypes")]
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
-        public void Abort(bool isAbort, string isAbortReason)
+        public void Abort(bool isAbort, string abortReason)
         {
-            Abort(isAbort, cancellationToken.IsCancellationRequested, isAbortReason);
+            Abort(isAbort, cancellationToken.IsCancellationRequested, abortReason);
         }
 
         /// <summary>
         /// Throws only when isAbort or cancellation is set; otherwise it just records isAbort.
         /// Cancellation wins over any given reason.
         /// </summary>
-        private void Abort(bool isAbort, bool cancellationRequested, string isAbortReason)
+        private void Abort(bool isAbort, bool cancellationRequested, string abortReason)
         {
             this.isAbort = isAbort;
             if (cancellationRequested || isAbort)
             {
                 if (cancellationRequested)
                 {
-                    isAbortReason = ResourceSharedControls.UpgradeOperationCancelled;
+                    abortReason = ResourceSharedControls.UpgradeOperationCancelled;
                 }
                 // A null reason is treated as empty, and an empty reason produces an empty
                 // message, not a formatted one.
-                if (isAbortReason == null)
+                if (abortReason == null)
                 {
-                    isAbortReason = string.Empty;
+                    abortReason = string.Empty;
                 }
                 throw new ExceptionOperationCancelled(
                     cancellationRequested,
                     isAbort,
-                    !string.IsNullOrEmpty(isAbortReason) ? string.Format(ResourceSharedControls.FormatUpgradeOperationAborted, isAbortReason) : string.Empty);
+                    !string.IsNullOrEmpty(abortReason) ? string.Format(ResourceSharedControls.FormatUpgradeOperationAborted, abortReason) : string.Empty);
             }
         }
 
@@ -74,7 +74,7 @@ namespace FirmwareUpdate.ViewModels
         {
             if (cancellationToken.IsCancellationRequested)
             {
-                Abort(isAbort: false, cancellationRequested: true, isAbortReason: string.Empty);
+                Abort(isAbort: false, cancellationRequested: true, abortReason: string.Empty);
             }
         }
     }
