@@ -73,7 +73,7 @@ namespace FirmwareUpdate.ViewModels
                         rc = scanPackCallDelegate();
                     }
 
-                    scanPackFailed = (uint)rc != (uint)SPK_RC.SPK_RC_OK;
+                    scanPackFailed = rc != SPK_RC.SPK_RC_OK;
                     
                     // Every failed attempt logs a warning unless quiet, so one call can log
                     // several warnings.
