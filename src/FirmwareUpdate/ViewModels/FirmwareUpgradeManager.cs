@@ -309,8 +309,7 @@ namespace FirmwareUpdate.ViewModels
         /// </summary>
         public List<ControllerVersionInfo> GetVersionInfo(ViewModelFirmwareRecord record, uint scannerHandle, object scanPackLock, bool quiet)
         {
-            VersionInfoHarvester versionInfoHarvester = new VersionInfoHarvester(loggingForm as ILoggingWindow);
-            return versionInfoHarvester.GetVersionInfo(record, scannerHandle, scanPackLock, quiet);
+            return new VersionInfoHarvester(loggingForm as ILoggingWindow).GetVersionInfo(record, scannerHandle, scanPackLock, quiet);
         }
 
         private string ignoreControllerUpgradeRequestsVersionNumber;

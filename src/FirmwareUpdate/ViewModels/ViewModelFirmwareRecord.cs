@@ -647,7 +647,6 @@ namespace FirmwareUpdate.ViewModels
                 }
                 catch (ExceptionHingeVersionNotPresent)
                 {
-                    var strCurrentVersion = CurrentVersion;
                     string logMsg = string.Format(ResourceSharedControls.FormatExceptionHingeVersionNotPresent, Name, CurrentVersion, SelectedVersion);
                     LogMsg(logMsg, EventsMsgType.Error);
                     isFailed = true;
@@ -2322,8 +2321,7 @@ namespace FirmwareUpdate.ViewModels
 
         protected string FormatFetchInstalledRPMsExceptionMessage(string format, string iPAddressAsString, Exception exception)
         {
-            string result = string.Format(format, iPAddressAsString, exception.Message);
-            return result;
+            return string.Format(format, iPAddressAsString, exception.Message);
         }
 
         public bool IsUpgradable(CanonicalVersionNumber maximumUpgradableVersionNumberCanonical)
@@ -2338,7 +2336,6 @@ namespace FirmwareUpdate.ViewModels
                 if (this.IsScannerEmulator) { break; }
                 if (currentVersionSetUsingFetchedRPMs)
                 {
-                    bool isDowngrade = CurrentVersionNumberCanonical < maximumUpgradableVersionNumberCanonical;
                     isUpgradable = true;
                     break;
                 }

@@ -43,7 +43,6 @@ namespace FirmwareUpdate.ViewModels
             {
                 try
                 {
-                    IList<ControllerVersionInfo> controllerVersionInfo = this.ControllerVersionInfo;
                     ControllerVersionInfo reportedVersion = this.ControllerVersionInfo.Where(x => x.IsLinuxSystemInfrastructure).FirstOrDefault();
 
                     ViewModelFilesToProcess hingeFiles = null;

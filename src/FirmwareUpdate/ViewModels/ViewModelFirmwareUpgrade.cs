@@ -1562,7 +1562,6 @@ namespace FirmwareUpdate.ViewModels
 
                 if (format.Equals(ImageFormat.Icon))
                 {
-                    string resourcePath = this.GetEmbeddedResourcePath();
                     // Resource names are the namespace prefix plus the file key; a missing
                     // resource gives a null stream, and that error is caught to give a null
                     // result.
@@ -1706,12 +1705,11 @@ namespace FirmwareUpdate.ViewModels
 
         public HttpClient FetchHttpClient(uint outgoingIPAddress)
         {
-            uint candOutIPAddress = outgoingIPAddress;
             HttpClient result = null;
 
-            // First try and find an HttpClient corresponding to candOutIPAddress.
+            // First try and find an HttpClient corresponding to outgoingIPAddress.
             // If not found, use the HttpClient of the default outgoing interface.
-            uint[] candidateAddresses = { candOutIPAddress, 0u };
+            uint[] candidateAddresses = { outgoingIPAddress, 0u };
 
             foreach (uint address in candidateAddresses)
             {

@@ -47,7 +47,7 @@ namespace FirmwareUpdate.Views
 
 
             }
-            catch (Exception e1)
+            catch (Exception)
             {
                 ;
             }

@@ -154,7 +154,7 @@ namespace FirmwareUpdate.Views
 
 
             }
-            catch (Exception e1)
+            catch (Exception)
             {
                 ;
             }
