@@ -723,7 +723,7 @@ namespace FirmwareUpdate.ViewModels
         {
             bool result = false;
             DateTime startTime = DateTime.Now;
-            var upgradeTime = new TimeSpan(0, 15, 0);
+            var upgradeTime = new TimeSpan(0, SyncDomainFileUpgradeTimeMinutes, 0);
 
             // The handle is 0 after UnlockAndCloseSyncDomain has cleared it; it is re-acquired
             // every 5 s until the 15 minute limit, after which Abort ends the job.
@@ -1694,7 +1694,6 @@ namespace FirmwareUpdate.ViewModels
         private void AdjustAvailableVersions(ControllerVersionInfo currentControllerVersion, bool setSelectedVersionToTopOfListOfAvailableVersions)
         {
             BindingList<string> newAvailableVersions;
-            ControllerVersionInfo minimumVersion = new ControllerVersionInfo(string.Empty, string.Empty, "3.7", false);
             if (currentControllerVersion != null)
             {
                 newAvailableVersions = new BindingList<string>();
@@ -1711,7 +1710,7 @@ namespace FirmwareUpdate.ViewModels
                         {
                             newAvailableVersions.Add(availableVersion.VersionCanonical);
                         }
-                        else if (availableVersion < currentControllerVersion && parent.AllowDowngrading && (availableVersion >= minimumVersion))
+                        else if (availableVersion < currentControllerVersion && parent.AllowDowngrading && (availableVersion >= MinimumUpgradableVersion))
                         {
                             newAvailableVersions.Add(availableVersion.VersionCanonical);
                         }
