@@ -32,7 +32,7 @@ namespace FirmwareUpdate.Views
             this.tableLayoutPanelPassword = new System.Windows.Forms.TableLayoutPanel();
             this.labelPassword = new System.Windows.Forms.Label();
             this.bindingSourceViewModelPassword = new System.Windows.Forms.BindingSource(this.components);
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.textBoxPassword = new System.Windows.Forms.TextBox();
             this.evrariaScanButtonCancel = new EVRARIAScanButton();
             this.evrariaScanButtonOK = new EVRARIAScanButton();
             this.tableLayoutPanelPassword.SuspendLayout();
@@ -49,7 +49,7 @@ namespace FirmwareUpdate.Views
             this.tableLayoutPanelPassword.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelPassword.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelPassword.Controls.Add(this.labelPassword, 0, 0);
-            this.tableLayoutPanelPassword.Controls.Add(this.textBox1, 1, 0);
+            this.tableLayoutPanelPassword.Controls.Add(this.textBoxPassword, 1, 0);
             this.tableLayoutPanelPassword.Controls.Add(this.evrariaScanButtonCancel, 1, 1);
             this.tableLayoutPanelPassword.Controls.Add(this.evrariaScanButtonOK, 2, 1);
             this.tableLayoutPanelPassword.Location = new System.Drawing.Point(12, 12);
@@ -75,15 +75,15 @@ namespace FirmwareUpdate.Views
             // 
             this.bindingSourceViewModelPassword.DataSource = typeof(FirmwareUpdate.ViewModels.ViewModelPassword);
             // 
-            // textBox1
+            // textBoxPassword
             // 
-            this.textBox1.Anchor = System.Windows.Forms.AnchorStyles.Left;
-            this.tableLayoutPanelPassword.SetColumnSpan(this.textBox1, 2);
-            this.textBox1.Location = new System.Drawing.Point(175, 19);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(210, 20);
-            this.textBox1.TabIndex = 1;
-            this.textBox1.UseSystemPasswordChar = true;
+            this.textBoxPassword.Anchor = System.Windows.Forms.AnchorStyles.Left;
+            this.tableLayoutPanelPassword.SetColumnSpan(this.textBoxPassword, 2);
+            this.textBoxPassword.Location = new System.Drawing.Point(175, 19);
+            this.textBoxPassword.Name = "textBoxPassword";
+            this.textBoxPassword.Size = new System.Drawing.Size(210, 20);
+            this.textBoxPassword.TabIndex = 1;
+            this.textBoxPassword.UseSystemPasswordChar = true;
             // 
             // evrariaScanButtonCancel
             // 
@@ -137,7 +137,7 @@ namespace FirmwareUpdate.Views
 
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanelPassword;
         private System.Windows.Forms.Label labelPassword;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox textBoxPassword;
         private EVRARIAScanButton evrariaScanButtonCancel;
         private EVRARIAScanButton evrariaScanButtonOK;
         private System.Windows.Forms.BindingSource bindingSourceViewModelPassword;
