@@ -1704,7 +1704,7 @@ namespace FirmwareUpdate.ViewModels
                     // The current version itself is never offered. Higher versions are always
                     // listed, and lower ones only when downgrading is allowed and they are at
                     // least 3.7.
-                    if (availableVersion.VersionNumberCanonical != currentControllerVersion.VersionNumberCanonical.Truncated) //  Added handling of the full canonical version format.
+                    if (availableVersion.VersionNumberCanonical != currentControllerVersion.VersionNumberCanonical.Truncated) //  The current version, in its full canonical format, is compared truncated.
                     {
                         if (availableVersion > currentControllerVersion)
                         {
