@@ -12,10 +12,10 @@ namespace FirmwareUpdate.EventArguments
         public String ScannerName { get; private set; }
         public UInt32 ScanPackError { get; private set; }
 
-        public EvrariaScannerScanPackErrorEventArgs(String _name, UInt32 _spkErr)
+        public EvrariaScannerScanPackErrorEventArgs(String _name, UInt32 _scanPackError)
         {
             ScannerName = _name;
-            this.ScanPackError = _spkErr;
+            this.ScanPackError = _scanPackError;
         }
     }
 }
