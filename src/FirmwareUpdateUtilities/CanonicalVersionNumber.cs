@@ -80,7 +80,7 @@ namespace FirmwareUpdateUtilities
 
             char[] delimiters = new char[] { '-', '.', ' ' };
             bool versionNumberFound = false;
-            int  versionNumRevNum = 0;
+            int  revisionNumber = 0;
             int  numFromChars = 0;
             bool dashFound = false;
 
@@ -119,13 +119,13 @@ namespace FirmwareUpdateUtilities
                     // before it.
                     if (dash + 1 < fileNameMinusArch.Length && fileNameMinusArch[dash + 1] == RNumberSpecifier)
                     {
-                        string filenameTry1 = fileNameMinusArch.Substring(0, dash);
-                        int dash2 = filenameTry1.LastIndexOf('-');
-                        if (dash2 > -1)
+                        string filenameAndVersion = fileNameMinusArch.Substring(0, dash);
+                        int filenameDash = filenameAndVersion.LastIndexOf('-');
+                        if (filenameDash > -1)
                         {
-                            dash2++;
-                            filename = filenameTry1.Substring(0, dash2);
-                            versionStringAfterFilename = dash2 < fileNameMinusArch.Length ? fileNameMinusArch.Substring(dash2) : string.Empty;
+                            filenameDash++;
+                            filename = filenameAndVersion.Substring(0, filenameDash);
+                            versionStringAfterFilename = filenameDash < fileNameMinusArch.Length ? fileNameMinusArch.Substring(filenameDash) : string.Empty;
                         }
 
                         // Text after the last dot of the revision part is kept as
@@ -137,8 +137,8 @@ namespace FirmwareUpdateUtilities
                         {
                             evrariaSpecialField = suffix.Substring(dotAfterDash + 1);
 
-                            int zero = 0;
-                            if (Extensions.Extensions.IsNumeric(evrariaSpecialField, out zero))
+                            int specialFieldNumber = 0;
+                            if (Extensions.Extensions.IsNumeric(evrariaSpecialField, out specialFieldNumber))
                             {
                                 evrariaSpecialField = string.Empty;
                             }
@@ -192,28 +192,28 @@ namespace FirmwareUpdateUtilities
                     #endregion
                     else
                     {
-                        bool isEntry1Numeric = Extensions.Extensions.IsNumeric(str, out numFromChars);
+                        bool isNumericEntry = Extensions.Extensions.IsNumeric(str, out numFromChars);
                         // An entry of 'r' followed by a number starts the revision, and every
                         // plain number after it goes to revisionNumbers. Example: "1.2-r3.4" gives
                         // version 1.2 and revision 3.4.
-                        bool isEntry2Numeric = str.Length > 0 && str[0] == RNumberSpecifier ? 
-                            Extensions.Extensions.IsNumeric(str.Substring(1), out versionNumRevNum) : false;
+                        bool isRevisionEntry = str.Length > 0 && str[0] == RNumberSpecifier ? 
+                            Extensions.Extensions.IsNumeric(str.Substring(1), out revisionNumber) : false;
 
                         // Non-numeric entries before the first number are skipped; after a number,
                         // the first non-numeric entry ends the parse.
-                        if (isEntry1Numeric || isEntry2Numeric)
+                        if (isNumericEntry || isRevisionEntry)
                         {
                             versionNumberFound = true;
 
-                            if (isEntry2Numeric)
+                            if (isRevisionEntry)
                             {
                                 dashFound = true;
-                                revisionNumbers.Add(versionNumRevNum);
+                                revisionNumbers.Add(revisionNumber);
                             }
                             else
                             {
-                                var m = dashFound ? revisionNumbers : versionNumbers;
-                                m.Add(numFromChars);
+                                var numbers = dashFound ? revisionNumbers : versionNumbers;
+                                numbers.Add(numFromChars);
                             }
                         }
                         else if (versionNumberFound)
@@ -547,7 +547,7 @@ namespace FirmwareUpdateUtilities
             bool fillZerosFirst = false;
             bool fillZeros = false;
 
-            using (IEnumerator<T> myEnum = argThem.GetEnumerator())
+            using (IEnumerator<T> themEnum = argThem.GetEnumerator())
             {
                 foreach (var us in argUs)
                 {
@@ -560,9 +560,9 @@ namespace FirmwareUpdateUtilities
                         }
                     }
                     // Assert: list1 is the same depth ar list2 at this point.
-                    else if (myEnum.MoveNext())
+                    else if (themEnum.MoveNext())
                     {
-                        result = comparer(us, myEnum.Current);
+                        result = comparer(us, themEnum.Current);
                         if (result != 0) break;
                     }
 // ReSharper disable once RedundantIfElseBlock
@@ -585,9 +585,9 @@ namespace FirmwareUpdateUtilities
                 // argThem greater.
                 if (result == 0)
                 {
-                    while (myEnum.MoveNext())
+                    while (themEnum.MoveNext())
                     {
-                        if (comparerToZero(myEnum.Current) > 0)
+                        if (comparerToZero(themEnum.Current) > 0)
                         {
                             result = -1;
                             break;
@@ -614,7 +614,7 @@ namespace FirmwareUpdateUtilities
         public int CompareTo(CanonicalVersionNumber other)
         {
             Func<int, int, int> compareInts = (a, b) => a == b ? 0 : a < b ? -1 : 1;
-            Func<string, string, int> comparestrings = (a, b) => string.Compare(a, b);
+            Func<string, string, int> compareStrings = (a, b) => string.Compare(a, b);
             Func<string, int> compareStringToZero = (a) => { return string.IsNullOrEmpty(a) ? 0 : 1; };
 
             int result = -1; // Me (this) is always greater then a null object.
@@ -629,7 +629,7 @@ namespace FirmwareUpdateUtilities
 
                 if (result == 0)
                 {
-                    result = CompareList(PlusStrings, other.PlusStrings, comparestrings, compareStringToZero);
+                    result = CompareList(PlusStrings, other.PlusStrings, compareStrings, compareStringToZero);
                 }
 
                 // The plus strings take priority over the revision numbers.
@@ -652,13 +652,13 @@ namespace FirmwareUpdateUtilities
 
         public override bool Equals(object obj)
         {
-            CanonicalVersionNumber temp = obj as CanonicalVersionNumber;
+            CanonicalVersionNumber other = obj as CanonicalVersionNumber;
 
-            bool equal = temp != null;
+            bool equal = other != null;
 
             if (equal)
             {
-                equal = CompareTo(temp) == 0;
+                equal = CompareTo(other) == 0;
             }
 
             return equal;
