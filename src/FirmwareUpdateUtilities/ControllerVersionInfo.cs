@@ -224,27 +224,27 @@ namespace FirmwareUpdateUtilities
         /// </summary>
         public override int GetHashCode()
         {
-            int ext = 0;
+            int flags = 0;
 
-            ext += this.IsEngineering ? (int) BinaryGenericFlags.Bit2 : 0;
-            ext += this.IsLinuxKernel? (int) BinaryGenericFlags.Bit1: 0;
-            ext += this.IsLinuxSystemInfrastructure ? (int)BinaryGenericFlags.Bit0 : 0;
-            ext += this.IsScannerEmulator ? (int)BinaryGenericFlags.Bit3 : 0;
+            flags += this.IsEngineering ? (int) BinaryGenericFlags.Bit2 : 0;
+            flags += this.IsLinuxKernel? (int) BinaryGenericFlags.Bit1: 0;
+            flags += this.IsLinuxSystemInfrastructure ? (int)BinaryGenericFlags.Bit0 : 0;
+            flags += this.IsScannerEmulator ? (int)BinaryGenericFlags.Bit3 : 0;
 
-            return base.GetHashCode() ^ ext;
+            return base.GetHashCode() ^ flags;
         }
 
         public override bool Equals(object obj)
         {
-            ControllerVersionInfo cvi = obj as ControllerVersionInfo;
+            ControllerVersionInfo other = obj as ControllerVersionInfo;
 
             return
-                cvi != null &&
-                this.VersionNumberCanonical == cvi.VersionNumberCanonical &&
-                this.IsLinuxKernel == cvi.IsLinuxKernel &&
-                this.IsLinuxSystemInfrastructure == cvi.IsLinuxSystemInfrastructure &&
-                this.IsEngineering == cvi.IsEngineering &&
-                this.IsScannerEmulator == cvi.IsScannerEmulator;
+                other != null &&
+                this.VersionNumberCanonical == other.VersionNumberCanonical &&
+                this.IsLinuxKernel == other.IsLinuxKernel &&
+                this.IsLinuxSystemInfrastructure == other.IsLinuxSystemInfrastructure &&
+                this.IsEngineering == other.IsEngineering &&
+                this.IsScannerEmulator == other.IsScannerEmulator;
         }
 
         #region static bool NullEqualsCheck(ControllerVersionInfo oper1, ControllerVersionInfo oper2, Func<ControllerVersionInfo,  ControllerVersionInfo, bool> funct)
