@@ -286,7 +286,7 @@ namespace FirmwareUpdateUtilities
             {
                 foreach (string appendage in plusStrings)
                 {
-                    sb.Append("+");
+                    sb.Append(AnnotationCharacter);
                     sb.Append(appendage);
                 }
             }
@@ -712,7 +712,7 @@ namespace FirmwareUpdateUtilities
 
             int a = 2500000 * (entries[0] % MajorModulo);
             int b = 25000 * (entries[1] % MinorModulo);
-            int c = 250 * (entries[2] % RevisionModulo);
+            int c = BuildModulo * (entries[2] % RevisionModulo);
             int d = entries[3] % BuildModulo;
 
             hash = a + b + c + d;
