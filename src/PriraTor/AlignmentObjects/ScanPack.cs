@@ -38,22 +38,22 @@ namespace PriraTor.AlignmentObjects
         static readonly object scanPackLock = new();  // Object for locking, and preventing multiple threads from creating separate instances.
 
         /// <summary>
-        /// Sets the YAG calibration table, then moves to Pos and fires the camera strobe.
+        /// Sets the YAG calibration table, then moves to the position and fires the camera strobe.
         /// </summary>
-        public void MoveAndStrobeCameraViaScanPack(UInt32 Sdh, Point3d Pos, float exposureTimeUs, float minPeriod)
+        public void MoveAndStrobeCameraViaScanPack(UInt32 Sdh, Point3d position, float exposureTimeUs, float minPeriod)
         {
             ScanPackLib.SetCalibrationTable(Sdh, ScanPackLib.LASER_SELECT.YAG);
-            Point_3d_type Pos2 = new()
+            Point_3d_type point = new()
             {
-                x = (float)Pos.X,
-                y = (float)Pos.Y,
-                z = (float)Pos.Z,
+                x = (float)position.X,
+                y = (float)position.Y,
+                z = (float)position.Z,
             };
 
             ScanPackLib.spk_strobe_image(
                 sdh: Sdh,
                 strength: 1.0f,
-                pos: ref Pos2,
+                pos: ref point,
                 max_acc: 6,
                 pulse_width: exposureTimeUs / 1e6f,
                 min_period: minPeriod);
@@ -113,9 +113,9 @@ namespace PriraTor.AlignmentObjects
             // cannot spin forever on an error.
             while (true)
             {
-                var bs = new ScanPackLib.Bridge_status_t();
-                var status = GetSyncDomainStatus(Sdh, ref bs);
-                if (status != SPK_RC.SPK_OK || bs.OutByteCount == 0)
+                var bridgeStatus = new ScanPackLib.Bridge_status_t();
+                var status = GetSyncDomainStatus(Sdh, ref bridgeStatus);
+                if (status != SPK_RC.SPK_OK || bridgeStatus.OutByteCount == 0)
                     break;
 
                 if (sleep)
@@ -131,22 +131,22 @@ namespace PriraTor.AlignmentObjects
         /// </summary>
         internal uint GetWaitStatus(uint Sdh)
         {
-            var bs = new ScanPackLib.Bridge_status_t();
-            var status = GetSyncDomainStatus(Sdh, ref bs);
+            var bridgeStatus = new ScanPackLib.Bridge_status_t();
+            var status = GetSyncDomainStatus(Sdh, ref bridgeStatus);
             if (status != SPK_RC.SPK_OK)
                 return 0;
-            return bs.WaitEventStatus;
+            return bridgeStatus.WaitEventStatus;
         }
 
         /// <summary>
         /// Enables or disables DryRun in scanner, making the board ready to execute, but not drawing a lines.
         /// </summary>
-        /// <param name="bEnable"></param>
-        public void Dryrun(uint Sdh, bool bEnable)
+        /// <param name="enable"></param>
+        public void Dryrun(uint Sdh, bool enable)
         {
             // The stream is disabled (0) when dry run is enabled, and enabled (1) when it is
             // disabled.
-            ScanPackLib.spk_stream_enable(Sdh, (uint)(bEnable ? 0u : 1u));
+            ScanPackLib.spk_stream_enable(Sdh, (uint)(enable ? 0u : 1u));
         }
 
         internal SPK_RC GetSyncDomainStatus(uint Sdh, ref ScanPackLib.Bridge_status_t bridgeStatus)
