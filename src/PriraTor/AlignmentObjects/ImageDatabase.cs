@@ -116,7 +116,7 @@ namespace PriraTor.AlignmentObjects
         /// recording and replaying from the database are kept mutually exclusive.
         /// </summary>
         internal SaveModeUiOutcome ApplySaveMode(ImageDatabaseSaveMode newMode,
-                                             Action ClearAllDBOverrides)
+                                             Action clearAllDBOverrides)
         {
             DatabaseSaveMode = newMode;
             SaveCurrentRunToDatabase = newMode != ImageDatabaseSaveMode.DoNotSave;
@@ -125,7 +125,7 @@ namespace PriraTor.AlignmentObjects
             if (newMode != ImageDatabaseSaveMode.DoNotSave && OverrideSensorsWithDB == true)
             {
                 OverrideSensorsWithDB = false;
-                ClearAllDBOverrides?.Invoke();
+                clearAllDBOverrides?.Invoke();
                 // Cleared because there is no longer a DB override whose first cycle must be
                 // skipped.
                 SuppressNextCycle = false;
@@ -148,7 +148,7 @@ namespace PriraTor.AlignmentObjects
         public SourceUiOutcome ApplyAcquisitionSource(AcquisitionSource source,
                                                         ImageDatabase.AODatabase db,
                                                         Func<bool> trySetSensorDbOverride,
-                                                        Action ClearAllDBOverrides)
+                                                        Action clearAllDBOverrides)
         {
             var outcome = new SourceUiOutcome
             {
@@ -186,14 +186,14 @@ namespace PriraTor.AlignmentObjects
                         if (!ok)
                         {
                             OverrideSensorsWithDB = priorFlag;
-                            ClearAllDBOverrides?.Invoke();
+                            clearAllDBOverrides?.Invoke();
                         }
                     }
                     else
                     {
                         // If no hook was provided, ensure no override stick
                         OverrideSensorsWithDB = false;
-                        ClearAllDBOverrides?.Invoke();
+                        clearAllDBOverrides?.Invoke();
                     }
                 }
 
@@ -207,7 +207,7 @@ namespace PriraTor.AlignmentObjects
                 // Disable any DB override Changes regardless
                 OverrideSensorsWithDB = false;
                 OverrideSensorsWithMasterImages = false;
-                ClearAllDBOverrides?.Invoke();
+                clearAllDBOverrides?.Invoke();
 
                 // Always switch to Live mode
                 Source = AcquisitionSource.LiveCamera;
@@ -259,14 +259,14 @@ namespace PriraTor.AlignmentObjects
         /// switched off and the caller told to deactivate it.
         /// </summary>
         internal DbInitOutcome OnDatabaseReinitialized(ImageDatabase.AODatabase db,
-                                                       Action clearAllFileOverrides)
+                                                       Action clearAllDBOverrides)
         {
             var outcome = new DbInitOutcome { ShouldDeactivateDBOverride = false };
 
             if (OverrideSensorsWithDB)
             {
                 OverrideSensorsWithDB = false;
-                clearAllFileOverrides?.Invoke();
+                clearAllDBOverrides?.Invoke();
                 outcome.ShouldDeactivateDBOverride = true;
             }
 
@@ -277,7 +277,7 @@ namespace PriraTor.AlignmentObjects
         /// A null database is the only failure; an empty one still succeeds.
         /// </summary>
         internal DbLoadOutcome OnDatabaseLoaded(ImageDatabase.AODatabase db,
-                                                Action clearAllFileOverrides)
+                                                Action clearAllDBOverrides)
         {
             var outcome = new DbLoadOutcome
             {
@@ -304,7 +304,7 @@ namespace PriraTor.AlignmentObjects
             if (OverrideSensorsWithDB)
             {
                 OverrideSensorsWithDB = false;
-                clearAllFileOverrides?.Invoke();
+                clearAllDBOverrides?.Invoke();
                 outcome.ShouldDeactivateDBOverride = true;
             }
 

@@ -784,7 +784,7 @@ namespace PriraTor.AlignmentObjects.UIControls
                         AcquisitionSource.ImageDatabase,
                         alignmentObject.aODatabase,
                         trySetSensorDbOverride: () => alignmentObject.SetSensorDBOverride(),
-                        ClearAllDBOverrides: alignmentObject.ClearAllDBOverrides);
+                        clearAllDBOverrides: alignmentObject.ClearAllDBOverrides);
 
                     if (!applyResult.Success)
                     {
