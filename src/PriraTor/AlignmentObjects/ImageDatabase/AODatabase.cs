@@ -154,30 +154,30 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
 
                     // Groups are read in storage order, not time order; the SortedDictionary
                     // restores time order through its keys.
-                    foreach (var grp in groups)
+                    foreach (var group in groups)
                     {
                         // Every entry of a group was written with the same timestamp, so the first
                         // one stands for the whole group.
-                        DateTime ts = grp.First().Timestamp;
+                        DateTime timestamp = group.First().Timestamp;
                         List<SensorBitmapInfo> list = new List<SensorBitmapInfo>();
 
-                        foreach (var e in grp)
+                        foreach (var entry in group)
                         {
-                            foreach (var rec in e.Bitmaps)
+                            foreach (var record in entry.Bitmaps)
                             {
-                                var bytes = rec.BitmapBytes;
-                                var w = rec.Width;
-                                var h = rec.Height;
+                                var bytes = record.BitmapBytes;
+                                var w = record.Width;
+                                var h = record.Height;
 
-                                BitmapInfo bi = new BitmapInfo(bytes, w, h, (rec.Transform == null) ? new Xform_3d_type() : rec.Transform.ToStruct());
-                                var sbi = new SensorBitmapInfo(bi, rec.SensorGUID);
+                                BitmapInfo bi = new BitmapInfo(bytes, w, h, (record.Transform == null) ? new Xform_3d_type() : record.Transform.ToStruct());
+                                var sbi = new SensorBitmapInfo(bi, record.SensorGUID);
                                 list.Add(sbi);
                             }
                         }
 
                         // Two groups with the same timestamp overwrite each other here, so only
                         // the last one read survives in memory.
-                        ImageGroupsByTime[ts] = list;
+                        ImageGroupsByTime[timestamp] = list;
                     }
                 }
             }
@@ -259,7 +259,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
         /// Add a BitmapInfo + sensor GUID under the given timestamp (in memory only).
         /// Call AddEntryToQueue(…) to persist.
         /// </summary>
-        public void AddBitmapInfo(DateTime currDateTime, Guid sensorGuid, BitmapInfo bitmapInfo)
+        public void AddBitmapInfo(DateTime timestamp, Guid sensorGuid, BitmapInfo bitmapInfo)
         {
             // A full disk means we must not add anything.
             DiskSpaceGuard.DiskStatus diskStatus = DiskSpaceGuard.CanWrite(this.DbFilePath);
@@ -279,13 +279,13 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             var sbi = new SensorBitmapInfo(bitmapInfo, sensorGuid);
             // Adding again under the same timestamp appends, so the same sensor can appear twice;
             // GetSensorGuidsAt removes duplicate GUIDs, GetImagesAt does not.
-            if (ImageGroupsByTime.ContainsKey(currDateTime))
+            if (ImageGroupsByTime.ContainsKey(timestamp))
             {
-                ImageGroupsByTime[currDateTime].Add(sbi);
+                ImageGroupsByTime[timestamp].Add(sbi);
             }
             else
             {
-                ImageGroupsByTime[currDateTime] = new List<SensorBitmapInfo> { sbi };
+                ImageGroupsByTime[timestamp] = new List<SensorBitmapInfo> { sbi };
             }
         }
 
@@ -370,15 +370,15 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             // Records are split into chunks of at most ten images, all sharing one GroupId, so
             // Load() can join them back; e.g. 24 images give Ceiling(2.4) = 3 chunks of 10, 10 and
             // 4.
-            int totalFrames = (int)Math.Ceiling(sensorImages.Count / 10.0); // 24 / 10 -> 3, (10,10,4)
+            int chunkCount = (int)Math.Ceiling(sensorImages.Count / 10.0); // 24 / 10 -> 3, (10,10,4)
 
-            for (int g = 0; g < totalFrames; g++)
+            for (int chunk = 0; chunk < chunkCount; chunk++)
             {
                 if (_queue.IsAddingCompleted) break; // consumer told us to stop
 
                 // Skip/Take walks the list from the start on each pass; this is fine for the small
                 // counts per timestamp.
-                var slice = sensorImages.Skip(g * 10).Take(10).ToList();              // take 10 per group
+                var slice = sensorImages.Skip(chunk * 10).Take(10).ToList();              // take 10 per group
                 var records = new List<BitmapRecord>(slice.Count);
                 foreach (var sbi in slice)                                     // copy into serializable record objects
                 {
@@ -645,23 +645,23 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
         private static void Flush(ILiteCollection<ImageGroupEntry> col, List<ImageGroupEntry> batch)
         {
             // simple loop insert
-            foreach(var e in batch)
-                col.Insert(e);
+            foreach(var entry in batch)
+                col.Insert(entry);
             batch.Clear();
         }
 
 
         // Path helpers
-        private static string NormalizePath(string p)
+        private static string NormalizePath(string path)
         {
             try
             {
-                if (string.IsNullOrWhiteSpace(p)) return p;
+                if (string.IsNullOrWhiteSpace(path)) return path;
                 // Trimming the trailing separator and case-insensitive keys make different
                 // spellings of one file share a lock.
-                return Path.GetFullPath(p).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                return Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             }
-            catch { return p; }
+            catch { return path; }
         }
         // Low-level probe: can we grab exclusive, read/write access to the file?
         // Returns true if open succeeded; false if someone else has it (IOException, UnauthorizedAccess, etc.).
@@ -716,7 +716,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
         }
         
         // Renders all sensor images of one timestamp into a single composite fitted to the final canvas
-        public Bitmap CreateCompositeView(DateTime currDateTime)
+        public Bitmap CreateCompositeView(DateTime timestamp)
         {
             // ---- Tunables ----
             const int FinalWidth = 1440;
@@ -737,7 +737,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
 
 
                 // ---------- 1) Gather & decode ----------
-                if (!ImageGroupsByTime.TryGetValue(currDateTime, out var sensorsAtTime) || sensorsAtTime == null || sensorsAtTime.Count == 0)
+                if (!ImageGroupsByTime.TryGetValue(timestamp, out var sensorsAtTime) || sensorsAtTime == null || sensorsAtTime.Count == 0)
                 {
                     // An unknown or empty timestamp still gives a white 1440x1080 image, never
                     // null; the caller owns and must dispose the bitmap.
@@ -1302,28 +1302,28 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             if (string.IsNullOrEmpty(ext)) ext = ".db";
 
             int lastDash = baseName.LastIndexOf('-');
-            int n;
+            int number;
 
             string prefix;
             // Only a number after the last dash counts; e.g. "test-06.db" becomes "test-07.db" and
             // "test.db" becomes "test-01.db".
             if (lastDash >= 0 && lastDash + 1 < baseName.Length &&
-                int.TryParse(baseName.Substring(lastDash + 1), out n))
+                int.TryParse(baseName.Substring(lastDash + 1), out number))
             {
                 prefix = baseName.Substring(0, lastDash);
                 // No check is made that the new file already exists, so an existing file with that
                 // name is reused and added to.
-                n += 1; // bump
+                number += 1; // bump
             }
             else
             {
                 // No numeric suffix; start at 01 using the whole base.
                 prefix = baseName;
-                n = 1;
+                number = 1;
             }
 
             // The number has at least two digits; past 99 it grows, e.g. "-100".
-            string nextName = $"{prefix}-{n:00}{ext}";
+            string nextName = $"{prefix}-{number:00}{ext}";
             return Path.Combine(dir, nextName);
         }
 
@@ -1361,17 +1361,17 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                 return false;
             }
         }
-        private bool WarnUser(DiskSpaceGuard.DiskStatus diskStatus, string DbFilePath, bool alreadyWarnedDiskWarning = false, bool alreadyWarnedDiskFull = false)
+        private bool WarnUser(DiskSpaceGuard.DiskStatus diskStatus, string dbFilePath, bool alreadyWarnedDiskWarning = false, bool alreadyWarnedDiskFull = false)
         {
-            // The parameter hides the DbFilePath property; the path passed in is used.
-            String dbFileAloneName = Path.GetFileNameWithoutExtension(DbFilePath);
+            // The path passed in is used, not the DbFilePath property.
+            String dbFileName = Path.GetFileNameWithoutExtension(dbFilePath);
             switch (diskStatus)
             {
                 case DiskSpaceGuard.DiskStatus.Warning:
                     if (alreadyWarnedDiskWarning == false)
                     {
                         EventHelper.AsyncFire(AlignmentObject.LogWarningMessageEvent,
-                            string.Format(Resources.DiskSpaceWarningMessage, dbFileAloneName));
+                            string.Format(Resources.DiskSpaceWarningMessage, dbFileName));
                     }
                     break;
 
@@ -1379,7 +1379,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                     if (alreadyWarnedDiskFull == false)
                     {
                         EventHelper.AsyncFire(AlignmentObject.LogWarningMessageEvent,
-                            string.Format(Resources.DiskSpaceFullMessage, dbFileAloneName));
+                            string.Format(Resources.DiskSpaceFullMessage, dbFileName));
                     }
                     break;
             }
