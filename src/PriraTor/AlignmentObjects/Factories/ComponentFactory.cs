@@ -10,7 +10,7 @@ namespace PriraTor.AlignmentObjects.Factories
     /// </summary>
     public class ComponentFactory : BaseFactory<AlignmentComponentTools>
     {
-        private static ComponentFactory m_Obj;
+        private static ComponentFactory instance;
 
         private ComponentFactory()
         {
@@ -23,11 +23,11 @@ namespace PriraTor.AlignmentObjects.Factories
         /// </summary>
         public static ComponentFactory GetInstance()
         {
-            if (m_Obj == null)
+            if (instance == null)
             {
-                m_Obj = new ComponentFactory();
+                instance = new ComponentFactory();
             }
-            return m_Obj;
+            return instance;
         }
 
         /// <summary>
@@ -37,91 +37,91 @@ namespace PriraTor.AlignmentObjects.Factories
         /// </summary>
         public override object Construct(string szType, params object[] param)
         {
-            AlignmentComponentTools eType = (AlignmentComponentTools)Enum.Parse(typeof(AlignmentComponentTools), szType);
-            object obj = null;
+            AlignmentComponentTools tool = (AlignmentComponentTools)Enum.Parse(typeof(AlignmentComponentTools), szType);
+            object component = null;
 
             string name = (string)param[0];
             // Each call gets a new Guid, so two components built from the same type and name still
             // have distinct identities.
             Guid   guid = Guid.NewGuid();
 
-	        switch (eType)
+	        switch (tool)
 	        {
                 //
                 // Sensors
                 //
                 case AlignmentComponentTools.SensorCamera:
-                    obj = new Components.Sensors.SensorCamera(name, guid);
+                    component = new Components.Sensors.SensorCamera(name, guid);
                     break;
 
                 case AlignmentComponentTools.SensorBox:
-                    obj = new Components.Sensors.SensorBox(name, guid);
+                    component = new Components.Sensors.SensorBox(name, guid);
                     break;
 
                 case AlignmentComponentTools.SensorCircle:
-                    obj = new Components.Sensors.SensorCircle(name, guid);
+                    component = new Components.Sensors.SensorCircle(name, guid);
                     break;
 
                 case AlignmentComponentTools.SensorFile:
-                    obj = new Components.Sensors.SensorFile(name, guid);
+                    component = new Components.Sensors.SensorFile(name, guid);
                     break;
 
                 //
                 // Operators
                 //
                 case AlignmentComponentTools.OperatorAdd:
-                    obj = new Components.Operators.OperatorAdd(name, guid);
+                    component = new Components.Operators.OperatorAdd(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorSubtract:
-                    obj = new Components.Operators.OperatorSubtract(name, guid);
+                    component = new Components.Operators.OperatorSubtract(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorShift:
-                    obj = new Components.Operators.OperatorShift(name, guid);
+                    component = new Components.Operators.OperatorShift(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorMap:
-                    obj = new Components.Operators.OperatorMap(name, guid);
+                    component = new Components.Operators.OperatorMap(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorScale:
-                    obj = new Components.Operators.OperatorScale(name, guid);
+                    component = new Components.Operators.OperatorScale(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorCrop:
-                    obj = new Components.Operators.OperatorCrop(name, guid);
+                    component = new Components.Operators.OperatorCrop(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorRotate:
-                    obj = new Components.Operators.OperatorRotate(name, guid);
+                    component = new Components.Operators.OperatorRotate(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorMirror:
-                    obj = new Components.Operators.OperatorMirror(name, guid);
+                    component = new Components.Operators.OperatorMirror(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorHighPass:
-                    obj = new Components.Operators.OperatorHighpass(name, guid);
+                    component = new Components.Operators.OperatorHighpass(name, guid);
                     break;
 
                 case AlignmentComponentTools.OperatorLowPass:
-                    obj = new Components.Operators.OperatorLowpass(name, guid);
+                    component = new Components.Operators.OperatorLowpass(name, guid);
                     break;
 
                 //
                 // Detectors
                 //
                 case AlignmentComponentTools.DetectorEdge:
-                    obj = new Components.Detectors.DetectorEdge(name, guid);
+                    component = new Components.Detectors.DetectorEdge(name, guid);
                     break;
 
                 case AlignmentComponentTools.DetectorSeam:
-                    obj = new Components.Detectors.DetectorSeam(name, guid);
+                    component = new Components.Detectors.DetectorSeam(name, guid);
                     break;
 
                 case AlignmentComponentTools.DetectorCorrelation:
-                    obj = new Components.Detectors.DetectorCorrelation(name, guid);
+                    component = new Components.Detectors.DetectorCorrelation(name, guid);
                     break;
 
                 // All Cognex detector types share one installation check, so a new Cognex detector
@@ -135,17 +135,17 @@ namespace PriraTor.AlignmentObjects.Factories
                     // instead of throwing, so callers must handle a null result.
                     if (HelperClasses.CognexHelpers.Infrastructure.CognexInstallationChecker.IsCognexInstalled())
                     {
-                        obj = ConstructCognex(eType, name, guid);
+                        component = ConstructCognex(tool, name, guid);
                     }
                     break;
 
                 // An enum member that parses but has no case here throws NotSupportedException
                 // with a localized message.
                 default:
-                    throw new NotSupportedException(string.Format(Resources.ComponentFactoryTypeNotSupported, eType.ToString()));
+                    throw new NotSupportedException(string.Format(Resources.ComponentFactoryTypeNotSupported, tool.ToString()));
             }
 
-	        return obj;
+	        return component;
         }
 
 	    /// <summary>
@@ -153,10 +153,10 @@ namespace PriraTor.AlignmentObjects.Factories
 	    /// check has passed. Returns null for any type that is not one of the five Cognex
 	    /// detectors.
 	    /// </summary>
-	    private object ConstructCognex(AlignmentComponentTools eType, string name, Guid guid)
+	    private object ConstructCognex(AlignmentComponentTools tool, string name, Guid guid)
         {
 
-            switch (eType)
+            switch (tool)
             {
                 case AlignmentComponentTools.DetectorCognexPatMax:
                     return new Components.Detectors.DetectorCognexPatMax(name, guid);
