@@ -118,11 +118,11 @@ namespace PriraTor.AlignmentObjects.HelperClasses.Location
                 {
                     return Point;
                 }
-                var x = DataInterface.DataInterface.Instance.Configuration.Transforms[TransformIndex].Value;
+                var xform = DataInterface.DataInterface.Instance.Configuration.Transforms[TransformIndex].Value;
                 return new Point3d(
-                    x.Xx * Point.X + x.Yx * Point.Y + x.Zx * Point.Z + x.Dx,
-                    x.Xy * Point.X + x.Yy * Point.Y + x.Zy * Point.Z + x.Dy,
-                    x.Xz * Point.X + x.Yz * Point.Y + x.Zz * Point.Z + x.Dz);
+                    xform.Xx * Point.X + xform.Yx * Point.Y + xform.Zx * Point.Z + xform.Dx,
+                    xform.Xy * Point.X + xform.Yy * Point.Y + xform.Zy * Point.Z + xform.Dy,
+                    xform.Xz * Point.X + xform.Yz * Point.Y + xform.Zz * Point.Z + xform.Dz);
             }
         }
 

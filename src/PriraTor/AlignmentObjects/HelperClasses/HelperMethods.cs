@@ -15,24 +15,24 @@ namespace PriraTor.AlignmentObjects.HelperClasses
     {
         private const double DegreesPerRadian = 180.0 / Math.PI;
 
-        public static devDept.Geometry.Transformation Xform_3d_type_To_Transformation(Xform_3d_type x)
+        public static devDept.Geometry.Transformation Xform_3d_type_To_Transformation(Xform_3d_type xform)
         {
-            var t = new devDept.Geometry.Transformation();
+            var transformation = new devDept.Geometry.Transformation();
             double[,] rows =
             {
-                { x.Xx, x.Yx, x.Zx, x.Dx },
-                { x.Xy, x.Yy, x.Zy, x.Dy },
-                { x.Xz, x.Yz, x.Zz, x.Dz },
+                { xform.Xx, xform.Yx, xform.Zx, xform.Dx },
+                { xform.Xy, xform.Yy, xform.Zy, xform.Dy },
+                { xform.Xz, xform.Yz, xform.Zz, xform.Dz },
                 { 0, 0, 0, 1 },
             };
             for (int r = 0; r < 4; r++)
             {
                 for (int c = 0; c < 4; c++)
                 {
-                    t.Matrix[r, c] = rows[r, c];
+                    transformation.Matrix[r, c] = rows[r, c];
                 }
             }
-            return t;
+            return transformation;
         }
 
         /// <summary>
@@ -40,21 +40,21 @@ namespace PriraTor.AlignmentObjects.HelperClasses
         /// </summary>
         public static float WorldToPixANumber(BitmapInfo bitmapInfo, float worldValue)
         {
-            var x = bitmapInfo.Transform;
-            var mmPerPixel = Math.Sqrt(x.Xx * x.Xx + x.Xy * x.Xy + x.Xz * x.Xz);
+            var xform = bitmapInfo.Transform;
+            var mmPerPixel = Math.Sqrt(xform.Xx * xform.Xx + xform.Xy * xform.Xy + xform.Xz * xform.Xz);
             return (float)(worldValue / mmPerPixel);
         }
 
         /// <summary>
         /// The inverse of an image's pixel-to-world transform in the plane: world to pixels.
         /// </summary>
-        public static Xform_3d_type WorldToPixXform(Xform_3d_type t)
+        public static Xform_3d_type WorldToPixXform(Xform_3d_type pixToWorld)
         {
-            float det = t.Xx * t.Yy - t.Yx * t.Xy;
+            float det = pixToWorld.Xx * pixToWorld.Yy - pixToWorld.Yx * pixToWorld.Xy;
             if (det == 0) return new Xform_3d_type { Xx = 1, Yy = 1, Zz = 1 };
-            var inverse = new Xform_3d_type { Xx = t.Yy / det, Yx = -t.Yx / det, Xy = -t.Xy / det, Yy = t.Xx / det, Zz = 1 };
-            inverse.Dx = -(inverse.Xx * t.Dx + inverse.Yx * t.Dy);
-            inverse.Dy = -(inverse.Xy * t.Dx + inverse.Yy * t.Dy);
+            var inverse = new Xform_3d_type { Xx = pixToWorld.Yy / det, Yx = -pixToWorld.Yx / det, Xy = -pixToWorld.Xy / det, Yy = pixToWorld.Xx / det, Zz = 1 };
+            inverse.Dx = -(inverse.Xx * pixToWorld.Dx + inverse.Yx * pixToWorld.Dy);
+            inverse.Dy = -(inverse.Xy * pixToWorld.Dx + inverse.Yy * pixToWorld.Dy);
             return inverse;
         }
 
@@ -72,12 +72,12 @@ namespace PriraTor.AlignmentObjects.HelperClasses
             };
         }
 
-        public static Pose CalculatePose(Xform_3d_type x)
+        public static Pose CalculatePose(Xform_3d_type xform)
         {
-            double ry = Math.Asin(Math.Max(-1.0, Math.Min(1.0, -x.Xz)));
-            double rx = Math.Atan2(x.Yz, x.Zz);
-            double rz = Math.Atan2(x.Xy, x.Xx);
-            return new Pose(x.Dx, x.Dy, x.Dz, rx * DegreesPerRadian, ry * DegreesPerRadian, rz * DegreesPerRadian);
+            double ry = Math.Asin(Math.Max(-1.0, Math.Min(1.0, -xform.Xz)));
+            double rx = Math.Atan2(xform.Yz, xform.Zz);
+            double rz = Math.Atan2(xform.Xy, xform.Xx);
+            return new Pose(xform.Dx, xform.Dy, xform.Dz, rx * DegreesPerRadian, ry * DegreesPerRadian, rz * DegreesPerRadian);
         }
 
         public static string GetAccessibleFolder() => FirmwareUpdateUtilities.UtilityMethods.GetAccessibleFolder();

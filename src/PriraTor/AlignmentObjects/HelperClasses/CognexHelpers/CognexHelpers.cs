@@ -106,10 +106,10 @@ namespace PriraTor.AlignmentObjects.HelperClasses.CognexHelpers.Math
             Zz = 1,
         };
 
-        public static CogTransform2DLinear Xform3dToCogTransform(Xform_3d_type x) => new CogTransform2DLinear
+        public static CogTransform2DLinear Xform3dToCogTransform(Xform_3d_type xform) => new CogTransform2DLinear
         {
-            A = x.Xx, B = x.Yx, TranslationX = x.Dx,
-            C = x.Xy, D = x.Yy, TranslationY = x.Dy,
+            A = xform.Xx, B = xform.Yx, TranslationX = xform.Dx,
+            C = xform.Xy, D = xform.Yy, TranslationY = xform.Dy,
         };
 
         /// <summary>
