@@ -182,8 +182,7 @@ namespace PriraTor.AlignmentObjects
                     if (trySetSensorDbOverride != null)
                     {
                         OverrideSensorsWithDB = true;
-                        bool ok = trySetSensorDbOverride();
-                        if (!ok)
+                        if (!trySetSensorDbOverride())
                         {
                             OverrideSensorsWithDB = priorFlag;
                             clearAllDBOverrides?.Invoke();
@@ -315,8 +314,7 @@ namespace PriraTor.AlignmentObjects
                 // index 0.
                 if (!db.ImageGroupsByTime.ContainsKey(db.currDateTime))
                 {
-                    var first = db.GetEntryByIndex(0);
-                    db.currDateTime = first;
+                    db.currDateTime = db.GetEntryByIndex(0);
                 }
 
                 outcome.InitialEntry = db.currDateTime;

@@ -72,8 +72,7 @@ namespace PriraTor.AlignmentObjects
             // The enum values 0 and 1 are passed directly as the library's probe mode.
             UInt32 probe_mode = (UInt32)triggerType;
             uint retVal = ScanPackLib.spk_set_trigger(Sdh, probe_mode);
-            bool successful = retVal == 0u;
-            return successful;
+            return retVal == 0u;
         }
         private float parkRate = .5f; // Motion park rate
         /// <summary>
@@ -146,7 +145,7 @@ namespace PriraTor.AlignmentObjects
         {
             // The stream is disabled (0) when dry run is enabled, and enabled (1) when it is
             // disabled.
-            ScanPackLib.spk_stream_enable(Sdh, (uint)(enable ? 0u : 1u));
+            ScanPackLib.spk_stream_enable(Sdh, enable ? 0u : 1u);
         }
 
         internal SPK_RC GetSyncDomainStatus(uint Sdh, ref ScanPackLib.Bridge_status_t bridgeStatus)

@@ -133,7 +133,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
             // If a writer or a previous process just closed the file, give the FS a moment to release.
             WaitForExclusiveAccess(DbFilePath, TimeSpan.FromSeconds(3));
             // Belt & suspenders: verify exclusive access (no other process/handle)
-            if (!TryProbeExclusiveAccess(DbFilePath, out var probeEx))
+            if (!TryProbeExclusiveAccess(DbFilePath, out _))
                 throw new FileLoadException("Database file may be in use: " + DbFilePath);
 
             // The lease only serializes callers inside this process; the background writer opens
@@ -165,11 +165,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                         {
                             foreach (var record in entry.Bitmaps)
                             {
-                                var bytes = record.BitmapBytes;
-                                var w = record.Width;
-                                var h = record.Height;
-
-                                BitmapInfo bi = new BitmapInfo(bytes, w, h, (record.Transform == null) ? new Xform_3d_type() : record.Transform.ToStruct());
+                                BitmapInfo bi = new BitmapInfo(record.BitmapBytes, record.Width, record.Height, (record.Transform == null) ? new Xform_3d_type() : record.Transform.ToStruct());
                                 var sbi = new SensorBitmapInfo(bi, record.SensorGUID);
                                 list.Add(sbi);
                             }
@@ -461,8 +457,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                                         // Rotation changes DbFilePath and resets the in-memory
                                         // cache from this background thread, while the UI thread
                                         // may be reading that cache.
-                                        var check = CheckSizeLimitAndRotateIfNeeded();
-                                        if (check)
+                                        if (CheckSizeLimitAndRotateIfNeeded())
                                         {
                                             rotateNow = true;
                                             break; // close this connection and outer loop will reopen
@@ -495,8 +490,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                                     Flush(col, batch);
                                     lastWrite = DateTime.UtcNow + _flushInterval;
 
-                                    var check = CheckSizeLimitAndRotateIfNeeded();
-                                    if (check)
+                                    if (CheckSizeLimitAndRotateIfNeeded())
                                     {
                                         rotateNow = true;
                                         break; // close this connection and outer loop will reopen
@@ -531,8 +525,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                         if (diskStatus != DiskSpaceGuard.DiskStatus.Full)
                         {
                             Flush(col, batch);
-                            var check = CheckSizeLimitAndRotateIfNeeded();
-                            if (check) rotateNow = true;
+                            if (CheckSizeLimitAndRotateIfNeeded()) rotateNow = true;
                         }
                         else
                             batch.Clear(); // only a stop gets here: on a full disk the leftovers are dropped
@@ -1350,8 +1343,7 @@ namespace PriraTor.AlignmentObjects.ImageDatabase
                 _hasLoaded = false;
 
                 // Compute next file: same directory; increment -NN... by default
-                var nextPath = GetNextDatabasePath(DbFilePath);
-                DbFilePath = nextPath;   // LiteDB opens or creates this file on first use
+                DbFilePath = GetNextDatabasePath(DbFilePath);   // LiteDB opens or creates this file on first use
 
                 return true;
             }
