@@ -50,7 +50,7 @@ namespace PriraTor.AlignmentObjects
         {
             // The event's property name is the zero-based position, Index - 1, rather than a
             // property name; for Index 3 the argument is "2".
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs((Index - 1).ToString())); ;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs((Index - 1).ToString()));
         }
         void OnNameChanged()
         {

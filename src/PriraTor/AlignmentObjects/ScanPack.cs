@@ -215,7 +215,7 @@ namespace PriraTor.AlignmentObjects
         /// The fourth row is left untouched, and on a non-zero return code the matrix is left as it
         /// was.
         /// </summary>
-        public SPK_RC GetJacobianXform(UInt32 Sdh, ref PriraTor.AlignmentObjects.HelperClasses.Point.Point3d location, ref devDept.Geometry.Transformation jacobian)
+        public SPK_RC GetJacobianXform(UInt32 Sdh, ref Point3d location, ref devDept.Geometry.Transformation jacobian)
         {
             var xform = new Xform_3d_type();
             var point = new Point_3d_type()
